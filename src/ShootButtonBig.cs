@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class ShootButtonBig : ShootButton {
+
+    /// <summary>
+    /// Click fires only weapons that are not press-driven, so a press weapon never fires twice on
+    /// one tap.
+    /// </summary>
+    public void OnClick() {
+        ProjectileData projectileData = MonoSingleton<LocalShipDataBase>.instance.availableProjectiles[shipController.shipData.projectile_big_index]; 
+        if (projectileData.use_press)
+            return;
+
+        shipController.ShootBig();
+    }
+
+    public override void OnPress(bool isPressed)
+    {
+        base.OnPress(isPressed);
+        if (shipController.shipData == null)
+            return;
+        // An out-of-range projectile_big_index throws here rather than coming back null.
+        ProjectileData projectileData = MonoSingleton<LocalShipDataBase>.instance.availableProjectiles[shipController.shipData.projectile_big_index];
+        if (projectileData == null)
+            return;
+        // Press weapons fire on the down event only; the release just clears the held flag.
+        if (isPressed && projectileData.use_press)
+        {
+            shipController.ShootBig();
+        }
+    }
+}
