@@ -52,7 +52,7 @@ public class Card : MonoBehaviour
         this.cardData = selectedUpgrade.playerCardData;
         this.cardImage.sprite2D = MonoSingleton<GameCardsController>.instance.GetCardSprite(this.cardData.card_id);
         this.levelLabel.text = (this.cardData == null)?"LEVEL 1":("LEVEL " + this.cardData.level);
-        if(selectedUpgrade.gameCardData.type == GameCardData.Type.Global)
+        if(selectedUpgrade.gameCardData.type == GameCardData.Type.Passive)
         {
             this.featureLabel.text = selectedUpgrade.gameCardData.type.ToString();
         }
@@ -93,7 +93,7 @@ public class Card : MonoBehaviour
         }
         var sData = MonoSingleton<GameCardsController>.instance.GetServerCardData(cardInCrate.card_id);
         cardData = pData;
-        if(sData.type == GameCardData.Type.Global)
+        if(sData.type == GameCardData.Type.Passive)
         {
             this.featureLabel.text = sData.type.ToString();
         }
@@ -147,7 +147,7 @@ public class Card : MonoBehaviour
     public virtual void InitAsShopCard(GameShopItemCard gameShopItemCard)
     {
         this.cardData = gameShopItemCard.playerCardData;
-        if (gameShopItemCard.gameCardData.type == GameCardData.Type.Global)
+        if (gameShopItemCard.gameCardData.type == GameCardData.Type.Passive)
         {
             this.featureLabel.text = gameShopItemCard.gameCardData.type.ToString();
         }

@@ -10,7 +10,7 @@ using VoxelBusters.NativePlugins.Demo;
 using DarkTonic.MasterAudio;
 
 public class ServerController : MonoSingleton<ServerController> {
-	const string baseUrl = "https://game-server.example";
+	public string baseUrl = "https://game-server.example";
 	const string secret = "&app_secret=APP_SECRET_PLACEHOLDER";
 	string registerEdge = "/users/register";
 	string loginEdge = "/users/validate_password";

@@ -1,0 +1,4 @@
+public enum CrateType
+{
+    common = 1
+}

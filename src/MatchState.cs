@@ -1,0 +1,6 @@
+public enum MatchState
+{
+    None,
+    Ready,
+    InProgress
+}

@@ -1,0 +1,5 @@
+public enum MatchType
+{
+    Custom,
+    Ranked
+}

@@ -1,0 +1,4 @@
+// Stand-in for NGUI's UISprite (an atlas sprite widget).
+public class UISprite : UIWidget
+{
+}

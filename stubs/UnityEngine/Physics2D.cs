@@ -1,0 +1,389 @@
+// Stand-in for the engine's 2D physics (UnityEngine): bodies move by velocity, colliders overlap by world bounds.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = 0.4f, bounciness;
+        public PhysicsMaterial2D() { }
+        public PhysicsMaterial2D(string name) { this.name = name; }
+    }
+
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+        public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f;
+        public float mass = 1f;
+        public bool isKinematic, freezeRotation, simulated = true;
+        public Vector2 centerOfMass;
+        public CollisionDetectionMode2D collisionDetectionMode;
+        public PhysicsMaterial2D sharedMaterial;
+        internal Vector2 force; internal float torque; internal Vector2? movePos; internal float? moveRot;
+        bool sleeping;
+        float? inertiaSet;
+
+        public RigidbodyType2D bodyType { get => isKinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; set => isKinematic = value != RigidbodyType2D.Dynamic; }
+        public Vector2 position { get => transform.position; set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
+        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.AngleAxis(value - transform.eulerAngles.z, Vector3.forward) * transform.rotation; }
+        public Vector2 worldCenterOfMass => transform.TransformPoint(centerOfMass);
+        public float inertia
+        {
+            get
+            {
+                if (inertiaSet.HasValue) return inertiaSet.Value;
+                float i = 0f; int n = 0;
+                foreach (var c in GetComponentsInChildren<Collider2D>())
+                {
+                    if (c.attachedRigidbody != this) continue;
+                    var s = c.LocalSize(); n++;
+                    i += c is CircleCollider2D cc ? mass * cc.radius * cc.radius / 2f : mass * (s.x * s.x + s.y * s.y) / 12f;
+                }
+                return n == 0 || i <= 0f ? mass : i / n;
+            }
+            set => inertiaSet = value;
+        }
+        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
+        public void AddForce(Vector2 f, ForceMode2D mode)
+        {
+            if (isKinematic) return;
+            sleeping = false;
+            if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
+        }
+        public void AddTorque(float t) => AddTorque(t, ForceMode2D.Force);
+        public void AddTorque(float t, ForceMode2D mode)
+        {
+            if (isKinematic || freezeRotation) return;
+            sleeping = false;
+            if (mode == ForceMode2D.Impulse) angularVelocity += t / inertia * Mathf.Rad2Deg; else torque += t;
+        }
+        public void AddForceAtPosition(Vector2 f, Vector2 pos) => AddForceAtPosition(f, pos, ForceMode2D.Force);
+        public void AddForceAtPosition(Vector2 f, Vector2 pos, ForceMode2D mode)
+        {
+            AddForce(f, mode);
+            var r = pos - worldCenterOfMass;
+            AddTorque(r.x * f.y - r.y * f.x, mode);
+        }
+        public void MovePosition(Vector2 p) { movePos = p; }
+        public void MoveRotation(float angle) { moveRot = angle; }
+        public void Sleep() { sleeping = true; velocity = Vector2.zero; angularVelocity = 0f; }
+        public void WakeUp() { sleeping = false; }
+        public bool IsSleeping() => sleeping;
+        public bool IsAwake() => !sleeping;
+
+        internal void Step(float dt)
+        {
+            if (!isKinematic && !sleeping)
+            {
+                velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
+                velocity *= 1f / (1f + dt * drag);
+                if (!freezeRotation)
+                {
+                    angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+                    angularVelocity *= 1f / (1f + dt * angularDrag);
+                }
+                else angularVelocity = 0f;
+            }
+            force = Vector2.zero; torque = 0f;
+            if (movePos.HasValue) { position = movePos.Value; movePos = null; }
+            else if (velocity != Vector2.zero) position += velocity * dt;
+            if (moveRot.HasValue) { rotation = moveRot.Value; moveRot = null; }
+            else if (angularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity * dt, Vector3.forward) * transform.rotation;
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger, usedByEffector;
+        public Vector2 offset;
+        public PhysicsMaterial2D sharedMaterial;
+        public float density = 1f;
+
+        public Rigidbody2D attachedRigidbody
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody2D>(); if (rb != null) return rb; }
+                return null;
+            }
+        }
+        internal virtual IEnumerable<Vector2> LocalPoints() { yield return offset; }
+        internal Vector2 LocalSize()
+        {
+            var b = new Bounds(offset, Vector3.zero);
+            foreach (var p in LocalPoints()) b.Encapsulate(p);
+            return b.size;
+        }
+        public Bounds bounds
+        {
+            get
+            {
+                bool first = true; var b = new Bounds();
+                foreach (var p in LocalPoints())
+                {
+                    var w = transform.TransformPoint(p);
+                    if (first) { b = new Bounds(w, Vector3.zero); first = false; } else b.Encapsulate(w);
+                }
+                if (first) b = new Bounds(transform.position, Vector3.zero);
+                var c = b.center; c.z = transform.position.z; b.center = c;
+                var e = b.extents; e.z = 0f; b.extents = e;
+                return b;
+            }
+        }
+        internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
+        public bool OverlapPoint(Vector2 p) => Physics2D.Overlaps(bounds, p);
+        public bool IsTouching(Collider2D other) => Physics2D.Touching(this, other);
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        public float edgeRadius;
+        internal override IEnumerable<Vector2> LocalPoints()
+        {
+            var h = size / 2f;
+            yield return offset + new Vector2(-h.x, -h.y); yield return offset + new Vector2(h.x, -h.y);
+            yield return offset + new Vector2(h.x, h.y); yield return offset + new Vector2(-h.x, h.y);
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+        internal override IEnumerable<Vector2> LocalPoints()
+        {
+            for (int i = 0; i < 16; i++)
+            {
+                float a = i * Mathf.PI / 8f;
+                yield return offset + new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * radius;
+            }
+        }
+    }
+
+    public class PolygonCollider2D : Collider2D
+    {
+        List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
+        public Vector2[] points { get => (Vector2[])paths[0].Clone(); set => paths[0] = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
+        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); if (value >= 1 && paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
+        public Vector2[] GetPath(int i) => (Vector2[])paths[i].Clone();
+        public void SetPath(int i, Vector2[] pts) { if (i >= paths.Count) pathCount = i + 1; paths[i] = (Vector2[])pts.Clone(); }
+        public int GetTotalPointCount() { int n = 0; foreach (var p in paths) n += p.Length; return n; }
+        internal override IEnumerable<Vector2> LocalPoints() { foreach (var path in paths) foreach (var p in path) yield return offset + p; }
+    }
+
+    public class ContactPoint2D
+    {
+        public Vector2 point, normal, relativeVelocity;
+        public float separation;
+        public Collider2D collider, otherCollider;
+        public Rigidbody2D rigidbody, otherRigidbody;
+    }
+
+    public class Collision2D
+    {
+        public Collider2D collider, otherCollider;
+        public Rigidbody2D rigidbody, otherRigidbody;
+        public ContactPoint2D[] contacts;
+        public Vector2 relativeVelocity;
+        public bool enabled = true;
+        public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
+        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider;
+        public Vector2 point, normal, centroid;
+        public float distance, fraction;
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Transform transform => collider == null ? null : rigidbody != null ? rigidbody.transform : collider.transform;
+        public static implicit operator bool(RaycastHit2D h) => h.collider != null;
+    }
+
+    public static class Physics2D
+    {
+        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        // The project's physics settings: a space game, no gravity.
+        public static Vector2 gravity = Vector2.zero;
+        public static bool queriesHitTriggers = true, queriesStartInColliders = true;
+        static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
+        static readonly int[] layerIgnore = new int[32];
+        static Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
+        static readonly Dictionary<(Collider2D, Collider2D), (Collision2D, Collision2D)> collisions = new Dictionary<(Collider2D, Collider2D), (Collision2D, Collision2D)>();
+
+        static Physics2D() { EngineHost.Resetting += () => { ignored.Clear(); Array.Clear(layerIgnore, 0, 32); contacts.Clear(); collisions.Clear(); gravity = Vector2.zero; }; }
+
+        public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
+        {
+            if (a == null || b == null) return;
+            if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); } else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
+        }
+        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => ignored.Contains((a, b));
+        public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
+        {
+            if (ignore) { layerIgnore[a] |= 1 << b; layerIgnore[b] |= 1 << a; } else { layerIgnore[a] &= ~(1 << b); layerIgnore[b] &= ~(1 << a); }
+        }
+        public static bool GetIgnoreLayerCollision(int a, int b) => (layerIgnore[a] & (1 << b)) != 0;
+
+        static List<Collider2D> Colliders(int mask)
+        {
+            var list = new List<Collider2D>();
+            foreach (var c in Object.FindObjectsOfType<Collider2D>())
+                if (c.Live && (mask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger)) list.Add(c);
+            return list;
+        }
+        internal static bool Overlaps(Bounds b, Vector2 p) => p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
+        static bool Overlaps(Bounds a, Bounds b) => a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
+        internal static bool Touching(Collider2D a, Collider2D b) => contacts.ContainsKey((a, b)) || contacts.ContainsKey((b, a));
+
+        // Ray against an axis-aligned box (slab test); the ray may start inside (distance 0).
+        static bool RayBox(Vector2 o, Vector2 d, Bounds b, float maxDist, out float dist, out Vector2 normal)
+        {
+            dist = 0f; normal = -d;
+            if (Overlaps(b, o)) return queriesStartInColliders;
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; normal = Vector2.zero;
+            for (int i = 0; i < 2; i++)
+            {
+                float oi = o[i], di = d[i], lo = b.min[i], hi = b.max[i];
+                if (Math.Abs(di) < 1e-9f) { if (oi < lo || oi > hi) return false; continue; }
+                float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+                var n = Vector2.zero; n[i] = di > 0 ? -1f : 1f;
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                if (t1 > tmin) { tmin = t1; normal = n; }
+                tmax = Math.Min(tmax, t2);
+            }
+            if (tmin > tmax || tmin < 0f || tmin > maxDist) return false;
+            dist = tmin; return true;
+        }
+        static Bounds Grow(Bounds b, float r) { b.extents += new Vector3(r, r, 0f); return b; }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => CircleCast(origin, 0f, direction, distance, layerMask);
+        public static RaycastHit2D Linecast(Vector2 start, Vector2 end) => Linecast(start, end, DefaultRaycastLayers);
+        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => Raycast(start, end - start, (end - start).magnitude, layerMask);
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction) => CircleCast(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance) => CircleCast(origin, radius, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
+        {
+            var best = new RaycastHit2D(); float bestDist = float.PositiveInfinity;
+            var dir = direction.normalized;
+            foreach (var c in Colliders(layerMask))
+            {
+                var b = c.bounds;
+                if (!RayBox(origin, dir, Grow(b, radius), distance, out float d, out Vector2 n) || d >= bestDist) continue;
+                var centroid = origin + dir * d;
+                var pt = (Vector2)b.ClosestPoint(centroid);
+                if (radius > 0f && (centroid - pt).sqrMagnitude > 1e-8f) n = (centroid - pt).normalized;
+                else if (n == Vector2.zero) n = -dir;
+                bestDist = d;
+                best = new RaycastHit2D { collider = c, point = pt, normal = n, centroid = centroid, distance = d, fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : d / distance };
+            }
+            return best;
+        }
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, DefaultRaycastLayers);
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)
+        {
+            var list = new List<Collider2D>();
+            foreach (var c in Colliders(layerMask))
+                if (((Vector2)c.bounds.ClosestPoint(point) - point).sqrMagnitude <= radius * radius) list.Add(c);
+            return list.ToArray();
+        }
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        {
+            var all = OverlapCircleAll(point, radius, layerMask);
+            return all.Length > 0 ? all[0] : null;
+        }
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapCircle(point, 0f, layerMask);
+
+        static bool Pairs(Collider2D a, Collider2D b, Rigidbody2D ra, Rigidbody2D rb)
+        {
+            if (ignored.Contains((a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) return false;
+            if (ra == null && rb == null || ra == rb) return false;
+            if ((ra != null && !ra.simulated) || (rb != null && !rb.simulated)) return false;
+            if (a.isTrigger || b.isTrigger) return true;
+            return (ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic);
+        }
+
+        static Collision2D MakeCollision(Collider2D self, Collider2D other, Bounds bs, Bounds bo)
+        {
+            var rs = self.attachedRigidbody; var ro = other.attachedRigidbody;
+            Vector2 mn = Vector2.Max(bs.min, bo.min), mx = Vector2.Min(bs.max, bo.max), pt = (mn + mx) / 2f;
+            // Normal along the axis of least penetration, pointing from the other collider to this one.
+            Vector2 sep = (Vector2)(bs.center - bo.center), n = mx.x - mn.x < mx.y - mn.y ? new Vector2(sep.x >= 0 ? 1 : -1, 0) : new Vector2(0, sep.y >= 0 ? 1 : -1);
+            Vector2 rel = (ro != null ? ro.velocity : Vector2.zero) - (rs != null ? rs.velocity : Vector2.zero);
+            var cp = new ContactPoint2D { point = pt, normal = n, relativeVelocity = rel, separation = -Math.Min(mx.x - mn.x, mx.y - mn.y), collider = other, otherCollider = self, rigidbody = ro, otherRigidbody = rs };
+            return new Collision2D { collider = other, otherCollider = self, rigidbody = ro, otherRigidbody = rs, contacts = new[] { cp }, relativeVelocity = rel };
+        }
+
+        static void Send(Collider2D to, string msg, object arg)
+        {
+            if (to == null) return;
+            var go = to.gameObject; var rb = to.attachedRigidbody;
+            Deliver(go, msg, arg);
+            if (rb != null && rb.gameObject != go) Deliver(rb.gameObject, msg, arg);
+        }
+        static void Deliver(GameObject go, string msg, object arg)
+        {
+            if (go == null) return;
+            try { go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver); }
+            catch (Exception e) { Debug.LogError(e.ToString()); }
+        }
+
+        public static bool Simulate(float step)
+        {
+            foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
+                if (rb != null && rb.simulated && rb.gameObject.activeInHierarchy) rb.Step(step);
+
+            var cols = new List<(Collider2D c, Bounds b, Rigidbody2D rb)>();
+            foreach (var c in Object.FindObjectsOfType<Collider2D>())
+                if (c.Live) cols.Add((c, c.bounds, c.attachedRigidbody));
+            var now = new Dictionary<(Collider2D, Collider2D), bool>();
+            for (int i = 0; i < cols.Count; i++)
+                for (int j = i + 1; j < cols.Count; j++)
+                {
+                    var (a, ba, ra) = cols[i]; var (b, bb, rb) = cols[j];
+                    if (!Overlaps(ba, bb) || !Pairs(a, b, ra, rb)) continue;
+                    now[contacts.ContainsKey((b, a)) ? (b, a) : (a, b)] = a.isTrigger || b.isTrigger;
+                }
+
+            var old = contacts; contacts = now;
+            foreach (var kv in now)
+            {
+                var (a, b) = kv.Key; bool trig = kv.Value;
+                bool stay = old.TryGetValue((a, b), out bool wasTrig) && wasTrig == trig;
+                if (trig)
+                {
+                    string m = stay ? "OnTriggerStay2D" : "OnTriggerEnter2D";
+                    Send(a, m, b); Send(b, m, a);
+                }
+                else
+                {
+                    Bounds ba = a.bounds, bb = b.bounds;
+                    var ca = MakeCollision(a, b, ba, bb); var cb = MakeCollision(b, a, bb, ba);
+                    collisions[(a, b)] = (ca, cb);
+                    string m = stay ? "OnCollisionStay2D" : "OnCollisionEnter2D";
+                    Send(a, m, ca); Send(b, m, cb);
+                }
+            }
+            foreach (var kv in old)
+            {
+                var (a, b) = kv.Key;
+                if (now.TryGetValue((a, b), out bool t) && t == kv.Value) continue;
+                if (kv.Value) { Send(a, "OnTriggerExit2D", b); Send(b, "OnTriggerExit2D", a); }
+                else
+                {
+                    collisions.TryGetValue((a, b), out var cc); collisions.Remove((a, b));
+                    Send(a, "OnCollisionExit2D", cc.Item1 ?? new Collision2D { collider = b, otherCollider = a, contacts = new ContactPoint2D[0] });
+                    Send(b, "OnCollisionExit2D", cc.Item2 ?? new Collision2D { collider = a, otherCollider = b, contacts = new ContactPoint2D[0] });
+                }
+            }
+            return true;
+        }
+    }
+}
