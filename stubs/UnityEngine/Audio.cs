@@ -9,15 +9,13 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f;
+        public bool loop;
         bool playing; float started;
         // A clip plays for its length in game time, a looping one until stopped.
         public bool isPlaying => playing && (loop || (clip != null && Time.time - started < clip.length));
         public void Play() { playing = true; started = Time.time; }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
     }
 }

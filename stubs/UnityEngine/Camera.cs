@@ -3,16 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, orthographicSize = 5f, depth, nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public float fieldOfView = 60f, orthographicSize = 5f, depth;
         public bool orthographic;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Rect rect = new Rect(0, 0, 1, 1);
 
         public static Camera main
         {
@@ -37,9 +33,6 @@ namespace UnityEngine
                 return l.ToArray();
             }
         }
-        public static int allCamerasCount => allCameras.Length;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
 
         float HalfHeight(float z) => orthographic ? orthographicSize : System.Math.Abs(z) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);

@@ -6,103 +6,78 @@ namespace UnityEngine
 {
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 
     public class PhysicsMaterial2D : Object
     {
         public float friction = 0.4f, bounciness;
-        public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
     public class Rigidbody2D : Component
     {
-        public Vector2 velocity;
-        public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f;
-        public float mass = 1f;
-        public bool isKinematic, freezeRotation, simulated = true;
-        public Vector2 centerOfMass;
+        public Vector2 velocity, centerOfMass;
+        public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f, mass = 1f;
+        public bool isKinematic;
         public CollisionDetectionMode2D collisionDetectionMode;
-        public PhysicsMaterial2D sharedMaterial;
-        internal Vector2 force; internal float torque; internal Vector2? movePos; internal float? moveRot;
-        bool sleeping;
-        float? inertiaSet;
+        Vector2 force, movePos; float torque, moveRot; bool moving, rotating;
 
-        public RigidbodyType2D bodyType { get => isKinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; set => isKinematic = value != RigidbodyType2D.Dynamic; }
         public Vector2 position { get => transform.position; set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.AngleAxis(value - transform.eulerAngles.z, Vector3.forward) * transform.rotation; }
         public Vector2 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        public float inertia
+        // Rotational inertia from the attached colliders' local sizes (box: m(w²+h²)/12, circle: m r²/2).
+        float inertia
         {
             get
             {
-                if (inertiaSet.HasValue) return inertiaSet.Value;
-                float i = 0f; int n = 0;
+                float i = 0f;
                 foreach (var c in GetComponentsInChildren<Collider2D>())
                 {
                     if (c.attachedRigidbody != this) continue;
-                    var s = c.LocalSize(); n++;
+                    var s = c.LocalSize();
                     i += c is CircleCollider2D cc ? mass * cc.radius * cc.radius / 2f : mass * (s.x * s.x + s.y * s.y) / 12f;
                 }
-                return n == 0 || i <= 0f ? mass : i / n;
+                return i > 0f ? i : mass;
             }
-            set => inertiaSet = value;
         }
-        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
-        public void AddForce(Vector2 f, ForceMode2D mode)
+        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
         {
             if (isKinematic) return;
-            sleeping = false;
             if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
         }
-        public void AddTorque(float t) => AddTorque(t, ForceMode2D.Force);
-        public void AddTorque(float t, ForceMode2D mode)
+        public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (isKinematic || freezeRotation) return;
-            sleeping = false;
+            if (isKinematic) return;
             if (mode == ForceMode2D.Impulse) angularVelocity += t / inertia * Mathf.Rad2Deg; else torque += t;
         }
-        public void AddForceAtPosition(Vector2 f, Vector2 pos) => AddForceAtPosition(f, pos, ForceMode2D.Force);
-        public void AddForceAtPosition(Vector2 f, Vector2 pos, ForceMode2D mode)
+        public void AddForceAtPosition(Vector2 f, Vector2 pos, ForceMode2D mode = ForceMode2D.Force)
         {
             AddForce(f, mode);
             var r = pos - worldCenterOfMass;
             AddTorque(r.x * f.y - r.y * f.x, mode);
         }
-        public void MovePosition(Vector2 p) { movePos = p; }
-        public void MoveRotation(float angle) { moveRot = angle; }
-        public void Sleep() { sleeping = true; velocity = Vector2.zero; angularVelocity = 0f; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() => sleeping;
-        public bool IsAwake() => !sleeping;
+        public void MovePosition(Vector2 p) { movePos = p; moving = true; }
+        public void MoveRotation(float angle) { moveRot = angle; rotating = true; }
 
         internal void Step(float dt)
         {
-            if (!isKinematic && !sleeping)
+            if (!isKinematic)
             {
                 velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
                 velocity *= 1f / (1f + dt * drag);
-                if (!freezeRotation)
-                {
-                    angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
-                    angularVelocity *= 1f / (1f + dt * angularDrag);
-                }
-                else angularVelocity = 0f;
+                angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+                angularVelocity *= 1f / (1f + dt * angularDrag);
             }
             force = Vector2.zero; torque = 0f;
-            if (movePos.HasValue) { position = movePos.Value; movePos = null; }
+            if (moving) { position = movePos; moving = false; }
             else if (velocity != Vector2.zero) position += velocity * dt;
-            if (moveRot.HasValue) { rotation = moveRot.Value; moveRot = null; }
+            if (rotating) { rotation = moveRot; rotating = false; }
             else if (angularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity * dt, Vector3.forward) * transform.rotation;
         }
     }
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger, usedByEffector;
+        public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
-        public float density = 1f;
 
         public Rigidbody2D attachedRigidbody
         {
@@ -136,14 +111,11 @@ namespace UnityEngine
             }
         }
         internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
-        public bool OverlapPoint(Vector2 p) => Physics2D.Overlaps(bounds, p);
-        public bool IsTouching(Collider2D other) => Physics2D.Touching(this, other);
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public float edgeRadius;
         internal override IEnumerable<Vector2> LocalPoints()
         {
             var h = size / 2f;
@@ -167,13 +139,9 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
-        public Vector2[] points { get => (Vector2[])paths[0].Clone(); set => paths[0] = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); if (value >= 1 && paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-        public Vector2[] GetPath(int i) => (Vector2[])paths[i].Clone();
-        public void SetPath(int i, Vector2[] pts) { if (i >= paths.Count) pathCount = i + 1; paths[i] = (Vector2[])pts.Clone(); }
-        public int GetTotalPointCount() { int n = 0; foreach (var p in paths) n += p.Length; return n; }
-        internal override IEnumerable<Vector2> LocalPoints() { foreach (var path in paths) foreach (var p in path) yield return offset + p; }
+        Vector2[] pts = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+        public Vector2[] points { get => (Vector2[])pts.Clone(); set => pts = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
+        internal override IEnumerable<Vector2> LocalPoints() { foreach (var p in pts) yield return offset + p; }
     }
 
     public class ContactPoint2D
@@ -190,7 +158,6 @@ namespace UnityEngine
         public Rigidbody2D rigidbody, otherRigidbody;
         public ContactPoint2D[] contacts;
         public Vector2 relativeVelocity;
-        public bool enabled = true;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
     }
@@ -207,45 +174,35 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public const int DefaultRaycastLayers = ~4;
         // The project's physics settings: a space game, no gravity.
         public static Vector2 gravity = Vector2.zero;
-        public static bool queriesHitTriggers = true, queriesStartInColliders = true;
         static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
-        static readonly int[] layerIgnore = new int[32];
         static Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
         static readonly Dictionary<(Collider2D, Collider2D), (Collision2D, Collision2D)> collisions = new Dictionary<(Collider2D, Collider2D), (Collision2D, Collision2D)>();
 
-        static Physics2D() { EngineHost.Resetting += () => { ignored.Clear(); Array.Clear(layerIgnore, 0, 32); contacts.Clear(); collisions.Clear(); gravity = Vector2.zero; }; }
+        static Physics2D() { EngineHost.Resetting += () => { ignored.Clear(); contacts.Clear(); collisions.Clear(); gravity = Vector2.zero; }; }
 
         public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
         {
             if (a == null || b == null) return;
             if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); } else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
         }
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => ignored.Contains((a, b));
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
-        {
-            if (ignore) { layerIgnore[a] |= 1 << b; layerIgnore[b] |= 1 << a; } else { layerIgnore[a] &= ~(1 << b); layerIgnore[b] &= ~(1 << a); }
-        }
-        public static bool GetIgnoreLayerCollision(int a, int b) => (layerIgnore[a] & (1 << b)) != 0;
-
         static List<Collider2D> Colliders(int mask)
         {
             var list = new List<Collider2D>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
-                if (c.Live && (mask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger)) list.Add(c);
+                if (c.Live && (mask & (1 << c.gameObject.layer)) != 0) list.Add(c);
             return list;
         }
-        internal static bool Overlaps(Bounds b, Vector2 p) => p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
+        static bool Overlaps(Bounds b, Vector2 p) => p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
         static bool Overlaps(Bounds a, Bounds b) => a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
-        internal static bool Touching(Collider2D a, Collider2D b) => contacts.ContainsKey((a, b)) || contacts.ContainsKey((b, a));
 
         // Ray against an axis-aligned box (slab test); the ray may start inside (distance 0).
         static bool RayBox(Vector2 o, Vector2 d, Bounds b, float maxDist, out float dist, out Vector2 normal)
         {
             dist = 0f; normal = -d;
-            if (Overlaps(b, o)) return queriesStartInColliders;
+            if (Overlaps(b, o)) return true;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; normal = Vector2.zero;
             for (int i = 0; i < 2; i++)
             {
@@ -262,13 +219,9 @@ namespace UnityEngine
         }
         static Bounds Grow(Bounds b, float r) { b.extents += new Vector3(r, r, 0f); return b; }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => CircleCast(origin, 0f, direction, distance, layerMask);
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end) => Linecast(start, end, DefaultRaycastLayers);
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => Raycast(start, end - start, (end - start).magnitude, layerMask);
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction) => CircleCast(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance) => CircleCast(origin, radius, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
         {
             var best = new RaycastHit2D(); float bestDist = float.PositiveInfinity;
@@ -286,7 +239,6 @@ namespace UnityEngine
             }
             return best;
         }
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, DefaultRaycastLayers);
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)
         {
             var list = new List<Collider2D>();
@@ -294,18 +246,11 @@ namespace UnityEngine
                 if (((Vector2)c.bounds.ClosestPoint(point) - point).sqrMagnitude <= radius * radius) list.Add(c);
             return list.ToArray();
         }
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            var all = OverlapCircleAll(point, radius, layerMask);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapCircle(point, 0f, layerMask);
 
         static bool Pairs(Collider2D a, Collider2D b, Rigidbody2D ra, Rigidbody2D rb)
         {
-            if (ignored.Contains((a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) return false;
+            if (ignored.Contains((a, b))) return false;
             if (ra == null && rb == null || ra == rb) return false;
-            if ((ra != null && !ra.simulated) || (rb != null && !rb.simulated)) return false;
             if (a.isTrigger || b.isTrigger) return true;
             return (ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic);
         }
@@ -337,8 +282,9 @@ namespace UnityEngine
 
         public static bool Simulate(float step)
         {
+            ignored.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
             foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
-                if (rb != null && rb.simulated && rb.gameObject.activeInHierarchy) rb.Step(step);
+                if (rb != null && rb.gameObject.activeInHierarchy) rb.Step(step);
 
             var cols = new List<(Collider2D c, Bounds b, Rigidbody2D rb)>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
@@ -362,13 +308,12 @@ namespace UnityEngine
                     string m = stay ? "OnTriggerStay2D" : "OnTriggerEnter2D";
                     Send(a, m, b); Send(b, m, a);
                 }
-                else
+                else if (!stay)
                 {
                     Bounds ba = a.bounds, bb = b.bounds;
                     var ca = MakeCollision(a, b, ba, bb); var cb = MakeCollision(b, a, bb, ba);
                     collisions[(a, b)] = (ca, cb);
-                    string m = stay ? "OnCollisionStay2D" : "OnCollisionEnter2D";
-                    Send(a, m, ca); Send(b, m, cb);
+                    Send(a, "OnCollisionEnter2D", ca); Send(b, "OnCollisionEnter2D", cb);
                 }
             }
             foreach (var kv in old)

@@ -19,6 +19,5 @@ namespace UnityEngine
             get { float z = Range(-1f, 1f), a = value * 2f * Mathf.PI, r = Mathf.Sqrt(1f - z * z); return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z); }
         }
         public static Vector3 insideUnitSphere => onUnitSphere * (float)System.Math.Pow(value, 1.0 / 3.0);
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
     }
 }
