@@ -118,6 +118,7 @@ public class GUIController : MonoSingleton<GUIController> {
     }
 
     public void OnMainMenu() {
+        enabled = true;
         // Fades the black overlay out of its opaque start state as the menu appears.
         blackOverlay.enabled = true;
         blackOverlay.PlayForward();

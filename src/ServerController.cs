@@ -978,7 +978,11 @@ public class ServerController : MonoSingleton<ServerController> {
 		}
 		print(N["msgs"][0].Value);
 		GUIController.instance.commentText.text =N["msgs"][0].Value;
-		GUIController.instance.settingsWindow.OnEditUserDetailsEnded(status, www.text);
+		LoginWindow loginWindow = callbackObject == null ? null : callbackObject.GetComponent<LoginWindow> ();
+		if (loginWindow != null)
+			loginWindow.OnEditUserDetailsEnded(status);
+		else
+			GUIController.instance.settingsWindow.OnEditUserDetailsEnded(status, www.text);
 	}
 	
 	//--- GetHighScores -------------------------------
