@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts the game as the host does: a fresh engine, a PlayerPrefs file of its own,
+// the game server stand-in in-process, scene 0 loaded; then the host's commands drive it.
+public abstract class GameTest : IDisposable
+{
+    protected static readonly GameServer.Server Server = GameServer.Server.Start(0);
+    protected readonly Commands Cmd = new Commands();
+    protected readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", PrefsFile);
+        Start();
+    }
+
+    // A start of the program: the engine anew, with this test's prefs file and the same server.
+    protected void Start()
+    {
+        EngineHost.Reset();
+        SceneSetup.Install(Server.Url);
+        EngineHost.LoadScene(0);
+        EngineHost.Run(1);
+    }
+
+    protected string Do(params string[] lines) => string.Join("\n", lines.Select(Cmd.Run).Where(o => o != ""));
+    protected static string Screen => Commands.Screen();
+    protected static string Label(string path) => Commands.Find(path).GetComponent<UILabel>().text;
+    protected static GameObject Find(string path) => Commands.Find(path);
+
+    // J1's path, which most jobs start from: a guest account and the main menu; returns its name.
+    protected string PlayAsGuest()
+    {
+        Do("call ServerController OnPlayAsGuest", "wait 3");
+        return Label("Header/username");
+    }
+
+    protected GameServer.User User(string name) => Server.Users[name];
+
+    public void Dispose() => File.Delete(PrefsFile);
+}
