@@ -88,11 +88,6 @@ public class UnlockCargo : MonoBehaviour
         if (crateData == null)
             return;
 
-        // eta counts down only while positive; it can end one frame below zero, which the <= 0
-        // checks treat as ready.
-        if (crateData.eta > 0)
-            crateData.eta -= Time.deltaTime;
-
         // Example: an eta of 3725 s shows 01:02:05. Hours is only the hours part (0–23), so days
         // are not shown.
         System.TimeSpan t = System.TimeSpan.FromSeconds(crateData.eta);

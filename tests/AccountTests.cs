@@ -1,8 +1,28 @@
+using System;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-public class AccountTests : GameTest
+public class AccountTests : GameTest, IDisposable
 {
+    // A game-services player of this test's own (the server is shared by all tests).
+    static string SignInAs(string name)
+    {
+        name += Guid.NewGuid().ToString("N").Substring(0, 6);
+        Environment.SetEnvironmentVariable("GAME_SERVICES_NAME", name);
+        Environment.SetEnvironmentVariable("GAME_SERVICES_ID", "id-" + name);
+        return name;
+    }
+
+    void IDisposable.Dispose()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVICES_NAME", null);
+        Environment.SetEnvironmentVariable("GAME_SERVICES_ID", null);
+        Dispose();
+    }
+
+    static bool Shown(string path) => Find(path).activeInHierarchy;
+
     [Fact]
     public void J1_FirstStartAsGuestRegistersAndShowsTheMainMenu()
     {
@@ -11,5 +31,197 @@ public class AccountTests : GameTest
         Assert.True(Server.Users.ContainsKey(name));
         Assert.Equal("500", Label("Header/credits"));
         Assert.Equal(name, PlayerPrefs.GetString("Username"));
+    }
+
+    [Fact]
+    public void J2_SignUpWithGameServicesRegistersTheLinkedAccount()
+    {
+        string name = SignInAs("Ace");
+        Do("call ServerController OnSignUpWithGoogle", "wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Assert.Equal("id-" + name, User(name).GoogToken);
+        Assert.Equal(1, PlayerPrefs.GetInt("UseGoogleServices"));
+        Assert.False(Shown("GUI/SignUpOrGuest"));
+    }
+
+    [Fact]
+    public void J3_ALaterStartLogsInAgainAndAFailedLoginOffersARetry()
+    {
+        string name = PlayAsGuest();
+        Start();
+        Do("wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Assert.DoesNotContain("PLAY AS GUEST", Screen);
+
+        User(name).Password = "changed elsewhere";
+        Start();
+        Do("wait 3");
+        Assert.Contains("Login Failed.", Label("GUI/commentText"));
+        Assert.Equal("Try Again?", Label("ConfirmationWindow/InfoLabel"));
+        Assert.Equal("", Label("Header/username"));
+
+        User(name).Password = "1234";
+        Do("call ConfirmationWindow OnConfirm", "wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Assert.True(Shown("GUI/MainMenu"));
+    }
+
+    [Fact]
+    public void J4_LogInFromTheLoginWindowSwitchesToThatAccount()
+    {
+        PlayAsGuest();
+        string other = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Server.CreateUser(other, "secret", other + "@mail.example");
+        Do("click \"Register Button\"", "type usernameInput " + other, "type passwordInput secret",
+           "call LoginWindow OnAcceptLogin", "wait 3");
+        Assert.Equal(other, Label("Header/username"));
+        Assert.Equal("secret", PlayerPrefs.GetString("Password"));
+        Assert.Equal(1, PlayerPrefs.GetInt("IsRegistered"));
+        Assert.False(Shown("Register Button"));
+    }
+
+    [Fact]
+    public void J5_RegisterFromTheLoginWindowRenamesTheGuestAccount()
+    {
+        string guest = PlayAsGuest();
+        string name = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Do("click \"Register Button\"", "type usernameInput " + name, "type passwordInput pw1",
+           "type emailInput " + name + "@mail.example", "call LoginWindow OnAccepRegister", "wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Assert.False(Server.Users.ContainsKey(guest));
+        Assert.Equal("pw1", User(name).Password);
+        Assert.Equal(1, PlayerPrefs.GetInt("IsRegistered"));
+        Assert.False(Shown("Register Button"));
+    }
+
+    [Fact]
+    public void J6_SettingsLinkTheGuestToGameServicesThenSwitchAccounts()
+    {
+        string guest = PlayAsGuest();
+        string first = SignInAs("Ace");
+        Do("call GUI OnSettings", "call Settings OnClickGoogleLogIn");
+        Assert.Equal("Do you want to use google services to save your progress?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnConfirm", "wait 3");
+        Assert.Equal(first, Label("Header/username"));
+        Assert.False(Server.Users.ContainsKey(guest));
+        Assert.Equal("id-" + first, User(first).GoogToken);
+
+        string second = SignInAs("Bee");
+        Do("call GUI OnSettings", "call Settings OnClickGoogleLogIn");
+        Assert.Equal("Do you want to switch google accounts?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnConfirm", "wait 3");
+        Assert.Equal(second, Label("Header/username"));
+        Assert.Equal("id-" + second, User(second).GoogToken);
+        Assert.True(Server.Users.ContainsKey(first));
+    }
+
+    [Fact]
+    public void LinkingAGameServicesAccountInUseAsksThenLogsIntoIt()
+    {
+        string name = SignInAs("Ace");
+        Server.CreateUser(name, "", name + "@players.example", "id-" + name);
+        string guest = PlayAsGuest();
+        Do("call GUI OnSettings", "call Settings OnClickGoogleLogIn", "call ConfirmationWindow OnConfirm", "wait 1");
+        Assert.StartsWith("This account is already in use", Label("ConfirmationWindow/InfoLabel"));
+        Assert.Equal(guest, Label("Header/username"));
+        Do("call ConfirmationWindow OnConfirm", "wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Assert.Equal(1, PlayerPrefs.GetInt("UseGoogleServices"));
+        Assert.True(Server.Users.ContainsKey(guest));
+    }
+
+    [Fact]
+    public void J7_VolumeSlidersAreSavedAndApplied()
+    {
+        PlayAsGuest();
+        Do("call GUI OnSettings");
+        Assert.Contains("sliderMusic = 0.5", Screen);
+        Do("type sliderMusic 0.2", "type sliderSoundFX 0.9");
+        Assert.Equal(0.2f, PersistentAudioSettings.MusicVolume);
+        Assert.Equal(0.9f, PersistentAudioSettings.MixerVolume);
+
+        Start();
+        Do("wait 3", "call GUI OnSettings");
+        Assert.Equal(0.2f, PersistentAudioSettings.MusicVolume);
+        Assert.Contains("sliderMusic = 0.2", Screen);
+        Assert.Contains("sliderSoundFX = 0.9", Screen);
+    }
+
+    [Fact]
+    public void J8_ClearDataAsksThreeTimesThenStartsAsNew()
+    {
+        PlayAsGuest();
+        Do("call GUI OnSettings", "call Settings ClearData", "call ConfirmationWindow OnConfirm", "wait 0.1");
+        Assert.Equal("Are you really sure you want to clear all local data?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnConfirm", "wait 0.1", "call ConfirmationWindow OnConfirm", "wait 1");
+        Assert.False(PlayerPrefs.HasKey("Username"));
+        Assert.Contains("PLAY AS GUEST", Screen);
+        Assert.False(Shown("GUI/MainMenu"));
+    }
+
+    [Fact]
+    public void J9_BackInEachStateAndTheRetryAndRestartButtons()
+    {
+        Do("key Escape");
+        Assert.Equal("Try Again?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnConfirm", "wait 1");
+        Assert.Contains("PLAY AS GUEST", Screen);
+
+        string name = PlayAsGuest();
+        Do("call GameController EnterDock", "key Escape");
+        Assert.True(Shown("GUI/MainMenu"));
+        Assert.False(Shown("GUI/Dock"));
+        Do("call GameController EnterPracticeMenu", "key Escape");
+        Assert.True(Shown("GUI/MainMenu"));
+        Assert.False(Shown("GUI/Practice"));
+
+        Do("call GameController StartPracticeVsAI", "wait 5", "key Escape");
+        Assert.Equal("Are you sure you want to leave the game?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnConfirm", "wait 3");
+        Assert.True(Shown("GUI/MainMenu"));
+
+        Do("click \"Retry Button\"", "wait 3");
+        Assert.Equal(name, Label("Header/username"));
+        Do("call GameController StartPracticeVsAI", "wait 12");
+        GameController.instance.GameOver(GameResult.loss);
+        Do("wait 5");
+        Assert.Contains("PLAY AGAIN", Screen);
+        Do("click \"Restart Button\"", "wait 3");
+        Assert.False(Shown("GUI/InGameHud"));
+        Assert.Equal(name, Label("Header/username"));
+
+        Do("key Escape");
+        Assert.Equal("Are you sure you want to quit?", Label("ConfirmationWindow/InfoLabel"));
+        Do("call ConfirmationWindow OnCancel");
+        Assert.False(EngineHost.QuitRequested);
+        Do("key Escape", "call ConfirmationWindow OnConfirm");
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void LoginWithAWrongPasswordFailsAndKeepsTheAccount()
+    {
+        string guest = PlayAsGuest();
+        Do("click \"Register Button\"", "type usernameInput " + guest, "type passwordInput wrong",
+           "call LoginWindow OnAcceptLogin", "wait 3");
+        Assert.Contains("Login Failed.", Label("GUI/commentText"));
+        Assert.Equal("1234", User(guest).Password);
+        Assert.Equal(guest, Label("Header/username"));
+        Assert.NotEqual(1, PlayerPrefs.GetInt("IsRegistered"));
+    }
+
+    [Fact]
+    public void RegisterWithATakenUsernameFailsAndKeepsBothAccounts()
+    {
+        string taken = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Server.CreateUser(taken, "secret", taken + "@mail.example");
+        string guest = PlayAsGuest();
+        Do("click \"Register Button\"", "type usernameInput " + taken, "type passwordInput pw1",
+           "type emailInput " + guest + "2@mail.example", "call LoginWindow OnAccepRegister", "wait 3");
+        Assert.Equal("Registration failed. ", Label("LoginWindow/commentLabel"));
+        Assert.Contains("already in use", Label("GUI/commentText"));
+        Assert.Equal("secret", User(taken).Password);
+        Assert.Equal(guest, Label("Header/username"));
+        Assert.Equal(guest, PlayerPrefs.GetString("Username"));
     }
 }
