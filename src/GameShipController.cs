@@ -203,7 +203,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 			print ("GamePlayerController.instance.playerData.rank=" + MonoSingleton<GamePlayerController>.instance.playerData.rank);
 
-			shipData.max_hp	= Mathf.RoundToInt(shipData.max_hp * mult);
+			shipData.hp = shipData.max_hp	= Mathf.RoundToInt(shipData.max_hp * mult);
 		}
 
 		if (photonView.isMine) {

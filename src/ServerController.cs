@@ -289,6 +289,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 			if(playAgain==0){ //first time login
 				GameController.instance.EnterMenu ();
+				GUIController.instance.tutorialController.StartTutorial ();
 			}
 			else if(playAgain==1){ //returning from ranked game
 				GameController.instance.ConnectToGame ();//enter ranked game

@@ -34,10 +34,13 @@ public abstract class GameTest : IDisposable
     protected static string Label(string path) => Commands.Find(path).GetComponent<UILabel>().text;
     protected static GameObject Find(string path) => Commands.Find(path);
 
-    // J1's path, which most jobs start from: a guest account and the main menu; returns its name.
+    // J1's path, which most jobs start from: a guest account and the main menu, with the
+    // tutorial tapped through as by a player who has seen it (J24); returns the player's name.
     protected string PlayAsGuest()
     {
         Do("call ServerController OnPlayAsGuest", "wait 3");
+        foreach (string step in new[] { "MainMenuStep1GotIt", "MainMenuStep2GotIt", "InGameStep1GotIt", "InGameStep2GotIt", "InGameStep3GotIt" })
+            Do("call GUI/Tutorial " + step);
         return Label("Header/username");
     }
 

@@ -171,9 +171,8 @@ public class ShopTests : GameTest
     [Fact]
     public void J24_TutorialStepsRunToTheEnd()
     {
-        PlayAsGuest();
         const string T = "GUI/Tutorial/";
-        Do("call GUI/Tutorial StartTutorial", "wait 0.1");
+        Do("call ServerController OnPlayAsGuest", "wait 3");
         Assert.True(Active(T + "background"));
         Assert.True(Active(T + "mainMenuStep1"));
         Do("call GUI/Tutorial MainMenuStep1GotIt", "wait 0.1");
@@ -189,8 +188,9 @@ public class ShopTests : GameTest
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(1, PlayerPrefs.GetInt("ShowTutorial"));
         // The match start shows step three; its "got it" ends the tutorial for good.
-        Do("call GUI/Tutorial StartInGameStep3", "wait 0.1");
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
         Assert.True(Active(T + "ingameStep3"));
+        Assert.Equal(0, Time.timeScale);
         Do("call GUI/Tutorial InGameStep3GotIt", "wait 0.1");
         Assert.False(Active(T + "ingameStep3"));
         Assert.Equal(0, PlayerPrefs.GetInt("ShowTutorial"));

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Group C: matches, from the menu's battle buttons to the result.
+public class MatchTests : GameTest
+{
+    static GameShipController Mine => GamePlayerController.instance.playerShipController;
+    static GameShipController Enemy => GamePlayerController.instance.enemyShipController;
+    static ConnectionController Connection => GameController.instance.photonConnectionController;
+    static string Comment => Label("GUI/commentText");
+
+    // The Practice button, then "Practice vs AI"; the countdown runs to "Go!" (8 s).
+    string Practice()
+    {
+        string me = PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
+        return me;
+    }
+
+    // The comment text each half second for the given time.
+    static List<string> Watch(float seconds)
+    {
+        var seen = new List<string>();
+        for (float t = 0; t < seconds; t += 0.5f) { EngineHost.Run(0.5f); if (seen.LastOrDefault() != Comment) seen.Add(Comment); }
+        return seen;
+    }
+
+    [Fact]
+    public void J25_RankedSearchQueuesInARoomThenFallsBackToABot()
+    {
+        string me = PlayAsGuest();
+        Server.Rooms.Clear(); // rooms left in the queue by earlier tests' searches
+        Do("call GameController ConnectToGame", "wait 2");
+        Assert.StartsWith("Searching for opponent", Label("GUI/Searching/searchingLabel"));
+        Assert.Equal("Estimated Time: 33s", Label("GUI/Searching/estTimeLabel"));
+        Assert.Contains(Server.Rooms, r => r.Owner == me && r.Name == PhotonNetwork.room.name);
+        Assert.False(PhotonNetwork.offlineMode);
+
+        Do("wait 30");
+        Assert.Null(Enemy); // still waiting
+        Do("wait 15");
+        string bot = Connection.rankedBotName;
+        Assert.NotEqual("", bot);
+        Assert.True(PhotonNetwork.offlineMode);
+        Assert.True(Enemy.isAI);
+        Assert.Equal(bot, Label("InGameHud/playerHuds/opponentName"));
+        Assert.Equal(me, Label("InGameHud/playerHuds/playerName"));
+        Assert.Equal(MatchState.InProgress, GameController.instance.currentMatchState);
+    }
+
+    [Fact]
+    public void J26_PracticeVsAIStartsAMatchAgainstTheTrainer()
+    {
+        string me = PlayAsGuest();
+        Do("call GameController EnterPracticeMenu");
+        Assert.Contains("PRACTICE VS AI", Screen);
+        Do("call GameController StartPracticeVsAI", "wait 8");
+        Assert.Equal("Go!", Comment);
+        Assert.Equal("Trainer", Label("InGameHud/playerHuds/opponentName"));
+        Assert.Equal(me, Label("InGameHud/playerHuds/playerName"));
+        Assert.True(Find("PlayerShip1").activeInHierarchy && Find("Offline_AI").activeInHierarchy);
+        Assert.True(Enemy.isAI && Enemy.ship != null && Mine.ship != null);
+        Assert.Equal("", Connection.rankedBotName);
+        Assert.Equal(GameController.GameState.InMatch, GameController.instance.gameState);
+    }
+
+    [Fact]
+    public void J27_CustomRoomIsCreatedUnderTheTypedName()
+    {
+        PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GUIController OnEnterRoomMakingMenu",
+           "type roomNameInput pilots-only", "call RoomMaking JoinRoom", "wait 1");
+        Assert.Equal("Custom room created, \nWaiting for player 2.", Label("RoomMaking/commentLabel"));
+        Assert.Equal("pilots-only", PhotonNetwork.room.name);
+        Assert.False(PhotonNetwork.room.visible);
+        Assert.Equal("pilots-only", PlayerPrefs.GetString("CustomRoomName"));
+        Assert.Equal(MatchType.Custom, Connection.matchSettings.type);
+    }
+
+    [Fact]
+    public void CustomRoom_EmptyNameIsRejectedWithoutConnecting()
+    {
+        PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GUIController OnEnterRoomMakingMenu", "call RoomMaking JoinRoom", "wait 1");
+        Assert.Equal("Room name is empty.", Label("RoomMaking/commentLabel"));
+        Assert.False(PhotonNetwork.connected);
+        Assert.Null(PhotonNetwork.room);
+        Assert.False(PlayerPrefs.HasKey("CustomRoomName"));
+    }
+
+    [Fact]
+    public void J28_CountdownThenTheChosenShipAndANewChoiceEachRound()
+    {
+        PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 1");
+        Assert.True(Find("FleetMenu/child").activeInHierarchy);
+        Do("click FleetMenu/child/Ships/Ship4");
+        string chosen = Label("FleetMenu/child/selectedName");
+        List<string> countdown = Watch(7.5f);
+        Assert.Equal(new[] { "Get Ready", "3", "2", "1", "Go!" }, countdown.Where(s => s != "").ToArray());
+        Assert.False(Find("FleetMenu/child").activeInHierarchy);
+        Assert.Equal(4, Mine.shipData.id);
+        Assert.NotEqual("", chosen);
+
+        // The player's ship is destroyed: a new round, the used ship can't be picked again.
+        Do("call PlayerShip1 GetHit 1e4", "wait 3");
+        Assert.True(Find("FleetMenu/child").activeInHierarchy);
+        Assert.False(Find("FleetMenu/child/Ships/Ship4").GetComponent<BoxCollider>().enabled);
+        Do("click FleetMenu/child/Ships/Ship4");
+        Assert.NotEqual(chosen, Label("FleetMenu/child/selectedName"));
+        Assert.Equal(new[] { "Get Ready", "3", "2", "1", "Go!" }, Watch(7.5f).Where(s => s != "").ToArray());
+        Assert.Equal(0, Mine.shipData.id);
+    }
+
+    [Fact]
+    public void J29_TheJoystickTurnsAndFliesTheShip()
+    {
+        Practice();
+        Vector3 start = Mine.transform.position;
+        Do("stick 0 1", "wait 1.5");
+        Vector3 end = Mine.transform.position;
+        Assert.True(end.y - start.y > 2, "moved up from " + start + " to " + end);
+        Assert.True(Mine.transform.up.y > 0.9f);
+        Do("stick 0 0", "wait 3");
+        Assert.True(Mine.GetComponent<Rigidbody2D>().velocity.magnitude < 1);
+    }
+
+    [Fact]
+    public void J30_EachShipsShotsFlyAsTheirProjectileType()
+    {
+        Practice();
+        Enemy.isShielded = true; // the trainer stays in the round while it is shot at
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        var fired = new Dictionary<int, Type>();
+        try
+        {
+            foreach (int shipId in new[] { 0, 1, 3, 8, 2 })
+                foreach (string button in new[] { "shootButtonSmall", "shootButtonBig" })
+                {
+                    Mine.ChangeShip(LocalShipDataBase.instance.GetServerShip(shipId)); // a fresh ship: full energy
+                    Do("wait 1");
+                    int index = button == "shootButtonSmall" ? Mine.shipData.projectile_small_index : Mine.shipData.projectile_big_index;
+                    float energy = Mine.shipData.energy;
+                    Enemy.transform.position = Mine.transform.position + Mine.transform.up * 5; // a target in range
+                    Find(button).SendMessage("OnPress", true); // the host's press and click, looked at before the frame runs
+                    Find(button).SendMessage("OnClick");
+                    Projectile shot = UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault(p => p._owner == Mine && p.name == "Projectile" + index + "(Clone)");
+                    Assert.True(shot != null, "no Projectile" + index + " from ship " + shipId);
+                    fired[index] = shot.GetType();
+                    Do("wait 0.3");
+                    Assert.True(Mine.shipData.energy < energy, "no energy spent on Projectile" + index);
+                    Do("release " + button, "wait 2");
+                }
+        }
+        finally { Console.SetOut(stdout); }
+        Assert.DoesNotContain("Exception: ", log.ToString());
+        Assert.Equal(new[] { 0, 1, 3, 4, 5, 6, 7, 8 }, fired.Keys.OrderBy(k => k).ToArray());
+        Assert.Equal(typeof(ProjectileGuided), fired[1]);
+        Assert.Equal(typeof(ProjectileClusterBomb), fired[5]);
+    }
+
+    [Fact]
+    public void J31_DamageThenADeathScoresAKillAndStartsTheNextRound()
+    {
+        Practice();
+        int max = Enemy.shipData.max_hp;
+        Do("call Offline_AI GetHit 41.0");
+        Assert.Equal(max - 41 + "/" + max, Label("InGameHud/playerHuds/enemyHp/label"));
+        Assert.Contains("enemyHudText > -41", Screen);
+
+        Do("call Offline_AI GetHit 1e4", "wait 0.5");
+        Assert.True(Enemy.ship == null);
+        Assert.Equal("1", Label("InGameHud/scores/playerScore"));
+        Assert.Equal("0", Label("InGameHud/scores/enemyScore"));
+        Assert.Equal(1, Mine.kills);
+        Assert.Equal(Mine.shipData.id, GamePlayerController.instance.battleResult.winning_ships[0]);
+        Assert.NotNull(GameObject.Find("Big Bang(Clone)"));
+
+        Do("wait 9");
+        Assert.Equal("Go!", Comment);
+        Assert.NotNull(Enemy.ship);
+        Assert.Equal(Enemy.shipData.max_hp, Enemy.shipData.hp);
+    }
+
+    // Three deaths of one side end the match; hits between rounds (the countdown) don't count.
+    [Theory]
+    [InlineData("Offline_AI", "Victory!", "3", "0")]
+    [InlineData("PlayerShip1", "Defeat!", "0", "3")]
+    public void Rounds_ThreeDeathsOfOneSideDecideTheMatch(string loser, string result, string playerScore, string enemyScore)
+    {
+        Practice();
+        string winner = loser == "PlayerShip1" ? "Offline_AI" : "PlayerShip1";
+        for (int round = 1; round < 3; round++)
+        {
+            Do("wait 1.5", "call " + loser + " GetHit 1e4", "wait 3");
+            Do("call " + winner + " GetHit 1e4", "wait 6.2"); // during the countdown: no effect
+            Assert.Equal("Go!", Comment);
+            Assert.Equal(GameResult.None, GamePlayerController.instance.playerData.lastGameResult);
+            Assert.Equal(round, Find(loser).GetComponent<GameShipController>().numOfDeadShips);
+            Assert.Equal(0, Find(winner).GetComponent<GameShipController>().numOfDeadShips);
+        }
+        Do("wait 1.5", "call " + loser + " GetHit 1e4");
+        Do("wait 2");
+        Assert.Equal(result, Comment);
+        Assert.Equal(playerScore, Label("InGameHud/scores/playerScore"));
+        Assert.Equal(enemyScore, Label("InGameHud/scores/enemyScore"));
+        Assert.True(Find("GUI/GameOver").activeInHierarchy);
+        Assert.Equal(MatchState.None, GameController.instance.currentMatchState);
+    }
+
+    [Fact]
+    public void J32_ARankedLossIsReportedAndShowsTheNewRank()
+    {
+        // The Battle button; nobody joins, so a ranked bot plays; the countdown ends at 47 s.
+        string me = PlayAsGuest();
+        Server.Rooms.Clear();
+        Do("call GameController ConnectToGame", "wait 47");
+        Assert.Equal(1000, User(me).Rank);
+        // Each death comes 1.5 s after "Go!": "Go!" is cleared 1 s after it shows, and would wipe a result shown sooner.
+        for (int round = 1; round <= 3; round++) Do("wait 1.5", "call PlayerShip1 GetHit 1e4", "wait 9.5");
+        Assert.Equal("Defeat!\nNew Rank: 984(-16)", Comment);
+        Assert.Equal(984, User(me).Rank);
+        Assert.Equal(1, User(me).GamesPlayed);
+        Assert.Equal(984, PlayerPrefs.GetInt("Rank"));
+        Assert.True(Find("GUI/GameOver").activeInHierarchy);
+    }
+
+    // The server's old and new rank, as the game over text shows them.
+    [Theory]
+    [InlineData(1000, 1016, "Victory!\nNew Rank: 1016(+16)")]
+    [InlineData(1000, 984, "Victory!\nNew Rank: 984(-16)")]
+    [InlineData(1000, 1000, "Victory!\nNew Rank: 1000(0)")]
+    public void RankChange_TextShowsTheSignedDifference(int oldRank, int newRank, string text)
+    {
+        PlayAsGuest();
+        GUIController.instance.commentText.text = "Victory!";
+        GamePlayerController.instance.OnEndReported(oldRank, newRank);
+        Assert.Equal(text, Comment);
+        Assert.Equal(newRank, GamePlayerController.instance.playerData.rank);
+        Assert.Equal(newRank, PlayerPrefs.GetInt("Rank"));
+    }
+
+    // The trainer's hit points scale with the player's rank: (rank / 1200)^4.
+    [Theory]
+    [InlineData(600, 1 / 16f)]
+    [InlineData(1200, 1f)]
+    [InlineData(2400, 16f)]
+    public void AIShip_HPScalesWithThePlayersRank(int rank, float scale)
+    {
+        string me = PlayAsGuest();
+        User(me).Rank = rank;
+        Start(); // a later start: logs in and reads the rank from the server
+        Do("wait 3", "call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
+        Assert.Equal(rank, GamePlayerController.instance.playerData.rank);
+        int expected = Mathf.RoundToInt(LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * scale);
+        Assert.Equal(expected, Enemy.shipData.max_hp);
+        Assert.Equal(expected + "/" + expected, Label("InGameHud/playerHuds/enemyHp/label"));
+    }
+
+    // Fleet slots 0..2 are saved as ShipID_1..3 (-1: empty) and read back on the next start.
+    [Fact]
+    public void Fleet_SlotsAreSavedInPlayerPrefsAndRestored()
+    {
+        PlayAsGuest();
+        Assert.Equal(new[] { 0, 1, 2 }, Enumerable.Range(1, 3).Select(i => PlayerPrefs.GetInt("ShipID_" + i)).ToArray());
+        GamePlayerController.instance.SetFleetShip(1, 5);
+        GamePlayerController.instance.RemoveFleetShip(2);
+        Assert.Equal(new[] { 0, 5, -1 }, Enumerable.Range(1, 3).Select(i => PlayerPrefs.GetInt("ShipID_" + i)).ToArray());
+        Start();
+        Do("wait 3");
+        Assert.Equal(new[] { 0, 5, -1 }, GamePlayerController.instance.playerData.fleet.Select(s => s.id).ToArray());
+        Assert.Equal("The Titanic", GamePlayerController.instance.playerData.fleet[1].name);
+    }
+}
