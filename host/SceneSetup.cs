@@ -175,6 +175,7 @@ public static class SceneSetup
         rot.axis = Vector3.forward; rot.rate = 5;
         A<SpriteRenderer>("Background/planet");
         A<ParticleSystem>("Background/fastStars");
+        A<Renderer>("Background/fastStars").sharedMaterial = new Material(Shader.Find("Particles/Additive")); // the particles' renderer
         A<SetRenderQueue>("Background/fastStars");
         A<CFX_Demo_RotateCamera>("Background/orbit").rotationCenter = O("Background").transform;
         A<Exploder.ExploderObject>("Background/rock");

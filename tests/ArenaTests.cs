@@ -1,0 +1,279 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Groups C and D: what happens inside a practice match (emotes, power-ups, asteroids, border,
+// spawn shields, the AI, camera and HUD, analytics) and the effect components of the scene.
+public class ArenaTests : GameTest
+{
+    static GameShipController Me => GamePlayerController.instance.playerShipController;
+    static GameShipController Ai => GamePlayerController.instance.enemyShipController;
+
+    // J26's path into a practice match, with the ship chosen in the fleet menu (else a random one);
+    // waits until the countdown is over ("Go!").
+    string Practice(int ship = -1)
+    {
+        string name = PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
+        if (ship >= 0) Do("click GUI/FleetMenu/child/Ships/Ship" + ship); // 2: Big Blue (plain shots), 5: The Titanic (500 HP)
+        Do("wait 6");
+        return name;
+    }
+
+    static string Log(Action run)
+    {
+        TextWriter old = Console.Out;
+        var sw = new StringWriter();
+        Console.SetOut(sw);
+        try { run(); } finally { Console.SetOut(old); }
+        return sw.ToString();
+    }
+
+    [Fact]
+    public void J33_AnEmoteShowsOverThePlayersShipForAWhile()
+    {
+        Practice();
+        Do("click \"GUI/InGameHud/Emote Button\"");
+        Assert.True(Find("GUI/InGameHud/Emotes").activeSelf);
+        Do("click GUI/InGameHud/Emotes/Emote1", "wait 0.5");
+        GameObject bubble = Find("PlayerEmote");
+        Assert.Equal(Me.transform, bubble.GetComponent<UIFollowTarget>().target);
+        Assert.Contains("PlayerEmote(Clone)/label: Good game", Screen);
+        // A second emote at once is held back by the cooldown; the bubble goes after 5.8 s.
+        Do("click GUI/InGameHud/Emotes/Emote2", "wait 0.1");
+        Assert.Equal(1, Find("GUI/PlayerEmoteController").transform.childCount);
+        Do("wait 5.3");
+        Assert.True(bubble == null);
+    }
+
+    [Fact]
+    public void J34_APowerUpTouchedByThePlayersShipIsPickedUp()
+    {
+        Practice();
+        var active = GamePowerUpController.instance.activePowerUps;
+        for (int i = 0; i < 20 && active.Count == 0; i++) Do("wait 1");
+        GamePowerUp pu = active.Values.First();
+        Assert.Equal("powerUpsParent", pu.transform.parent.name);
+        ShipData d = Me.shipData;
+        float hp = d.hp = d.max_hp / 2f, energy = d.energy = d.max_energy / 2f, acc = d.acceleration_speed;
+        Me.transform.position = pu.transform.position;
+        Do("wait 0.1");
+        Assert.DoesNotContain(pu, active.Values);
+        Assert.False(pu.triggerCollider.enabled);
+        Assert.Equal(Me.transform, pu.moveToTarget);
+        // A fifth of the ship's HP or energy, or a speed bonus (the AI may land a shot meanwhile).
+        switch (pu.type)
+        {
+            case GamePowerUp.Type.HealPlayer: Assert.InRange(d.hp, hp + 0.05f * d.max_hp, hp + 0.21f * d.max_hp); break;
+            case GamePowerUp.Type.DamagePlayer: Assert.InRange(d.hp, 0, hp - 0.19f * d.max_hp); break;
+            case GamePowerUp.Type.EnergyPlayer: Assert.InRange(d.energy, energy + 0.19f * d.max_energy, energy + 0.22f * d.max_energy); break;
+            default: Assert.Equal(acc * 1.5f, d.acceleration_speed); break;
+        }
+        Do("wait 0.5");
+        Assert.True(pu == null);
+    }
+
+    [Fact]
+    public void J35_AShotAtAnAsteroidCracksIt()
+    {
+        Practice(2);
+        Assert.Equal("Big Blue", Me.shipData.name);
+        Asteroid a = AsteroidController.instance.asteroids.First(x => x != null && x.transform.position.magnitude is > 7 and < 13);
+        Assert.Equal(0, a.crackLevel);
+        Assert.True(a.cracks[0].enabled);
+        // The player's ship, inside the border and turned towards the asteroid, fires: its model is
+        // 3.5 times the prefab, so the gun's pivot is 4.5 ahead, at the asteroid's rim.
+        Vector3 to = a.transform.position.normalized;
+        Me.transform.position = a.transform.position - to * 5.5f;
+        Me.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
+        Do("click GUI/InGameHud/shootButtons/shootButtonSmall", "wait 0.5");
+        Assert.Equal(1, a.crackLevel);
+        Assert.Equal(new[] { false, true, false }, a.cracks.Select(c => c.enabled));
+    }
+
+    [Fact]
+    public void J36_TheBorderShrinksAndChangesItsMode()
+    {
+        Practice(5);
+        BorderController b = BorderController.instance;
+        Assert.True(b.borderGameObject.activeSelf);
+        Assert.True(b.borderGameObject.GetComponent<Rigidbody2D>().isKinematic);
+        Assert.NotNull(b.borderLine);
+        for (int i = 0; i < 3; i++)
+        {
+            BorderController.BorderMode mode = b.borderMode;
+            Assert.NotEqual(BorderController.BorderMode.None, mode);
+            Color c = mode == BorderController.BorderMode.Bounce ? b.bounceColor : mode == BorderController.BorderMode.Freeze ? b.freezeColor : b.burnColor;
+            Assert.Equal(c, b.borderGameObject.GetComponent<SpriteRenderer>().color);
+            Assert.Equal(mode == BorderController.BorderMode.Freeze, b.iceWall.activeSelf);
+            Assert.Equal(mode == BorderController.BorderMode.Burn, b.fireWall.activeSelf);
+            float scale = b.transform.localScale.x;
+            Do("wait 10");
+            Assert.NotEqual(mode, b.borderMode);
+            Assert.True(b.transform.localScale.x < scale);
+        }
+    }
+
+    // The rule: the border keeps full size until the round is on, then loses 1 % a second down to half.
+    [Fact]
+    public void Border_ScaleFollowsTheRoundTimeDownToHalf()
+    {
+        PlayAsGuest();
+        // The Titanic outlasts the AI's shots for the whole round.
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3", "click GUI/FleetMenu/child/Ships/Ship5", "wait 2");
+        Assert.Equal(MatchState.Ready, GameController.instance.currentMatchState);
+        Assert.Equal(Vector3.one, BorderController.instance.transform.localScale);
+        MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
+        Do("wait 3");
+        foreach (float at in new[] { 10f, 30f, 49f, 70f })
+        {
+            Do("wait " + (at - m.timer + 0.01f).ToString(CultureInfo.InvariantCulture));
+            Assert.Equal(Math.Max(0.5f, 1 - at * 0.01f), BorderController.instance.transform.localScale.x, 0.003f);
+            Assert.Equal($"{(int)at / 60:00}:{(int)at % 60:00}", Label("timerLabel"));
+        }
+    }
+
+    [Fact]
+    public void J37_SpawnShieldsBreakAsteroidsAtTheSpawnPointsDuringTheCountdown()
+    {
+        PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 2");
+        GameController g = GameController.instance;
+        Assert.True(g.spawnShield1.activeSelf && g.spawnShield2.activeSelf);
+        AsteroidController ac = AsteroidController.instance;
+        ac.SpawnAsteroid(0, g.spawnPoint1.position);
+        ac.SpawnAsteroid(1, g.spawnPoint2.position + Vector3.up);
+        Do("wait 0.1");
+        Assert.True(ac.asteroids[0] == null && ac.asteroids[1] == null);
+        Assert.True(Find("explosion_big_0").activeInHierarchy);
+        // Once the round is on, the shields are down.
+        Do("wait 8");
+        Assert.False(g.spawnShield1.activeSelf || g.spawnShield2.activeSelf);
+        ac.SpawnAsteroid(0, g.spawnPoint1.position + Vector3.down * 3);
+        Do("wait 0.1");
+        Assert.True(ac.asteroids[0] != null);
+        Assert.Equal(0, ac.asteroids[0].crackLevel);
+    }
+
+    [Fact]
+    public void J38_TheAIOpponentFliesAndShootsThePlayer()
+    {
+        Practice();
+        Assert.True(Ai.isAI && Ai.ship != null && Ai.GetComponent<AIMovement>().enabled);
+        Vector3 from = Ai.transform.position, up = Ai.transform.up;
+        bool shot = false;
+        float turned = 0, far = 0;
+        for (int i = 0; i < 150; i++)
+        {
+            Do("wait 0.1");
+            shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Ai);
+            turned = Mathf.Max(turned, Vector2.Angle(up, Ai.transform.up));
+            far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Ai.transform.position.x), Mathf.Abs(Ai.transform.position.y)));
+        }
+        Assert.True(Vector3.Distance(from, Ai.transform.position) > 2);
+        Assert.True(turned > 90); // it steers after the player
+        Assert.True(far < 16); // within the border
+        Assert.True(shot);
+    }
+
+    [Fact]
+    public void J39_TheCameraFollowsTheShipAndTheHudShowsTheMatch()
+    {
+        string name = Practice();
+        Do("wait 5");
+        Assert.Equal(name, Label("playerHuds/playerName"));
+        Assert.Equal("Trainer", Label("playerHuds/opponentName"));
+        Assert.Matches("^Ping: \\d+$", Label("pingLabel"));
+        Assert.Equal("0", Label("scores/playerScore"));
+        Assert.Equal("0", Label("scores/enemyScore"));
+        float t = GameController.instance.photonConnectionController.matchSettings.timer;
+        Assert.True(t > 5);
+        Assert.Equal($"00:{(int)t:00}", Label("timerLabel"));
+        Assert.Equal(Mathf.RoundToInt(Me.shipData.hp) + "/" + Me.shipData.max_hp, Label("playerHuds/playerHp/label"));
+        Assert.Equal(Me.shipData.hp / Me.shipData.max_hp, GUIController.instance.playerHp.value, 0.01f);
+        Assert.Equal(Ai.shipData.energy / Ai.shipData.max_energy, GUIController.instance.enemyHenergy.value, 0.01f);
+        CameraController cam = CameraController.instance;
+        Assert.Equal(Me.transform.position + new Vector3(0, 0, -10), cam.transform.position);
+        // The zoom eases towards the ships' distance (kept within 3..18), frame by frame.
+        Assert.Equal(new[] { Me.transform, Ai.transform }, new[] { cam.myShip, cam.enemyShip });
+        for (int i = 0; i < 50; i++)
+        {
+            float size = cam.mainCamera.orthographicSize;
+            Do("wait 0.02");
+            Assert.Equal(Mathf.Lerp(size, Mathf.Clamp(cam.distance, 3, 18), 0.02f), cam.mainCamera.orthographicSize, 0.001f);
+        }
+    }
+
+    [Fact]
+    public void J40_TheFirstPracticeMatchIsReportedToAnalytics()
+    {
+        string name = PlayAsGuest();
+        string log = Log(() => Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 1"));
+        Assert.Contains("Analytics event FirstTimePlay_Vs_RankedBot {username: " + name + "}", log);
+        Assert.Contains("Facebook event FirstTimePlay_Vs_RankedBot", log);
+        Assert.Equal(1, PlayerPrefs.GetInt("FT_PlayRbot"));
+        // A later start's practice match is no first time.
+        Start();
+        Do("wait 3");
+        log = Log(() => Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 1"));
+        Assert.DoesNotContain("FirstTimePlay", log);
+    }
+
+    [Fact]
+    public void J41_TheEffectComponentsDoTheirWorkOverFrames()
+    {
+        Assert.Equal(1f, Find("GUI/blackOverlay").GetComponent<UI2DSprite>().alpha);
+        PlayAsGuest();
+        Assert.Single(new[] { 0, 1, 2 }, i => Find("Background/bg" + i).activeSelf);
+        Assert.Same(Find("GUI"), HUDRoot.go);
+        GameObject chat = Find("ChatText");
+        Assert.Same(Find("GUI/Chat/participant").transform, chat.GetComponent<UIFollowTarget>().target);
+        Assert.Contains(Find("GUI/Chat/participant").GetComponent<ChatParticipant>(), ChatManager.instance.participants);
+        Light light = Find("Background/light").GetComponent<Light>();
+        Transform planet = Find("Background/planet").transform, orbit = Find("Background/orbit").transform;
+        float intensity = light.intensity, angle = planet.eulerAngles.z;
+        Quaternion orbitRot = orbit.rotation;
+        Do("wait 0.5");
+        Assert.NotEqual(intensity, light.intensity);
+        Assert.InRange(light.intensity, 1.5f, 1.85f);
+        Assert.Equal(angle + 2.5f, planet.eulerAngles.z, 0.1f);
+        Assert.NotEqual(orbitRot, orbit.rotation);
+        Assert.Equal(3000, Find("Background/fastStars").GetComponent<Renderer>().sharedMaterial.renderQueue);
+        Assert.Contains(Find("Background").GetComponent<BackgroundStarsEffect>().stars, t => t.enabled && t.style == UITweener.Style.PingPong && t.to == 0.7f);
+        // A shooting star flies by within 10 s and its particles stop after 2.5 s.
+        ShootingStarEffect star = null;
+        for (int i = 0; i < 500 && star == null; i++) { Do("wait 0.02"); star = UnityEngine.Object.FindObjectOfType<ShootingStarEffect>(); }
+        Vector3 at = star.transform.position;
+        Do("wait 0.5");
+        Assert.NotEqual(at, star.transform.position);
+        Do("wait 2.2");
+        Assert.False(star.GetComponent<ParticleSystem>().isPlaying);
+        Assert.False(star.GetComponent<CFX_Demo_Translate>().enabled);
+        Do("wait 2.4");
+        Assert.True(star == null);
+        // A grey buy button's twin stays off while the real button takes taps.
+        Do("call GUI/MainMenu OnClickShop");
+        GameObject twin = Find("Shop/Credits0/BuyButton/disabled sound");
+        Assert.False(twin.GetComponent<BoxCollider>().enabled || twin.GetComponent<UIWidget>().enabled);
+        // Credits fly to the header: coins with their bounce clip, gone after 3 s.
+        Do("call ServerController GiveCrystals", "wait 0.2");
+        ResourceEffect coin = Find("Resources/credit(Clone)").GetComponent<ResourceEffect>();
+        Assert.Contains(coin.bounceAnimation.clip, coin.clips);
+        Assert.Equal(2f, coin.bounceAnimation[coin.bounceAnimation.clip.name].speed);
+        Do("wait 3");
+        Assert.True(coin == null);
+        // The scene's test switches: a HUD text, a fracture and a collider copy.
+        Find("GUI/playerHudText").GetComponent<testhudtext>().runtest = true;
+        Find("Background/rock").GetComponent<tempPolyCopy>().doit = true;
+        Vector2[] shape = Find("Background/rock/shape").GetComponent<PolygonCollider2D>().points;
+        Do("wait 0.1");
+        Assert.Contains("playerHudText > -30", Screen);
+        Assert.Equal(shape, Find("Background/rock").GetComponent<PolygonCollider2D>().points);
+        Find("Background/rock").GetComponent<testfracture>().runtest = true;
+        Do("wait 0.1");
+        Assert.False(Find("Background/rock").activeSelf);
+    }
+}
