@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 
+// The start: the engine host's part (the game server unless GAME_SERVER_URL is set, scene 0, the typed commands).
 public static class Program
 {
     public static void Main()
