@@ -27,13 +27,10 @@ public static class PhotonNetwork
     }
 
     public static bool connected => offline || state == State.Connected;
-    public static bool inRoom => room != null;
     public static bool isMasterClient => offline || room != null;
     public static double time => Time.time;
     public static string playerName { get => player.name; set => player.name = value; }
-    public static PhotonPlayer[] playerList => new[] { player };
     public static PhotonPlayer[] otherPlayers => new PhotonPlayer[0];
-    public static int countOfPlayers => state == State.Connected ? 1 : 0;
     public static int countOfRooms => state == State.Connected && room != null ? 1 : 0;
     public static RoomInfo[] GetRoomList() => countOfRooms == 1 && room.visible ? new RoomInfo[] { room } : new RoomInfo[0];
     public static int GetPing() => 1;

@@ -37,7 +37,6 @@ namespace UnityEngine
             get => on;
             set { if (on == value) return; on = value; if (this is MonoBehaviour && go != null && !destroyed) EngineCore.Sync(go, false); }
         }
-        public bool isActiveAndEnabled => on && go != null && go.Live;
     }
 
     public class MonoBehaviour : Behaviour

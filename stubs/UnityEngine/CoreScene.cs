@@ -9,15 +9,12 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name => "Scene" + buildIndex;
-        public bool isLoaded => buildIndex >= 0 && buildIndex == EngineCore.activeScene;
-        public bool IsValid() => buildIndex >= 0;
     }
 
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static void LoadScene(int sceneBuildIndex) => EngineCore.pendingScene = sceneBuildIndex;
-        public static Scene GetActiveScene() => new Scene { buildIndex = EngineCore.activeScene };
         internal static void ClearHandlers() => sceneLoaded = null;
         internal static void RaiseLoaded(int index)
         {

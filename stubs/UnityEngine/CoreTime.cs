@@ -7,9 +7,5 @@ namespace UnityEngine
         public static float deltaTime => EngineCore.inFixed ? EngineCore.fixedDeltaTime : (float)EngineCore.dt;
         public static float fixedDeltaTime { get => EngineCore.fixedDeltaTime; set => EngineCore.fixedDeltaTime = value; }
         public static float timeScale { get => EngineCore.timeScale; set => EngineCore.timeScale = value < 0 ? 0 : value; }
-        public static float unscaledTime => (float)EngineCore.unscaledTime;
-        public static float unscaledDeltaTime => EngineCore.FrameStep;
-        public static float realtimeSinceStartup => (float)EngineCore.unscaledTime;
-        public static int frameCount => EngineCore.frameCount;
     }
 }

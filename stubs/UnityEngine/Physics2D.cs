@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f, bounciness;
     }
 
     public class Rigidbody2D : Component
@@ -18,10 +17,9 @@ namespace UnityEngine
         public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f, mass = 1f;
         public bool isKinematic;
         public CollisionDetectionMode2D collisionDetectionMode;
-        Vector2 force, movePos; float torque, moveRot; bool moving, rotating;
+        Vector2 force, movePos; float torque; bool moving;
 
         public Vector2 position { get => transform.position; set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
-        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.AngleAxis(value - transform.eulerAngles.z, Vector3.forward) * transform.rotation; }
         public Vector2 worldCenterOfMass => transform.TransformPoint(centerOfMass);
         // Rotational inertia from the attached colliders' local sizes (box: m(w²+h²)/12, circle: m r²/2).
         float inertia
@@ -55,7 +53,6 @@ namespace UnityEngine
             AddTorque(r.x * f.y - r.y * f.x, mode);
         }
         public void MovePosition(Vector2 p) { movePos = p; moving = true; }
-        public void MoveRotation(float angle) { moveRot = angle; rotating = true; }
 
         internal void Step(float dt)
         {
@@ -69,8 +66,7 @@ namespace UnityEngine
             force = Vector2.zero; torque = 0f;
             if (moving) { position = movePos; moving = false; }
             else if (velocity != Vector2.zero) position += velocity * dt;
-            if (rotating) { rotation = moveRot; rotating = false; }
-            else if (angularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity * dt, Vector3.forward) * transform.rotation;
+            if (angularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(angularVelocity * dt, Vector3.forward) * transform.rotation;
         }
     }
 

@@ -6,7 +6,6 @@ namespace UnityEngine
         const int DefaultSeed = 12345;
         static System.Random rng = new System.Random(DefaultSeed);
         static Random() { EngineHost.Resetting += () => rng = new System.Random(DefaultSeed); }
-        public static void InitState(int seed) => rng = new System.Random(seed);
         public static float value => (float)(rng.Next(0, 0x1000001) / (double)0x1000000);
         public static float Range(float min, float max) => min + (max - min) * value;
         public static int Range(int min, int max) => min == max ? min : min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);

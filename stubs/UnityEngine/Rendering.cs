@@ -24,14 +24,11 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture texture;
-        public Rect rect;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial;
         bool instanced;
         // Reading material gives this renderer its own copy of the shared one, as the engine does.
@@ -55,7 +52,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[2];
-        public int positionCount { get => positions.Length; set => System.Array.Resize(ref positions, value); }
         public void SetPosition(int i, Vector3 p) => positions[i] = p;
         public Vector3 GetPosition(int i) => positions[i];
     }
