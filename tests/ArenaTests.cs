@@ -9,20 +9,6 @@ using Xunit;
 // spawn shields, the AI, camera and HUD, analytics) and the effect components of the scene.
 public class ArenaTests : GameTest
 {
-    static GameShipController Me => GamePlayerController.instance.playerShipController;
-    static GameShipController Ai => GamePlayerController.instance.enemyShipController;
-
-    // J26's path into a practice match, with the ship chosen in the fleet menu (else a random one);
-    // waits until the countdown is over ("Go!").
-    string Practice(int ship = -1)
-    {
-        string name = PlayAsGuest();
-        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
-        if (ship >= 0) Do("click GUI/FleetMenu/child/Ships/Ship" + ship); // 2: Big Blue (plain shots), 5: The Titanic (500 HP)
-        Do("wait 6");
-        return name;
-    }
-
     static string Log(Action run)
     {
         TextWriter old = Console.Out;
@@ -40,7 +26,7 @@ public class ArenaTests : GameTest
         Assert.True(Find("GUI/InGameHud/Emotes").activeSelf);
         Do("click GUI/InGameHud/Emotes/Emote1", "wait 0.5");
         GameObject bubble = Find("PlayerEmote");
-        Assert.Equal(Me.transform, bubble.GetComponent<UIFollowTarget>().target);
+        Assert.Equal(Mine.transform, bubble.GetComponent<UIFollowTarget>().target);
         Assert.Contains("PlayerEmote(Clone)/label: Good game", Screen);
         // A second emote at once is held back by the cooldown; the bubble goes after 5.8 s.
         Do("click GUI/InGameHud/Emotes/Emote2", "wait 0.1");
@@ -57,13 +43,13 @@ public class ArenaTests : GameTest
         for (int i = 0; i < 20 && active.Count == 0; i++) Do("wait 1");
         GamePowerUp pu = active.Values.First();
         Assert.Equal("powerUpsParent", pu.transform.parent.name);
-        ShipData d = Me.shipData;
+        ShipData d = Mine.shipData;
         float hp = d.hp = d.max_hp / 2f, energy = d.energy = d.max_energy / 2f, acc = d.acceleration_speed;
-        Me.transform.position = pu.transform.position;
+        Mine.transform.position = pu.transform.position;
         Do("wait 0.1");
         Assert.DoesNotContain(pu, active.Values);
         Assert.False(pu.triggerCollider.enabled);
-        Assert.Equal(Me.transform, pu.moveToTarget);
+        Assert.Equal(Mine.transform, pu.moveToTarget);
         // A fifth of the ship's HP or energy, or a speed bonus (the AI may land a shot meanwhile).
         switch (pu.type)
         {
@@ -80,15 +66,15 @@ public class ArenaTests : GameTest
     public void J35_AShotAtAnAsteroidCracksIt()
     {
         Practice(2);
-        Assert.Equal("Big Blue", Me.shipData.name);
+        Assert.Equal("Big Blue", Mine.shipData.name);
         Asteroid a = AsteroidController.instance.asteroids.First(x => x != null && x.transform.position.magnitude is > 7 and < 13);
         Assert.Equal(0, a.crackLevel);
         Assert.True(a.cracks[0].enabled);
         // The player's ship, inside the border and turned towards the asteroid, fires: its model is
         // 3.5 times the prefab, so the gun's pivot is 4.5 ahead, at the asteroid's rim.
         Vector3 to = a.transform.position.normalized;
-        Me.transform.position = a.transform.position - to * 5.5f;
-        Me.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
+        Mine.transform.position = a.transform.position - to * 5.5f;
+        Mine.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
         Do("click GUI/InGameHud/shootButtons/shootButtonSmall", "wait 0.5");
         Assert.Equal(1, a.crackLevel);
         Assert.Equal(new[] { false, true, false }, a.cracks.Select(c => c.enabled));
@@ -162,18 +148,18 @@ public class ArenaTests : GameTest
     public void J38_TheAIOpponentFliesAndShootsThePlayer()
     {
         Practice();
-        Assert.True(Ai.isAI && Ai.ship != null && Ai.GetComponent<AIMovement>().enabled);
-        Vector3 from = Ai.transform.position, up = Ai.transform.up;
+        Assert.True(Enemy.isAI && Enemy.ship != null && Enemy.GetComponent<AIMovement>().enabled);
+        Vector3 from = Enemy.transform.position, up = Enemy.transform.up;
         bool shot = false;
         float turned = 0, far = 0;
         for (int i = 0; i < 150; i++)
         {
             Do("wait 0.1");
-            shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Ai);
-            turned = Mathf.Max(turned, Vector2.Angle(up, Ai.transform.up));
-            far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Ai.transform.position.x), Mathf.Abs(Ai.transform.position.y)));
+            shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);
+            turned = Mathf.Max(turned, Vector2.Angle(up, Enemy.transform.up));
+            far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)));
         }
-        Assert.True(Vector3.Distance(from, Ai.transform.position) > 2);
+        Assert.True(Vector3.Distance(from, Enemy.transform.position) > 2);
         Assert.True(turned > 90); // it steers after the player
         Assert.True(far < 16); // within the border
         Assert.True(shot);
@@ -192,13 +178,13 @@ public class ArenaTests : GameTest
         float t = GameController.instance.photonConnectionController.matchSettings.timer;
         Assert.True(t > 5);
         Assert.Equal($"00:{(int)t:00}", Label("timerLabel"));
-        Assert.Equal(Mathf.RoundToInt(Me.shipData.hp) + "/" + Me.shipData.max_hp, Label("playerHuds/playerHp/label"));
-        Assert.Equal(Me.shipData.hp / Me.shipData.max_hp, GUIController.instance.playerHp.value, 0.01f);
-        Assert.Equal(Ai.shipData.energy / Ai.shipData.max_energy, GUIController.instance.enemyHenergy.value, 0.01f);
+        Assert.Equal(Mathf.RoundToInt(Mine.shipData.hp) + "/" + Mine.shipData.max_hp, Label("playerHuds/playerHp/label"));
+        Assert.Equal(Mine.shipData.hp / Mine.shipData.max_hp, GUIController.instance.playerHp.value, 0.01f);
+        Assert.Equal(Enemy.shipData.energy / Enemy.shipData.max_energy, GUIController.instance.enemyHenergy.value, 0.01f);
         CameraController cam = CameraController.instance;
-        Assert.Equal(Me.transform.position + new Vector3(0, 0, -10), cam.transform.position);
+        Assert.Equal(Mine.transform.position + new Vector3(0, 0, -10), cam.transform.position);
         // The zoom eases towards the ships' distance (kept within 3..18), frame by frame.
-        Assert.Equal(new[] { Me.transform, Ai.transform }, new[] { cam.myShip, cam.enemyShip });
+        Assert.Equal(new[] { Mine.transform, Enemy.transform }, new[] { cam.myShip, cam.enemyShip });
         for (int i = 0; i < 50; i++)
         {
             float size = cam.mainCamera.orthographicSize;

@@ -46,5 +46,19 @@ public abstract class GameTest : IDisposable
 
     protected GameServer.User User(string name) => Server.Users[name];
 
+    protected static GameShipController Mine => GamePlayerController.instance.playerShipController;
+    protected static GameShipController Enemy => GamePlayerController.instance.enemyShipController;
+
+    // J26's path into a practice match, with the ship chosen in the fleet menu during the
+    // countdown (else a random one); waits until the countdown is over ("Go!").
+    protected string Practice(int ship = -1)
+    {
+        string name = PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
+        if (ship >= 0) Do("click GUI/FleetMenu/child/Ships/Ship" + ship); // 2: Big Blue (plain shots), 5: The Titanic (500 HP)
+        Do("wait 5");
+        return name;
+    }
+
     public void Dispose() => File.Delete(PrefsFile);
 }

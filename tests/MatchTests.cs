@@ -8,18 +8,8 @@ using Xunit;
 // Group C: matches, from the menu's battle buttons to the result.
 public class MatchTests : GameTest
 {
-    static GameShipController Mine => GamePlayerController.instance.playerShipController;
-    static GameShipController Enemy => GamePlayerController.instance.enemyShipController;
     static ConnectionController Connection => GameController.instance.photonConnectionController;
     static string Comment => Label("GUI/commentText");
-
-    // The Practice button, then "Practice vs AI"; the countdown runs to "Go!" (8 s).
-    string Practice()
-    {
-        string me = PlayAsGuest();
-        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
-        return me;
-    }
 
     // The comment text each half second for the given time.
     static List<string> Watch(float seconds)
