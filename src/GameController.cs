@@ -196,6 +196,10 @@ public class GameController : MonoSingleton<GameController>
                 GUIController.instance.confirmationWindow.Init(gameObject, "OnInMatchBackConfirmed", "Are you sure you want to leave the game?");
                 break;
             case GameState.Practice:
+                if (PhotonNetwork.connected)
+                {
+                    PhotonNetwork.Disconnect();
+                }
                 EnterMenu();
                 break;
         }

@@ -7,6 +7,8 @@ public class RestartButton : MonoBehaviour
     /// connection.
     /// </summary>
     void OnClick() {
+        ConnectionController connection = GameController.instance.photonConnectionController;
+        PlayerPrefs.SetInt("PlayAgain", PhotonNetwork.offlineMode && connection.rankedBotName == string.Empty ? 3 : connection.matchSettings.type == MatchType.Ranked ? 1 : 2);
         if (PhotonNetwork.connected) {
             PhotonNetwork.Disconnect();
         }

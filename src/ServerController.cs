@@ -229,7 +229,10 @@ public class ServerController : MonoSingleton<ServerController> {
 		if (www.text == string.Empty) {
 			print ("returned string is empty");
 			GUIController.instance.commentText.text+="\nLogin Failed.";
-			GameController.instance.Back();
+			if (callbackObject)
+				callbackObject.SendMessage ("OnLoginEnded", false, SendMessageOptions.DontRequireReceiver);
+			else
+				GameController.instance.Back();
 			yield break;
 		}
 
@@ -308,7 +311,10 @@ public class ServerController : MonoSingleton<ServerController> {
 
 		} else {
 			GUIController.instance.commentText.text+="\nLogin Failed.";
-			GameController.instance.Back();
+			if (callbackObject)
+				callbackObject.SendMessage ("OnLoginEnded", false, SendMessageOptions.DontRequireReceiver);
+			else
+				GameController.instance.Back();
 			print ("login failed");
 			yield break;
 
@@ -1667,15 +1673,14 @@ public class ServerController : MonoSingleton<ServerController> {
 		
 		
 		//refresh user data and call callback
-		yield return StartCoroutine(GetUserDataCR(true));
+		yield return StartCoroutine(GetUserDataCR(false));
 		
-		string label = "Received "+2+" Credits";
+		string label = "Received "+2+" Crystals";
 		MonoSingleton<MainMenuController>.instance.hudTextMainMenu.Add (label, Color.white, 1f);
 		
 		
 		MasterAudio.PlaySound("Glitched Coin to Bank 1");
-		MonoSingleton<MainMenuController>.instance.SpawnResourceEffect (0, Vector2.zero, 2);
-		MonoSingleton<MainMenuController>.instance.crystalsAmountLabel.text = GamePlayerController.instance.playerData.crystals.ToString ();
+		MonoSingleton<MainMenuController>.instance.SpawnResourceEffect (1, Vector2.zero, 2);
 		
 		
 	}

@@ -69,11 +69,16 @@ public class AccountTests : GameTest, IDisposable
     [Fact]
     public void J4_LogInFromTheLoginWindowSwitchesToThatAccount()
     {
-        PlayAsGuest();
+        string guest = PlayAsGuest();
         string other = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
         Server.CreateUser(other, "secret", other + "@mail.example");
-        Do("click \"Register Button\"", "type usernameInput " + other, "type passwordInput secret",
+        // A wrong password first: the window says so, with no quit question, and the guest stays.
+        Do("click \"Register Button\"", "type usernameInput " + other, "type passwordInput wrong",
            "call LoginWindow OnAcceptLogin", "wait 3");
+        Assert.Equal("Login failed.", Label("LoginWindow/commentLabel"));
+        Assert.False(Shown("ConfirmationWindow"));
+        Assert.Equal(guest, Label("Header/username"));
+        Do("type passwordInput secret", "call LoginWindow OnAcceptLogin", "wait 3");
         Assert.Equal(other, Label("Header/username"));
         Assert.Equal("secret", PlayerPrefs.GetString("Password"));
         Assert.Equal(1, PlayerPrefs.GetInt("IsRegistered"));
@@ -175,19 +180,20 @@ public class AccountTests : GameTest, IDisposable
         Assert.True(Shown("GUI/MainMenu"));
         Assert.False(Shown("GUI/Practice"));
 
-        Do("call GameController StartPracticeVsAI", "wait 5", "key Escape");
+        // A practice match played to its end (three deaths), then PLAY AGAIN: a new practice match.
+        Do("call GameController StartPracticeVsAI", "wait 8");
+        for (int round = 1; round <= 3; round++) Do("wait 1.5", "call PlayerShip1 GetHit 1e4", "wait 9.5");
+        Assert.Contains("PLAY AGAIN", Screen);
+        Do("click \"Restart Button\"", "wait 8");
+        Assert.Equal("Go!", Label("GUI/commentText"));
+        Assert.True(Enemy.isAI && PhotonNetwork.offlineMode);
+
+        Do("key Escape");
         Assert.Equal("Are you sure you want to leave the game?", Label("ConfirmationWindow/InfoLabel"));
         Do("call ConfirmationWindow OnConfirm", "wait 3");
         Assert.True(Shown("GUI/MainMenu"));
 
         Do("click \"Retry Button\"", "wait 3");
-        Assert.Equal(name, Label("Header/username"));
-        Do("call GameController StartPracticeVsAI", "wait 12");
-        GameController.instance.GameOver(GameResult.loss);
-        Do("wait 5");
-        Assert.Contains("PLAY AGAIN", Screen);
-        Do("click \"Restart Button\"", "wait 3");
-        Assert.False(Shown("GUI/InGameHud"));
         Assert.Equal(name, Label("Header/username"));
 
         Do("key Escape");
@@ -196,18 +202,6 @@ public class AccountTests : GameTest, IDisposable
         Assert.False(EngineHost.QuitRequested);
         Do("key Escape", "call ConfirmationWindow OnConfirm");
         Assert.True(EngineHost.QuitRequested);
-    }
-
-    [Fact]
-    public void LoginWithAWrongPasswordFailsAndKeepsTheAccount()
-    {
-        string guest = PlayAsGuest();
-        Do("click \"Register Button\"", "type usernameInput " + guest, "type passwordInput wrong",
-           "call LoginWindow OnAcceptLogin", "wait 3");
-        Assert.Contains("Login Failed.", Label("GUI/commentText"));
-        Assert.Equal("1234", User(guest).Password);
-        Assert.Equal(guest, Label("Header/username"));
-        Assert.NotEqual(1, PlayerPrefs.GetInt("IsRegistered"));
     }
 
     [Fact]

@@ -244,9 +244,9 @@ public class ArenaTests : GameTest
         Do("call GUI/MainMenu OnClickShop");
         GameObject twin = Find("Shop/Credits0/BuyButton/disabled sound");
         Assert.False(twin.GetComponent<BoxCollider>().enabled || twin.GetComponent<UIWidget>().enabled);
-        // Credits fly to the header: coins with their bounce clip, gone after 3 s.
+        // Crystals fly to the header: coins with their bounce clip, gone after 3 s.
         Do("call ServerController GiveCrystals", "wait 0.2");
-        ResourceEffect coin = Find("Resources/credit(Clone)").GetComponent<ResourceEffect>();
+        ResourceEffect coin = Find("Resources/crystal(Clone)").GetComponent<ResourceEffect>();
         Assert.Contains(coin.bounceAnimation.clip, coin.clips);
         Assert.Equal(2f, coin.bounceAnimation[coin.bounceAnimation.clip.name].speed);
         Do("wait 3");

@@ -69,6 +69,10 @@ public class MatchTests : GameTest
         Assert.False(PhotonNetwork.room.visible);
         Assert.Equal("pilots-only", PlayerPrefs.GetString("CustomRoomName"));
         Assert.Equal(MatchType.Custom, Connection.matchSettings.type);
+
+        // Escape leaves the room: another one can be made.
+        Do("key Escape", "call GameController EnterPracticeMenu", "call GUIController OnEnterRoomMakingMenu", "type roomNameInput second", "call RoomMaking JoinRoom", "wait 1");
+        Assert.Equal("second", PhotonNetwork.room.name);
     }
 
     [Fact]
@@ -219,6 +223,8 @@ public class MatchTests : GameTest
         Assert.Equal(1, User(me).GamesPlayed);
         Assert.Equal(984, PlayerPrefs.GetInt("Rank"));
         Assert.True(Find("GUI/GameOver").activeInHierarchy);
+        Do("click \"Restart Button\"", "wait 3"); // PLAY AGAIN: a new search
+        Assert.StartsWith("Searching for opponent", Label("GUI/Searching/searchingLabel"));
     }
 
     // The server's old and new rank, as the game over text shows them.

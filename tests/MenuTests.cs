@@ -140,10 +140,12 @@ public class MenuTests : GameTest
     {
         string name = PlayAsGuest();
         var u = User(name);
-        Do("call ServerController GiveCrystals", "wait 1");
+        Do("call ServerController GiveCrystals", "wait 0.5");
+        Assert.Contains("Received 2 Crystals", Screen);
+        Do("wait 1.5"); // the crystals' effect adds them to the header
         Assert.Equal(102, u.Crystals);
         Assert.Equal("102", Label("Header/crystals"));
-        Assert.Contains("Received 2", Screen);
+        Assert.Equal(u.Credits.ToString(), Label("Header/credits"));
 
         Do("call ServerController IncreaseWins", "wait 1");
         Assert.Equal(1, u.ConsecutiveWins);
