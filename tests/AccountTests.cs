@@ -224,4 +224,17 @@ public class AccountTests : GameTest, IDisposable
         Assert.Equal(guest, Label("Header/username"));
         Assert.Equal(guest, PlayerPrefs.GetString("Username"));
     }
+
+    [Fact]
+    public void RegisterWithABlankPasswordFailsAndTheNextStartStillLogsIn()
+    {
+        string guest = PlayAsGuest();
+        Do("click \"Register Button\"", "type usernameInput " + guest + "x", "type emailInput " + guest + "@mail.example",
+           "call LoginWindow OnAccepRegister", "wait 3");
+        Assert.Equal("Registration failed. ", Label("LoginWindow/commentLabel"));
+        Assert.Equal("1234", User(guest).Password);
+        Start();
+        Do("wait 3");
+        Assert.Equal(guest, Label("Header/username"));
+    }
 }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -119,40 +117,41 @@ public class MatchTests : GameTest
         Assert.True(Mine.GetComponent<Rigidbody2D>().velocity.magnitude < 1);
     }
 
-    [Fact]
-    public void J30_EachShipsShotsFlyAsTheirProjectileType()
+    // Each ship, chosen in the fleet menu, fires its small then its big projectile type at the
+    // trainer held in its line; each type does what its class does, held for a second.
+    [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4), InlineData(5), InlineData(6), InlineData(7), InlineData(8)]
+    public void J30_EachShipsTwoProjectileTypesDoWhatTheirClassesDo(int ship)
     {
-        Practice();
-        Enemy.isShielded = true; // the trainer stays in the round while it is shot at
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        var fired = new Dictionary<int, Type>();
-        try
+        Practice(ship);
+        Assert.Equal(ship, Mine.shipData.id);
+        foreach (string button in new[] { "shootButtonSmall", "shootButtonBig" })
         {
-            foreach (int shipId in new[] { 0, 1, 3, 8, 2 })
-                foreach (string button in new[] { "shootButtonSmall", "shootButtonBig" })
-                {
-                    Mine.ChangeShip(LocalShipDataBase.instance.GetServerShip(shipId)); // a fresh ship: full energy
-                    Do("wait 1");
-                    int index = button == "shootButtonSmall" ? Mine.shipData.projectile_small_index : Mine.shipData.projectile_big_index;
-                    float energy = Mine.shipData.energy;
-                    Enemy.transform.position = Mine.transform.position + Mine.transform.up * 5; // a target in range
-                    Find(button).SendMessage("OnPress", true); // the host's press and click, looked at before the frame runs
-                    Find(button).SendMessage("OnClick");
-                    Projectile shot = UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault(p => p._owner == Mine && p.name == "Projectile" + index + "(Clone)");
-                    Assert.True(shot != null, "no Projectile" + index + " from ship " + shipId);
-                    fired[index] = shot.GetType();
-                    Do("wait 0.3");
-                    Assert.True(Mine.shipData.energy < energy, "no energy spent on Projectile" + index);
-                    Do("release " + button, "wait 2");
-                }
+            ShipData d = Mine.shipData;
+            int index = button == "shootButtonSmall" ? d.projectile_small_index : d.projectile_big_index;
+            float enemyHp = Enemy.shipData.hp, hp = d.hp = d.max_hp / 2f, speed = d.max_speed;
+            Vector3 at = Mine.transform.position;
+            bool held = false;
+            Find(button).SendMessage("OnPress", true); // the host's press and click, looked at before the frame runs
+            Find(button).SendMessage("OnClick");
+            Projectile shot = UnityEngine.Object.FindObjectsOfType<Projectile>().First(p => p._owner == Mine && p.name == "Projectile" + index + "(Clone)");
+            Vector3 ahead = shot.transform.position - at + Mine.transform.up * 3; // the trainer, held in the shot's line
+            for (int i = 0; i < 125; i++)
+            {
+                Enemy.transform.position = Mine.transform.position + ahead;
+                Do("wait 0.02");
+                if (i == 0 && shot) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 3; // a gun's bullets leave from its first shot
+                if (i == 45) held = Mine.isShielded || d.max_speed > speed || Mine.ship.GetComponentInChildren<SpriteRenderer>().color.a == 0.5f;
+                if (i == 50) Do("release " + button);
+            }
+            switch (shot)
+            {
+                case ProjectileShield or ProjectileSpeedBoost or ProjectileInvisibility: Assert.True(held, shot.GetType() + " did not last"); break;
+                case ProjectileHealSelf: Assert.True(d.hp > hp); break;
+                case ProjectileTeleport: Assert.True(Vector3.Distance(at, Mine.transform.position) > 3); break;
+                case ProjectileHook: Assert.True(Enemy.shipData.hp < enemyHp && Vector3.Distance(at, Mine.transform.position) > 1, "no pull"); break; // hooked past its reach (8), the ship is pulled to the trainer
+                default: Assert.True(Enemy.shipData.hp < enemyHp, shot.GetType() + " (" + index + ") did no damage"); break;
+            }
         }
-        finally { Console.SetOut(stdout); }
-        Assert.DoesNotContain("Exception: ", log.ToString());
-        Assert.Equal(new[] { 0, 1, 3, 4, 5, 6, 7, 8 }, fired.Keys.OrderBy(k => k).ToArray());
-        Assert.Equal(typeof(ProjectileGuided), fired[1]);
-        Assert.Equal(typeof(ProjectileClusterBomb), fired[5]);
     }
 
     [Fact]

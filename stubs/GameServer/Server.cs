@@ -195,6 +195,7 @@ namespace GameServer
             if (token != "" && Users.Values.Any(x => x != u && x.GoogToken == token)) return Fail("goog_token: This value is already in use");
             if (name != "" && Users.TryGetValue(name, out User other) && other != u) return Fail("username: This value is already in use");
             if (email != "" && Users.Values.Any(x => x != u && x.Email.Equals(email, StringComparison.OrdinalIgnoreCase))) return Fail("email: This value is already in use");
+            if (password == "" && token == "") return Fail("password: This field cannot be left empty");
             if (name != "") { Users.Remove(u.Name); u.Name = name; Users[name] = u; }
             if (password != "") u.Password = password;
             if (email != "") u.Email = email;
