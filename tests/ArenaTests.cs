@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -83,8 +82,9 @@ public class ArenaTests : GameTest
     [Fact]
     public void J36_TheBorderShrinksAndChangesItsMode()
     {
-        Practice(5);
+        Practice(5); // The Titanic outlasts the AI's shots past the border's half size.
         BorderController b = BorderController.instance;
+        MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
         Assert.True(b.borderGameObject.activeSelf);
         Assert.True(b.borderGameObject.GetComponent<Rigidbody2D>().isKinematic);
         Assert.NotNull(b.borderLine);
@@ -96,30 +96,12 @@ public class ArenaTests : GameTest
             Assert.Equal(c, b.borderGameObject.GetComponent<SpriteRenderer>().color);
             Assert.Equal(mode == BorderController.BorderMode.Freeze, b.iceWall.activeSelf);
             Assert.Equal(mode == BorderController.BorderMode.Burn, b.fireWall.activeSelf);
-            float scale = b.transform.localScale.x;
             Do("wait 10");
             Assert.NotEqual(mode, b.borderMode);
-            Assert.True(b.transform.localScale.x < scale);
+            Assert.Equal(1 - m.timer * 0.01f, b.transform.localScale.x, 0.001f); // 1 % smaller for each second of the round
         }
-    }
-
-    // The rule: the border keeps full size until the round is on, then loses 1 % a second down to half.
-    [Fact]
-    public void Border_ScaleFollowsTheRoundTimeDownToHalf()
-    {
-        PlayAsGuest();
-        // The Titanic outlasts the AI's shots for the whole round.
-        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3", "click GUI/FleetMenu/child/Ships/Ship5", "wait 2");
-        Assert.Equal(MatchState.Ready, GameController.instance.currentMatchState);
-        Assert.Equal(Vector3.one, BorderController.instance.transform.localScale);
-        MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
-        Do("wait 3");
-        foreach (float at in new[] { 10f, 30f, 49f, 70f })
-        {
-            Do("wait " + (at - m.timer + 0.01f).ToString(CultureInfo.InvariantCulture));
-            Assert.Equal(Math.Max(0.5f, 1 - at * 0.01f), BorderController.instance.transform.localScale.x, 0.003f);
-            Assert.Equal($"{(int)at / 60:00}:{(int)at % 60:00}", Label("timerLabel"));
-        }
+        Do("wait 25");
+        Assert.Equal(0.5f, b.transform.localScale.x); // down to half
     }
 
     [Fact]
@@ -172,7 +154,7 @@ public class ArenaTests : GameTest
         Do("wait 5");
         Assert.Equal(name, Label("playerHuds/playerName"));
         Assert.Equal("Trainer", Label("playerHuds/opponentName"));
-        Assert.Matches("^Ping: \\d+$", Label("pingLabel"));
+        Assert.Equal("Ping: " + PhotonNetwork.GetPing(), Label("pingLabel"));
         Assert.Equal("0", Label("scores/playerScore"));
         Assert.Equal("0", Label("scores/enemyScore"));
         float t = GameController.instance.photonConnectionController.matchSettings.timer;
@@ -211,8 +193,11 @@ public class ArenaTests : GameTest
     [Fact]
     public void J41_TheEffectComponentsDoTheirWorkOverFrames()
     {
-        Assert.Equal(1f, Find("GUI/blackOverlay").GetComponent<UI2DSprite>().alpha);
         PlayAsGuest();
+        // The menu has faded the overlay out; a new one starts dark.
+        GameObject overlay = Find("GUI/blackOverlay");
+        Assert.Equal(0f, overlay.GetComponent<UI2DSprite>().alpha);
+        Assert.Equal(1f, UnityEngine.Object.Instantiate(overlay).GetComponent<UI2DSprite>().alpha);
         Assert.Single(new[] { 0, 1, 2 }, i => Find("Background/bg" + i).activeSelf);
         Assert.Same(Find("GUI"), HUDRoot.go);
         GameObject chat = Find("ChatText");
@@ -229,32 +214,42 @@ public class ArenaTests : GameTest
         Assert.NotEqual(orbitRot, orbit.rotation);
         Assert.Equal(3000, Find("Background/fastStars").GetComponent<Renderer>().sharedMaterial.renderQueue);
         Assert.Contains(Find("Background").GetComponent<BackgroundStarsEffect>().stars, t => t.enabled && t.style == UITweener.Style.PingPong && t.to == 0.7f);
-        // A shooting star flies by within 10 s and its particles stop after 2.5 s.
+        // A shooting star flies by within 10 s, rolled at random, drifts on after its flight (at a
+        // speed the host leaves at 0) and its particles stop after 2.5 s.
+        Resources.Load<GameObject>("ShootingStar").GetComponent<CFX_Demo_Translate>().speed = 1;
         ShootingStarEffect star = null;
         for (int i = 0; i < 500 && star == null; i++) { Do("wait 0.02"); star = UnityEngine.Object.FindObjectOfType<ShootingStarEffect>(); }
+        Assert.NotEqual(0f, star.transform.localEulerAngles.z);
         Vector3 at = star.transform.position;
+        Do("wait 1.2");
+        Assert.NotEqual(at, at = star.transform.position);
         Do("wait 0.5");
         Assert.NotEqual(at, star.transform.position);
-        Do("wait 2.2");
+        Do("wait 1");
         Assert.False(star.GetComponent<ParticleSystem>().isPlaying);
         Assert.False(star.GetComponent<CFX_Demo_Translate>().enabled);
         Do("wait 2.4");
         Assert.True(star == null);
-        // A grey buy button's twin stays off while the real button takes taps.
+        // A buy button's grey twin is off while the button takes taps, and on while it doesn't.
         Do("call GUI/MainMenu OnClickShop");
         GameObject twin = Find("Shop/Credits0/BuyButton/disabled sound");
         Assert.False(twin.GetComponent<BoxCollider>().enabled || twin.GetComponent<UIWidget>().enabled);
-        // Credits fly to the header: coins with their bounce clip, gone after 3 s.
-        Do("call ServerController GiveCrystals", "wait 0.2");
+        twin.transform.parent.GetComponent<BoxCollider>().enabled = false;
+        Do("wait 0.02");
+        Assert.True(twin.GetComponent<BoxCollider>().enabled && twin.GetComponent<UIWidget>().enabled);
+        // Credits bought for crystals fly to the header: each coin bounces at double speed, then chimes.
+        Do("call Shop/Credits1 OnClickBuy", "wait 0.5");
+        string log = Log(() => Do("call Shop/CardBuyShopItem OnClickBuy", "wait 0.5"));
         ResourceEffect coin = Find("Resources/credit(Clone)").GetComponent<ResourceEffect>();
         Assert.Contains(coin.bounceAnimation.clip, coin.clips);
         Assert.Equal(2f, coin.bounceAnimation[coin.bounceAnimation.clip.name].speed);
-        Do("wait 3");
-        Assert.True(coin == null);
+        log += Log(() => Do("wait 3"));
+        Assert.Equal(1 + 25, log.Split("\"Glitched Coin to Bank 1\"").Length - 1); // the purchase's chime and its 25 coins'
         // The scene's test switches: a HUD text, a fracture and a collider copy.
         Find("GUI/playerHudText").GetComponent<testhudtext>().runtest = true;
         Find("Background/rock").GetComponent<tempPolyCopy>().doit = true;
-        Vector2[] shape = Find("Background/rock/shape").GetComponent<PolygonCollider2D>().points;
+        Vector2[] shape = { new Vector2(0, 2), new Vector2(-1, -1), new Vector2(1, -1) }; // unlike a new collider's square
+        Find("Background/rock/shape").GetComponent<PolygonCollider2D>().points = shape;
         Do("wait 0.1");
         Assert.Contains("playerHudText > -30", Screen);
         Assert.Equal(shape, Find("Background/rock").GetComponent<PolygonCollider2D>().points);
