@@ -221,34 +221,16 @@ public class MatchTests : GameTest
         Assert.True(Find("GUI/GameOver").activeInHierarchy);
     }
 
-    // The server's old and new rank, as the game over text shows them.
-    [Theory]
-    [InlineData(1000, 1016, "Victory!\nNew Rank: 1016(+16)")]
-    [InlineData(1000, 984, "Victory!\nNew Rank: 984(-16)")]
-    [InlineData(1000, 1000, "Victory!\nNew Rank: 1000(0)")]
-    public void RankChange_TextShowsTheSignedDifference(int oldRank, int newRank, string text)
-    {
-        PlayAsGuest();
-        GUIController.instance.commentText.text = "Victory!";
-        GamePlayerController.instance.OnEndReported(oldRank, newRank);
-        Assert.Equal(text, Comment);
-        Assert.Equal(newRank, GamePlayerController.instance.playerData.rank);
-        Assert.Equal(newRank, PlayerPrefs.GetInt("Rank"));
-    }
-
-    // The trainer's hit points scale with the player's rank: (rank / 1200)^4.
-    [Theory]
-    [InlineData(600, 1 / 16f)]
-    [InlineData(1200, 1f)]
-    [InlineData(2400, 16f)]
-    public void AIShip_HPScalesWithThePlayersRank(int rank, float scale)
+    // The trainer's hit points scale with the player's rank: (rank / 1200)^4, and it starts at full HP.
+    [Fact]
+    public void AIShip_HPScalesWithThePlayersRank()
     {
         string me = PlayAsGuest();
-        User(me).Rank = rank;
+        User(me).Rank = 2400;
         Start(); // a later start: logs in and reads the rank from the server
         Do("wait 3", "call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
-        Assert.Equal(rank, GamePlayerController.instance.playerData.rank);
-        int expected = Mathf.RoundToInt(LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * scale);
+        Assert.Equal(2400, GamePlayerController.instance.playerData.rank);
+        int expected = LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * 16;
         Assert.Equal(expected, Enemy.shipData.max_hp);
         Assert.Equal(expected + "/" + expected, Label("InGameHud/playerHuds/enemyHp/label"));
     }

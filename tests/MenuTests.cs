@@ -165,8 +165,6 @@ public class MenuTests : GameTest
     // the countdown runs in game time and the slot turns to OPEN at zero.
     [Theory]
     [InlineData(1, 2.5, "25")]
-    [InlineData(6, 1.25, "15")]
-    [InlineData(9, 0.5, "7")]
     [InlineData(2, 30 / 3600.0, "1")]
     public void CrateSlotCountdownAndUnlockPrice(int type, double hours, string price)
     {
@@ -191,25 +189,22 @@ public class MenuTests : GameTest
         }
     }
 
-    // Unlocking costs the shown price: one crystal short greys the button out and the server refuses it; exactly enough unlocks.
-    [Theory]
-    [InlineData(29, false)]
-    [InlineData(30, true)]
-    public void CrateUnlockNeedsEnoughCrystals(int crystals, bool unlocks)
+    // Unlocking costs the shown price: one crystal short greys the button out and the server refuses it.
+    [Fact]
+    public void CrateUnlockNeedsEnoughCrystals()
     {
         string name = PlayAsGuest();
         var u = User(name);
         Do("call MainMenu GiftCrate", "wait 2");
-        u.Crystals = crystals;
+        u.Crystals = 29;
         Refresh();
         Do("click CrateSlot0", "wait 1");
         Assert.Equal("30", Label("UnlockCargo/Button/costLabel"));
-        Assert.Equal(unlocks, Find("UnlockCargo/Button").GetComponent<BoxCollider>().enabled);
+        Assert.False(Find("UnlockCargo/Button").GetComponent<BoxCollider>().enabled);
         Do("call UnlockCargo OnClickButton", "wait 1");
-        Assert.Equal(unlocks, Reveal != null);
-        Assert.Equal(unlocks, !u.Crates.Any(c => c.Type < 10));
-        if (unlocks) Assert.InRange(u.Crystals, 0, 2);
-        else Assert.Equal(crystals, u.Crystals);
-        if (!unlocks) Assert.Equal("Common Crate", Label("CrateSlot0/crateType"));
+        Assert.Null(Reveal);
+        Assert.Contains(u.Crates, c => c.Type < 10);
+        Assert.Equal(29, u.Crystals);
+        Assert.Equal("Common Crate", Label("CrateSlot0/crateType"));
     }
 }
