@@ -46,6 +46,7 @@ public class Commands
 
     static object Arg(string s)
     {
+        if (s == "null") return null;
         if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
         if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
         if (bool.TryParse(s, out bool b)) return b;

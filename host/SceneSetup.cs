@@ -141,9 +141,10 @@ public static class SceneSetup
 
         // Cameras
         CameraController cam = A<CameraController>("CameraController");
-        A<FollowTarget>("CameraController").offset = new Vector3(0, 0, -10);
+        A<FollowTarget>("CameraController").offset = Vector3.zero;
         cam.shakerParent = O("CameraController/shaker");
         cam.mainCamera = A<Camera>("CameraController/shaker/Main Camera");
+        cam.mainCamera.transform.localPosition = new Vector3(0, 0, -10);
         cam.mainCamera.gameObject.tag = "MainCamera";
         cam.mainCamera.orthographicSize = 10;
         cam.backgroundCamera = A<Camera>("CameraController/Background Camera");
@@ -354,7 +355,7 @@ public static class SceneSetup
         s.buttonImage = S(p + "/botStuff/button");
         s.botStuff = O(p + "/botStuff");
         s.uiGlow = S(p + "/glow").gameObject;
-        s.timerLabel = L(p + "/botStuff/timer");
+        s.timerLabel = L(p + (p.EndsWith("DailyCrate") ? "/timer" : "/botStuff/timer")); // the daily crate's timer shows while botStuff is hidden
         s.unlockOrOpenLabel = L(p + "/botStuff/button/label");
         if (shopCrate)
         {
@@ -635,7 +636,8 @@ public static class SceneSetup
             string n = "ship" + (i + 1);
             Prefab(n, "Ships/" + n);
             A<SpriteRenderer>(n);
-            A<PolygonCollider2D>(n).points = new[] { new Vector2(0, 1.2f), new Vector2(1, -0.8f), new Vector2(-1, -0.8f) };
+            // The outline reaches past the 1.5 of the ship's border probe, so a ship flown into a wall touches it.
+            A<PolygonCollider2D>(n).points = new[] { new Vector2(0, 1.8f), new Vector2(1.5f, -1.2f), new Vector2(-1.5f, -1.2f) };
             if (i % 2 == 0) T(n + "/pivot1", 0, 1.3f);
             else { T(n + "/pivot1", -0.5f, 1.2f); T(n + "/pivot1 ", 0.5f, 1.2f).name = "pivot1"; }
             T(n + "/pivot2", 0, 1.4f);
@@ -667,7 +669,8 @@ public static class SceneSetup
             p.type = (GamePowerUp.Type)i;
             p.triggerCollider = A<CircleCollider2D>(PowerUps[i]);
             p.triggerCollider.isTrigger = true;
-            A<Rotate>(PowerUps[i]).axis = Vector3.forward;
+            Rotate r = A<Rotate>(PowerUps[i]);
+            r.axis = Vector3.forward; r.rate = 90;
         }
 
         Prefab("PlayerEmote");
@@ -683,7 +686,7 @@ public static class SceneSetup
         A<ShootingStarEffect>("ShootingStar");
         A<ParticleSystem>("ShootingStar");
         A<CFX_AutoStopLoopedEffect>("ShootingStar");
-        A<CFX_Demo_Translate>("ShootingStar").speed = 0;
+        A<CFX_Demo_Translate>("ShootingStar").speed = 10;
         // The explosions: particles that stop, turned at random, and go away by themselves.
         foreach (string n in new[] { "Big Bang", "explosion_big_0", "laser_explosion_big_0", "fireExplosionBase", "FireworksEffect" })
         {
@@ -724,14 +727,14 @@ public static class SceneSetup
                 f.theRay = Child("ray");
                 f.lineCastEnds = Many(3, k => T(n + "/end" + k, k - 1, 5));
                 break;
-            case ProjectileRay r: r.theRay = Child("ray"); A<SpriteRenderer>(n + "/ray"); break;
+            case ProjectileRay r: r.theRay = Child("ray", 1.2f); A<SpriteRenderer>(n + "/ray"); break; // the beam starts 1.2 ahead, past the ship's nose
             case ProjectileGuided g:
                 g.trail = A<SpriteRenderer>(n + "/trail");
                 A<PhotonTransformView>(n);
                 break;
             case ProjectileClusterBomb c:
                 c.bombRenderer = A<SpriteRenderer>(n);
-                c.clusters = Many(6, k => { T(n + "/" + k); return Shot<ProjectileClusterSingle>(n + "/" + k, 5); });
+                c.clusters = Many(6, k => { T(n + "/" + k, Mathf.Sin(k * Mathf.PI / 3) * 0.5f, Mathf.Cos(k * Mathf.PI / 3) * 0.5f); return Shot<ProjectileClusterSingle>(n + "/" + k, 5); });
                 break;
             case ProjectileShortRandomRay s:
                 s.from = Child("from"); s.to = Child("to", 1);
@@ -760,6 +763,7 @@ public static class SceneSetup
         const string C = "OpenCargo";
         Prefab(C);
         OpenEffect e = A<OpenEffect>(C);
+        A<OpenCargoAppear>(C);
         A<BoxCollider>(C);
         e.flashes = Many(2, i => A<ParticleSystem>(C + "/flash" + i));
         e.bigLights = A<ParticleSystem>(C + "/bigLights");
@@ -792,4 +796,10 @@ public class ButtonActivate : MonoBehaviour
     public GameObject target;
     public bool state = true;
     void OnClick() { target.SetActive(state); }
+}
+
+// The OpenCargo prefab's appear animation, whose event starts the crate-opening intro once the effect is shown.
+public class OpenCargoAppear : MonoBehaviour
+{
+    void Start() { GetComponent<OpenEffect>().OnOpenCrate(); }
 }

@@ -122,6 +122,16 @@ public class ArenaTests : GameTest
         }
     }
 
+    // A ship of speed 10 flown into a wall touches it and gets the wall's mode (freeze: a heavy ship for 3 s).
+    [Fact]
+    public void Border_AShipFlownIntoAWallGetsItsMode()
+    {
+        Practice(2);
+        Assert.Equal(10, Mine.shipData.max_speed);
+        Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
+        Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
+    }
+
     [Fact]
     public void J37_SpawnShieldsBreakAsteroidsAtTheSpawnPointsDuringTheCountdown()
     {
@@ -182,7 +192,7 @@ public class ArenaTests : GameTest
         Assert.Equal(Mine.shipData.hp / Mine.shipData.max_hp, GUIController.instance.playerHp.value, 0.01f);
         Assert.Equal(Enemy.shipData.energy / Enemy.shipData.max_energy, GUIController.instance.enemyHenergy.value, 0.01f);
         CameraController cam = CameraController.instance;
-        Assert.Equal(Mine.transform.position + new Vector3(0, 0, -10), cam.transform.position);
+        Assert.Equal(Mine.transform.position, cam.transform.position);
         // The zoom eases towards the ships' distance (kept within 3..18), frame by frame.
         Assert.Equal(new[] { Mine.transform, Enemy.transform }, new[] { cam.myShip, cam.enemyShip });
         for (int i = 0; i < 50; i++)
@@ -191,6 +201,10 @@ public class ArenaTests : GameTest
             Do("wait 0.02");
             Assert.Equal(Mathf.Lerp(size, Mathf.Clamp(cam.distance, 3, 18), 0.02f), cam.mainCamera.orthographicSize, 0.001f);
         }
+        // A hit shakes the camera while the ship flies; within a second after the shake it is back on the ship.
+        Enemy.shipData.energy = Enemy.shipData.energyRegen = 0; // the trainer holds its fire
+        Do("wait 1", "stick 1 0", "call PlayerShip1 GetHit 1.0", "wait 0.5", "stick 0 0", "wait 1");
+        Assert.True(Vector2.Distance(cam.mainCamera.transform.position, Mine.transform.position) < 0.05f);
     }
 
     [Fact]

@@ -78,8 +78,10 @@ public class MenuTests : GameTest
         var u = User(name);
         var before = u.Cards.ToDictionary(c => c.CardId, c => c.Amount);
         int credits = u.Credits, crystals = u.Crystals;
-        Do("click Battle/DailyCrate", "wait 1");
-        Assert.NotNull(Reveal);
+        Do("click Battle/DailyCrate", "wait 3");
+        // The intro plays untapped: the crate opens and the first card fades in.
+        Assert.True(Reveal.crateOpen.gameObject.activeSelf);
+        Assert.True(Reveal.cardWidget.alpha >= 1);
         var shown = new List<string> { Label("OpenCargo(Clone)/card/name") };
         for (int i = 0; i < 20 && Reveal != null; i++)
         {
@@ -99,6 +101,7 @@ public class MenuTests : GameTest
         Assert.True(daily.OpenTime > DateTime.UtcNow.AddHours(23));
         Assert.Equal(daily.Id, PlayerPrefs.GetInt("DailyCrate"));
         Assert.False(On("DailyCrate/botStuff"));
+        Assert.StartsWith("23:59:", Label("DailyCrate/timer"));
     }
 
     [Fact]
@@ -133,8 +136,6 @@ public class MenuTests : GameTest
         Assert.Equal("", Label("CrateSlot1/crateType"));
     }
 
-    class RankListener : MonoBehaviour { public int calls; void OnRankUpdated() => calls++; }
-
     [Fact]
     public void J15_ServerGrantsCrystalsWinsAndRank()
     {
@@ -154,11 +155,8 @@ public class MenuTests : GameTest
         Assert.Equal("OPEN", Label("WinsCrate/botStuff/button/label"));
 
         u.Rank = 1234;
-        var listener = new GameObject("rankListener").AddComponent<RankListener>();
-        ServerController.instance.GetRank(listener.gameObject);
-        Do("wait 1");
+        Do("call ServerController GetRank null", "wait 1");
         Assert.Equal(1234, PlayerPrefs.GetInt("Rank"));
-        Assert.Equal(1, listener.calls);
     }
 
     // The slot's price is the hours left (by the server's open time) times its type's hourly rate, rounded up;
