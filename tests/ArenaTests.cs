@@ -43,6 +43,9 @@ public class ArenaTests : GameTest
         for (int i = 0; i < 20 && active.Count == 0; i++) Do("wait 1");
         GamePowerUp pu = active.Values.First();
         Assert.Equal("powerUpsParent", pu.transform.parent.name);
+        float angle = pu.transform.eulerAngles.z;
+        Do("wait 0.1");
+        Assert.NotEqual(angle, pu.transform.eulerAngles.z); // it spins
         ShipData d = Mine.shipData;
         float hp = d.hp = d.max_hp / 2f, energy = d.energy = d.max_energy / 2f, acc = d.acceleration_speed;
         Mine.transform.position = pu.transform.position;
@@ -60,6 +63,16 @@ public class ArenaTests : GameTest
         }
         Do("wait 0.5");
         Assert.True(pu == null);
+    }
+
+    // A ship of speed 10 flown into a wall touches it and gets the wall's mode (freeze: a heavy ship for 3 s).
+    [Fact]
+    public void Border_AShipFlownIntoAWallGetsItsMode()
+    {
+        Practice(2);
+        Assert.Equal(10, Mine.shipData.max_speed);
+        Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
+        Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
     }
 
     [Fact]
@@ -120,16 +133,6 @@ public class ArenaTests : GameTest
             Assert.Equal(Math.Max(0.5f, 1 - at * 0.01f), BorderController.instance.transform.localScale.x, 0.003f);
             Assert.Equal($"{(int)at / 60:00}:{(int)at % 60:00}", Label("timerLabel"));
         }
-    }
-
-    // A ship of speed 10 flown into a wall touches it and gets the wall's mode (freeze: a heavy ship for 3 s).
-    [Fact]
-    public void Border_AShipFlownIntoAWallGetsItsMode()
-    {
-        Practice(2);
-        Assert.Equal(10, Mine.shipData.max_speed);
-        Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
-        Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
     }
 
     [Fact]
