@@ -231,9 +231,7 @@ public class ArenaTests : GameTest
         Assert.NotEqual(orbitRot, orbit.rotation);
         Assert.Equal(3000, Find("Background/fastStars").GetComponent<Renderer>().sharedMaterial.renderQueue);
         Assert.Contains(Find("Background").GetComponent<BackgroundStarsEffect>().stars, t => t.enabled && t.style == UITweener.Style.PingPong && t.to == 0.7f);
-        // A shooting star flies by within 10 s, rolled at random, drifts on after its flight (at a
-        // speed the host leaves at 0) and its particles stop after 2.5 s.
-        Resources.Load<GameObject>("ShootingStar").GetComponent<CFX_Demo_Translate>().speed = 1;
+        // A shooting star flies by within 10 s, rolled at random, drifts on after its flight and its particles stop after 2.5 s.
         ShootingStarEffect star = null;
         for (int i = 0; i < 500 && star == null; i++) { Do("wait 0.02"); star = UnityEngine.Object.FindObjectOfType<ShootingStarEffect>(); }
         Assert.NotEqual(0f, star.transform.localEulerAngles.z);

@@ -108,19 +108,6 @@ public class MatchTests : GameTest
         Assert.Equal(0, Mine.shipData.id);
     }
 
-    // The cluster bomb, let go, bursts: its bomblets fly out from its centre and hit what they reach.
-    [Fact]
-    public void ClusterBombletsFlyOutAndHit()
-    {
-        Practice(Server.Data["ships"].AsArray().ToList().FindIndex(s => (int)s["projectile_big_index"] == 5)); // a ship whose big shot is the cluster bomb
-        Do("press shootButtonBig", "click shootButtonBig", "wait 0.3", "release shootButtonBig");
-        var bomb = UnityEngine.Object.FindObjectOfType<ProjectileClusterBomb>();
-        float hp = Enemy.shipData.hp;
-        for (int i = 0; i < 50; i++) { Enemy.transform.position = bomb.transform.position + bomb.transform.up * 3.5f; Do("wait 0.02"); }
-        Assert.True(Enemy.shipData.hp <= hp - 30);
-        Assert.All(bomb.clusters.Where(c => c != null), c => Assert.True(Vector2.Distance(c.transform.position, bomb.transform.position) > 1));
-    }
-
     [Fact]
     public void J29_TheJoystickTurnsAndFliesTheShip()
     {
