@@ -172,10 +172,11 @@ public class MatchTests : GameTest
         Assert.Equal(Mine.shipData.id, GamePlayerController.instance.battleResult.winning_ships[0]);
         Assert.NotNull(GameObject.Find("Big Bang(Clone)"));
 
-        Do("wait 9");
-        Assert.Equal("Go!", Comment);
+        Do("wait 8.5"); // the next round's ship before "Go!", when a power-up may take HP
         Assert.NotNull(Enemy.ship);
         Assert.Equal(Enemy.shipData.max_hp, Enemy.shipData.hp);
+        Do("wait 0.5");
+        Assert.Equal("Go!", Comment);
     }
 
     // Three deaths of one side end the match; hits between rounds (the countdown) don't count.

@@ -1,4 +1,4 @@
-// Stand-in for the engine's 2D physics (UnityEngine): bodies move by velocity, colliders overlap by world bounds.
+// Stand-in for the engine's 2D physics (UnityEngine): bodies move by velocity, colliders overlap by world bounds, static and kinematic colliders stop dynamic bodies.
 using System;
 using System.Collections.Generic;
 
@@ -262,6 +262,46 @@ namespace UnityEngine
             return new Collision2D { collider = other, otherCollider = self, rigidbody = ro, otherRigidbody = rs, contacts = new[] { cp }, relativeVelocity = rel };
         }
 
+        // A dynamic body cannot go into a static or kinematic collider: it is moved out the shortest way, to within
+        // the contact offset (so a body pressed against it stays in the same contact), and loses its velocity into it.
+        const float ContactOffset = 0.01f;
+        static bool Holds(Collider2D body, Collider2D wall)
+        {
+            var rb = body.attachedRigidbody; var rw = wall.attachedRigidbody;
+            return rb != null && !rb.isKinematic && (rw == null || rw.isKinematic) && !body.isTrigger && !wall.isTrigger && !ignored.Contains((body, wall));
+        }
+        // The shortest way out of the wall's bounds, and how deep the body is in.
+        static Vector2 Out(Bounds b, Bounds w, out float depth)
+        {
+            float[] ds = { w.max.x - b.min.x, b.max.x - w.min.x, w.max.y - b.min.y, b.max.y - w.min.y };
+            int k = 0;
+            for (int i = 1; i < 4; i++) if (ds[i] < ds[k]) k = i;
+            depth = ds[k];
+            return k < 2 ? new Vector2(k == 0 ? 1 : -1, 0) : new Vector2(0, k == 2 ? 1 : -1);
+        }
+        // However fast the step: a body that started it in contact moves only along or away from the wall,
+        // any other stops where it meets the wall.
+        static void Sweep(Collider2D body, Collider2D wall, Vector2 from)
+        {
+            var rb = body.attachedRigidbody; Vector2 d = rb.position - from;
+            Bounds b = body.bounds, w = wall.bounds, start = new Bounds(b.center - (Vector3)d, b.size);
+            if (Overlaps(start, w))
+            {
+                var n = Out(start, w, out _);
+                rb.position -= n * Math.Min(0f, Vector2.Dot(d, n));
+            }
+            else if (RayBox(start.center, d.normalized, new Bounds(w.center, w.size + b.size), d.magnitude, out float t, out Vector2 face))
+                rb.position = from + d.normalized * t - face * (ContactOffset / 2f);
+        }
+        static void Hold(Collider2D body, Collider2D wall)
+        {
+            if (!Holds(body, wall)) return;
+            var rb = body.attachedRigidbody;
+            var n = Out(body.bounds, wall.bounds, out float depth);
+            if (depth > ContactOffset) rb.position += n * (depth - ContactOffset);
+            rb.velocity -= n * Math.Min(0f, Vector2.Dot(rb.velocity, n));
+        }
+
         static void Send(Collider2D to, string msg, object arg)
         {
             if (to == null) return;
@@ -279,12 +319,16 @@ namespace UnityEngine
         public static bool Simulate(float step)
         {
             ignored.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
+            var from = new Dictionary<Rigidbody2D, Vector2>();
             foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
-                if (rb != null && rb.gameObject.activeInHierarchy) rb.Step(step);
+                if (rb != null && rb.gameObject.activeInHierarchy) { from[rb] = rb.position; rb.Step(step); }
 
+            var live = Array.FindAll(Object.FindObjectsOfType<Collider2D>(), c => c.Live);
+            foreach (var c in live)
+                foreach (var w in live)
+                    if (Holds(c, w)) Sweep(c, w, from[c.attachedRigidbody]);
             var cols = new List<(Collider2D c, Bounds b, Rigidbody2D rb)>();
-            foreach (var c in Object.FindObjectsOfType<Collider2D>())
-                if (c.Live) cols.Add((c, c.bounds, c.attachedRigidbody));
+            foreach (var c in live) cols.Add((c, c.bounds, c.attachedRigidbody));
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
@@ -304,12 +348,16 @@ namespace UnityEngine
                     string m = stay ? "OnTriggerStay2D" : "OnTriggerEnter2D";
                     Send(a, m, b); Send(b, m, a);
                 }
-                else if (!stay)
+                else
                 {
-                    Bounds ba = a.bounds, bb = b.bounds;
-                    var ca = MakeCollision(a, b, ba, bb); var cb = MakeCollision(b, a, bb, ba);
-                    collisions[(a, b)] = (ca, cb);
-                    Send(a, "OnCollisionEnter2D", ca); Send(b, "OnCollisionEnter2D", cb);
+                    if (!stay)
+                    {
+                        Bounds ba = a.bounds, bb = b.bounds;
+                        var ca = MakeCollision(a, b, ba, bb); var cb = MakeCollision(b, a, bb, ba);
+                        collisions[(a, b)] = (ca, cb);
+                        Send(a, "OnCollisionEnter2D", ca); Send(b, "OnCollisionEnter2D", cb);
+                    }
+                    Hold(a, b); Hold(b, a);
                 }
             }
             foreach (var kv in old)

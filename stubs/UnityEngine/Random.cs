@@ -1,11 +1,10 @@
-// Stand-in for the engine's Random (UnityEngine): seeded, so runs repeat; reseeded on EngineHost.Resetting.
+// Stand-in for the engine's Random (UnityEngine): seeded anew on each start (EngineHost.Resetting), as the engine does.
 namespace UnityEngine
 {
     public static class Random
     {
-        const int DefaultSeed = 12345;
-        static System.Random rng = new System.Random(DefaultSeed);
-        static Random() { EngineHost.Resetting += () => rng = new System.Random(DefaultSeed); }
+        static System.Random rng = new System.Random();
+        static Random() { EngineHost.Resetting += () => rng = new System.Random(); }
         public static float value => (float)(rng.Next(0, 0x1000001) / (double)0x1000000);
         public static float Range(float min, float max) => min + (max - min) * value;
         public static int Range(int min, int max) => min == max ? min : min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);
