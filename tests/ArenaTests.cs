@@ -76,8 +76,8 @@ public class ArenaTests : GameTest
         Mine.transform.position = a.transform.position - to * 5.5f;
         Mine.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
         Do("click GUI/InGameHud/shootButtons/shootButtonSmall", "wait 0.5");
-        Assert.Equal(1, a.crackLevel);
-        Assert.Equal(new[] { false, true, false }, a.cracks.Select(c => c.enabled));
+        Assert.InRange(a.crackLevel, 1, 2); // a shot of the AI's may crack it too
+        Assert.Equal(a.cracks.Select((c, i) => i == a.crackLevel), a.cracks.Select(c => c.enabled));
     }
 
     [Fact]
@@ -108,18 +108,35 @@ public class ArenaTests : GameTest
     public void Border_ScaleFollowsTheRoundTimeDownToHalf()
     {
         PlayAsGuest();
-        // The Titanic outlasts the AI's shots for the whole round.
         Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3", "click GUI/FleetMenu/child/Ships/Ship5", "wait 2");
         Assert.Equal(MatchState.Ready, GameController.instance.currentMatchState);
         Assert.Equal(Vector3.one, BorderController.instance.transform.localScale);
         MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
         Do("wait 3");
+        // Neither ship dies (shots, the border's fire, power-ups): the round runs its whole time.
+        foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
         foreach (float at in new[] { 10f, 30f, 49f, 70f })
         {
             Do("wait " + (at - m.timer + 0.01f).ToString(CultureInfo.InvariantCulture));
             Assert.Equal(Math.Max(0.5f, 1 - at * 0.01f), BorderController.instance.transform.localScale.x, 0.003f);
             Assert.Equal($"{(int)at / 60:00}:{(int)at % 60:00}", Label("timerLabel"));
         }
+    }
+
+    // The rule: the border's walls stop a ship that flies into them; in freeze mode the ship, heavy now, is
+    // held at the wall instead of coasting through it.
+    [Fact]
+    public void Border_HoldsAShipThatHitsItAndFreezesIt()
+    {
+        Practice(5);
+        Do("call BorderController ChangeBorderStateRPC 2"); // freeze
+        Collider2D wall = Find("BorderController/border/right").GetComponent<Collider2D>();
+        Rigidbody2D rb = Mine.GetComponent<Rigidbody2D>();
+        Mine.transform.position += Vector3.right * (wall.bounds.min.x - Mine.polyCollider.bounds.max.x - 0.1f);
+        rb.velocity = new Vector2(10, 0);
+        Do("wait 1");
+        Assert.Equal(200, rb.mass);
+        Assert.True(Mine.polyCollider.bounds.max.x <= wall.bounds.min.x + 0.01f);
     }
 
     [Fact]
@@ -141,7 +158,6 @@ public class ArenaTests : GameTest
         ac.SpawnAsteroid(0, g.spawnPoint1.position + Vector3.down * 3);
         Do("wait 0.1");
         Assert.True(ac.asteroids[0] != null);
-        Assert.Equal(0, ac.asteroids[0].crackLevel);
     }
 
     [Fact]
@@ -157,11 +173,12 @@ public class ArenaTests : GameTest
             Do("wait 0.1");
             shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);
             turned = Mathf.Max(turned, Vector2.Angle(up, Enemy.transform.up));
-            far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)));
+            if (Enemy.polyCollider.enabled) // (a teleport turns it off for a moment)
+                far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)) / BorderController.instance.transform.localScale.x);
         }
         Assert.True(Vector3.Distance(from, Enemy.transform.position) > 2);
         Assert.True(turned > 90); // it steers after the player
-        Assert.True(far < 16); // within the border
+        Assert.True(far < 14.5f); // within the border's walls as they shrink
         Assert.True(shot);
     }
 

@@ -172,7 +172,7 @@ public class MatchTests : GameTest
         Assert.Equal(Mine.shipData.id, GamePlayerController.instance.battleResult.winning_ships[0]);
         Assert.NotNull(GameObject.Find("Big Bang(Clone)"));
 
-        Do("wait 8.5"); // the next round's ship before "Go!", when a power-up may take HP
+        Do("wait 8.5"); // the next round's ship, seen before "Go!" (after it, a power-up may take HP)
         Assert.NotNull(Enemy.ship);
         Assert.Equal(Enemy.shipData.max_hp, Enemy.shipData.hp);
         Do("wait 0.5");
@@ -251,7 +251,7 @@ public class MatchTests : GameTest
         Assert.Equal(rank, GamePlayerController.instance.playerData.rank);
         int expected = Mathf.RoundToInt(LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * scale);
         Assert.Equal(expected, Enemy.shipData.max_hp);
-        Assert.Equal(expected + "/" + expected, Label("InGameHud/playerHuds/enemyHp/label"));
+        Assert.EndsWith("/" + expected, Label("InGameHud/playerHuds/enemyHp/label")); // a power-up may take HP from "Go!" on
     }
 
     // Fleet slots 0..2 are saved as ShipID_1..3 (-1: empty) and read back on the next start.

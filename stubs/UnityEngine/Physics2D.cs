@@ -279,13 +279,14 @@ namespace UnityEngine
             depth = ds[k];
             return k < 2 ? new Vector2(k == 0 ? 1 : -1, 0) : new Vector2(0, k == 2 ? 1 : -1);
         }
-        // However fast the step: a body that started it in contact moves only along or away from the wall,
-        // any other stops where it meets the wall.
-        static void Sweep(Collider2D body, Collider2D wall, Vector2 from)
+        // However fast the step: a body that started it in contact moves only along or away from the wall (first pass),
+        // any other stops where it meets the wall (second pass, on what is left of the step).
+        static void Sweep(Collider2D body, Collider2D wall, Vector2 from, bool touching)
         {
             var rb = body.attachedRigidbody; Vector2 d = rb.position - from;
             Bounds b = body.bounds, w = wall.bounds, start = new Bounds(b.center - (Vector3)d, b.size);
-            if (Overlaps(start, w))
+            if (Overlaps(start, w) != touching) return;
+            if (touching)
             {
                 var n = Out(start, w, out _);
                 rb.position -= n * Math.Min(0f, Vector2.Dot(d, n));
@@ -324,9 +325,10 @@ namespace UnityEngine
                 if (rb != null && rb.gameObject.activeInHierarchy) { from[rb] = rb.position; rb.Step(step); }
 
             var live = Array.FindAll(Object.FindObjectsOfType<Collider2D>(), c => c.Live);
-            foreach (var c in live)
-                foreach (var w in live)
-                    if (Holds(c, w)) Sweep(c, w, from[c.attachedRigidbody]);
+            foreach (bool touching in new[] { true, false })
+                foreach (var c in live)
+                    foreach (var w in live)
+                        if (Holds(c, w)) Sweep(c, w, from[c.attachedRigidbody], touching);
             var cols = new List<(Collider2D c, Bounds b, Rigidbody2D rb)>();
             foreach (var c in live) cols.Add((c, c.bounds, c.attachedRigidbody));
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
