@@ -113,7 +113,8 @@ public class ArenaTests : GameTest
         Assert.Equal(Vector3.one, BorderController.instance.transform.localScale);
         MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
         Do("wait 3");
-        // Neither ship dies (shots, the border's fire, power-ups): the round runs its whole time.
+        // Neither ship dies (shots, the border's fire) and no power-up (a fifth of the HP) spawns: the round runs its whole time.
+        GamePowerUpController.instance.StopAllCoroutines();
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
         foreach (float at in new[] { 10f, 30f, 49f, 70f })
         {
@@ -132,6 +133,7 @@ public class ArenaTests : GameTest
         Do("call BorderController ChangeBorderStateRPC 2"); // freeze
         Collider2D wall = Find("BorderController/border/right").GetComponent<Collider2D>();
         Rigidbody2D rb = Mine.GetComponent<Rigidbody2D>();
+        foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false); // none in the way
         Mine.transform.position += Vector3.right * (wall.bounds.min.x - Mine.polyCollider.bounds.max.x - 0.1f);
         rb.velocity = new Vector2(10, 0);
         Do("wait 1");
