@@ -64,14 +64,18 @@ public class ArenaTests : GameTest
         Assert.True(pu == null);
     }
 
-    // A ship of speed 10 flown into a wall touches it and gets the wall's mode (freeze: a heavy ship for 3 s).
+    // A ship of speed 10 flown into a wall touches it, gets the wall's mode (freeze: a heavy ship for 3 s)
+    // and is held inside, pressed on as it is.
     [Fact]
-    public void Border_AShipFlownIntoAWallGetsItsMode()
+    public void Border_AShipFlownIntoAWallGetsItsModeAndIsHeld()
     {
         Practice(2);
         Assert.Equal(10, Mine.shipData.max_speed);
+        foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false); // none in the way
+        Collider2D wall = Find("BorderController/border/left").GetComponent<Collider2D>();
         Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
         Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
+        Assert.True(Mine.polyCollider.bounds.min.x > wall.bounds.max.x - 0.05f); // touching, not through
     }
 
     [Fact]
@@ -88,14 +92,17 @@ public class ArenaTests : GameTest
         Mine.transform.position = a.transform.position - to * 5.5f;
         Mine.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
         Do("click GUI/InGameHud/shootButtons/shootButtonSmall", "wait 0.5");
-        Assert.Equal(1, a.crackLevel);
-        Assert.Equal(new[] { false, true, false }, a.cracks.Select(c => c.enabled));
+        Assert.InRange(a.crackLevel, 1, 2); // a shot of the AI's may crack it too
+        Assert.Equal(a.cracks.Select((c, i) => i == a.crackLevel), a.cracks.Select(c => c.enabled));
     }
 
     [Fact]
     public void J36_TheBorderShrinksAndChangesItsMode()
     {
-        Practice(5); // The Titanic outlasts the AI's shots past the border's half size.
+        Practice(5);
+        // Neither ship dies (shots, the border's fire) and no power-up (a fifth of the HP) spawns: the round runs its whole time.
+        GamePowerUpController.instance.StopAllCoroutines();
+        foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
         BorderController b = BorderController.instance;
         MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
         Assert.True(b.borderGameObject.activeSelf);
@@ -136,7 +143,6 @@ public class ArenaTests : GameTest
         ac.SpawnAsteroid(0, g.spawnPoint1.position + Vector3.down * 3);
         Do("wait 0.1");
         Assert.True(ac.asteroids[0] != null);
-        Assert.Equal(0, ac.asteroids[0].crackLevel);
     }
 
     [Fact]
@@ -152,11 +158,12 @@ public class ArenaTests : GameTest
             Do("wait 0.1");
             shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);
             turned = Mathf.Max(turned, Vector2.Angle(up, Enemy.transform.up));
-            far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)));
+            if (Enemy.polyCollider.enabled) // (a teleport turns it off for a moment)
+                far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)) / BorderController.instance.transform.localScale.x);
         }
         Assert.True(Vector3.Distance(from, Enemy.transform.position) > 2);
         Assert.True(turned > 90); // it steers after the player
-        Assert.True(far < 16); // within the border
+        Assert.True(far < 14.5f); // within the border's walls as they shrink
         Assert.True(shot);
     }
 

@@ -175,10 +175,11 @@ public class MatchTests : GameTest
         Assert.Equal(Mine.shipData.id, GamePlayerController.instance.battleResult.winning_ships[0]);
         Assert.NotNull(GameObject.Find("Big Bang(Clone)"));
 
-        Do("wait 9");
-        Assert.Equal("Go!", Comment);
+        Do("wait 8.5"); // the next round's ship, seen before "Go!" (after it, a power-up may take HP)
         Assert.NotNull(Enemy.ship);
         Assert.Equal(Enemy.shipData.max_hp, Enemy.shipData.hp);
+        Do("wait 0.5");
+        Assert.Equal("Go!", Comment);
     }
 
     // Three deaths of one side end the match; hits between rounds (the countdown) don't count.
@@ -237,7 +238,7 @@ public class MatchTests : GameTest
         Assert.Equal(2400, GamePlayerController.instance.playerData.rank);
         int expected = LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * 16;
         Assert.Equal(expected, Enemy.shipData.max_hp);
-        Assert.Equal(expected + "/" + expected, Label("InGameHud/playerHuds/enemyHp/label"));
+        Assert.EndsWith("/" + expected, Label("InGameHud/playerHuds/enemyHp/label")); // a power-up may take HP from "Go!" on
     }
 
     // Fleet slots 0..2 are saved as ShipID_1..3 (-1: empty) and read back on the next start.
