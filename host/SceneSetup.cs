@@ -706,7 +706,7 @@ public static class SceneSetup
         p.projectileData = new ProjectileData { id = id };
         p.AiPressRandomRange = new Vector2(1, 3);
         A<Rigidbody2D>(n);
-        if (O(n).GetComponent<Collider2D>() == null) A<CircleCollider2D>(n).radius = 0.3f;
+        if (O(n).GetComponent<Collider2D>() == null && !(p is ProjectileSpeedBoost)) A<CircleCollider2D>(n).radius = 0.3f; // the boost rides on its ship, with no outline of its own
         p.renderers = new Renderer[] { A<SpriteRenderer>(n) };
         return p;
     }

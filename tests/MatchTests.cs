@@ -144,6 +144,7 @@ public class MatchTests : GameTest
                 Enemy.transform.position = Mine.transform.position + ahead;
                 Do("wait 0.02");
                 if (i == 0 && shot) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 3; // a gun's bullets leave from its first shot
+                if (i == 50 && shot is ProjectileClusterBomb) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 5; // the bomb bursts here: its bomblets fly out to the trainer
                 if (i == 45) held = Mine.isShielded || d.max_speed > speed || Mine.ship.GetComponentInChildren<SpriteRenderer>().color.a == 0.5f;
                 if (i == 50) Do("release " + button);
             }

@@ -106,6 +106,16 @@ namespace UnityEngine
                 return b;
             }
         }
+        // Whether a world point lies inside the outline (even-odd rule over its points).
+        internal bool Contains(Vector2 p)
+        {
+            var w = new List<Vector2>();
+            foreach (var q in LocalPoints()) w.Add(transform.TransformPoint(q));
+            bool inside = false;
+            for (int i = 0, j = w.Count - 1; i < w.Count; j = i++)
+                if ((w[i].y > p.y) != (w[j].y > p.y) && p.x < w[i].x + (p.y - w[i].y) * (w[j].x - w[i].x) / (w[j].y - w[i].y)) inside = !inside;
+            return inside;
+        }
         internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
     }
 
@@ -225,6 +235,7 @@ namespace UnityEngine
             foreach (var c in Colliders(layerMask))
             {
                 var b = c.bounds;
+                if (radius == 0f && c.Contains(origin)) continue; // the project's "Queries Start In Colliders" is off: a ray or line misses the collider it starts in
                 if (!RayBox(origin, dir, Grow(b, radius), distance, out float d, out Vector2 n) || d >= bestDist) continue;
                 var centroid = origin + dir * d;
                 var pt = (Vector2)b.ClosestPoint(centroid);
