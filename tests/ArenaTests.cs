@@ -71,7 +71,7 @@ public class ArenaTests : GameTest
     {
         Practice(2);
         Assert.Equal(10, Mine.shipData.max_speed);
-        foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false); // none in the way
+        ClearArena();
         Collider2D wall = Find("BorderController/border/left").GetComponent<Collider2D>();
         Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
         Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
@@ -101,7 +101,7 @@ public class ArenaTests : GameTest
     {
         Practice(5);
         // Neither ship dies (shots, the border's fire) and no power-up (a fifth of the HP) spawns: the round runs its whole time.
-        GamePowerUpController.instance.StopAllCoroutines();
+        ClearArena();
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
         BorderController b = BorderController.instance;
         MatchSettings m = GameController.instance.photonConnectionController.matchSettings;

@@ -60,5 +60,12 @@ public abstract class GameTest : IDisposable
         return name;
     }
 
+    // An arena left to the two ships: no asteroid in the way, no power-up to come.
+    protected static void ClearArena()
+    {
+        foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false);
+        GamePowerUpController.instance.StopAllCoroutines();
+    }
+
     public void Dispose() => File.Delete(PrefsFile);
 }

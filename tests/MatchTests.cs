@@ -127,6 +127,7 @@ public class MatchTests : GameTest
     public void J30_EachShipsTwoProjectileTypesDoWhatTheirClassesDo(int ship)
     {
         Practice(ship);
+        ClearArena();
         Assert.Equal(ship, Mine.shipData.id);
         foreach (string button in new[] { "shootButtonSmall", "shootButtonBig" })
         {
@@ -135,6 +136,7 @@ public class MatchTests : GameTest
             float enemyHp = Enemy.shipData.hp, hp = d.hp = d.max_hp / 2f, speed = d.max_speed;
             Vector3 at = Mine.transform.position;
             bool held = false;
+            Enemy.transform.position = at + Mine.transform.up * 3; // in reach of a beam that picks its target as it fires
             Find(button).SendMessage("OnPress", true); // the host's press and click, looked at before the frame runs
             Find(button).SendMessage("OnClick");
             Projectile shot = UnityEngine.Object.FindObjectsOfType<Projectile>().First(p => p._owner == Mine && p.name == "Projectile" + index + "(Clone)");
@@ -142,6 +144,7 @@ public class MatchTests : GameTest
             for (int i = 0; i < 125; i++)
             {
                 Enemy.transform.position = Mine.transform.position + ahead;
+                Enemy.shipData.energy = 0; // the trainer fires nothing back
                 Do("wait 0.02");
                 if (i == 0 && shot) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 3; // a gun's bullets leave from its first shot
                 if (i == 50 && shot is ProjectileClusterBomb) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 5; // the bomb bursts here: its bomblets fly out to the trainer
