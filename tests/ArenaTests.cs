@@ -65,17 +65,21 @@ public class ArenaTests : GameTest
     }
 
     // A ship of speed 10 flown into a wall touches it, gets the wall's mode (freeze: a heavy ship for 3 s)
-    // and is held inside, pressed on as it is.
+    // and is held inside, pressed on as it is, also when an asteroid moves onto it from inside.
     [Fact]
     public void Border_AShipFlownIntoAWallGetsItsModeAndIsHeld()
     {
         Practice(2);
         Assert.Equal(10, Mine.shipData.max_speed);
         foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false); // none in the way
+        BorderController.instance.CancelInvoke(); // the mode stays freeze (a bounce shakes the walls)
         Collider2D wall = Find("BorderController/border/left").GetComponent<Collider2D>();
         Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
         Assert.Equal(200, Mine.GetComponent<Rigidbody2D>().mass);
         Assert.True(Mine.polyCollider.bounds.min.x > wall.bounds.max.x - 0.05f); // touching, not through
+        AsteroidController.instance.SpawnAsteroid(0, Mine.transform.position + Vector3.right);
+        Do("wait 0.1");
+        Assert.True(Mine.polyCollider.bounds.min.x > wall.bounds.max.x - 0.05f);
     }
 
     [Fact]

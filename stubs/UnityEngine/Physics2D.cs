@@ -294,12 +294,17 @@ namespace UnityEngine
             else if (RayBox(start.center, d.normalized, new Bounds(w.center, w.size + b.size), d.magnitude, out float t, out Vector2 face))
                 rb.position = from + d.normalized * t - face * (ContactOffset / 2f);
         }
-        static void Hold(Collider2D body, Collider2D wall)
+        // Moved out of one collider, a body is swept against the others, so one moved into it (an asteroid)
+        // cannot push it through a wall.
+        static void Hold(Collider2D body, Collider2D wall, Collider2D[] live)
         {
             if (!Holds(body, wall)) return;
-            var rb = body.attachedRigidbody;
+            var rb = body.attachedRigidbody; var from = rb.position;
             var n = Out(body.bounds, wall.bounds, out float depth);
             if (depth > ContactOffset) rb.position += n * (depth - ContactOffset);
+            foreach (bool touching in new[] { true, false })
+                foreach (var w in live)
+                    if (w != wall && Holds(body, w)) Sweep(body, w, from, touching);
             rb.velocity -= n * Math.Min(0f, Vector2.Dot(rb.velocity, n));
         }
 
@@ -359,7 +364,7 @@ namespace UnityEngine
                         collisions[(a, b)] = (ca, cb);
                         Send(a, "OnCollisionEnter2D", ca); Send(b, "OnCollisionEnter2D", cb);
                     }
-                    Hold(a, b); Hold(b, a);
+                    Hold(a, b, live); Hold(b, a, live);
                 }
             }
             foreach (var kv in old)
