@@ -201,7 +201,8 @@ public class ShopTests : GameTest
     public void ShopRefusesPurchasesBeyondTheBalance()
     {
         string name = OpenShop();
-        SetBalances(name, 19, 30);
+        int credits = Find(Shop + "Card0").GetComponent<GameShopItemCard>().price - 1; // a credit short of the day's card
+        SetBalances(name, credits, 30);
         foreach (var (tile, window, msg) in new[] { ("Card0", "CardBuyShips", "Not enough credits."), ("Crate1", "CardBuyCrate", "Not enough crystals."), ("Credits2", "CardBuyShopItem", "Not enough crystals.") })
         {
             Do("call " + Shop + tile + " OnClickBuy", "wait 0.1");
@@ -211,7 +212,7 @@ public class ShopTests : GameTest
         }
         Do("call " + Shop + "Crate0 OnClickBuy", "wait 0.1");
         Assert.True(Active(Shop + "CardBuyCrate"));
-        Assert.Equal(19, User(name).Credits);
+        Assert.Equal(credits, User(name).Credits);
         Assert.Equal(30, User(name).Crystals);
     }
 
