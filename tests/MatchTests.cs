@@ -112,6 +112,8 @@ public class MatchTests : GameTest
     public void J29_TheJoystickTurnsAndFliesTheShip()
     {
         Practice();
+        ClearArena(); // no asteroid to stop the ship on its way up
+        BorderController.instance.CancelInvoke(); // the ship stops at the top wall: a border turned to Bounce would kick it back
         Vector3 start = Mine.transform.position;
         Do("stick 0 1", "wait 1.5");
         Vector3 end = Mine.transform.position;
@@ -165,7 +167,10 @@ public class MatchTests : GameTest
     [Fact]
     public void J31_DamageThenADeathScoresAKillAndStartsTheNextRound()
     {
-        Practice();
+        PlayAsGuest();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
+        ClearArena(); // before the first power-up (5 s at the soonest), one the trainer could pick up after "Go!"
+        Do("wait 5");
         int max = Enemy.shipData.max_hp;
         Do("call Offline_AI GetHit 41.0");
         Assert.Equal(max - 41 + "/" + max, Label("InGameHud/playerHuds/enemyHp/label"));
