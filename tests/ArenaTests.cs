@@ -87,7 +87,10 @@ public class ArenaTests : GameTest
     {
         Practice(2);
         Assert.Equal("Big Blue", Mine.shipData.name);
-        Asteroid a = AsteroidController.instance.asteroids.First(x => x != null && x.transform.position.magnitude is > 7 and < 13);
+        ClearArena();
+        Enemy.shipData.energy = Enemy.shipData.energyRegen = 0; // the trainer holds its fire
+        AsteroidController.instance.SpawnAsteroid(0, new Vector3(0, 10));
+        Asteroid a = AsteroidController.instance.asteroids[0];
         Assert.Equal(0, a.crackLevel);
         Assert.True(a.cracks[0].enabled);
         // The player's ship, inside the border and turned towards the asteroid, fires: its model is
@@ -96,7 +99,7 @@ public class ArenaTests : GameTest
         Mine.transform.position = a.transform.position - to * 5.5f;
         Mine.transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(to.y, to.x) * Mathf.Rad2Deg - 90);
         Do("click GUI/InGameHud/shootButtons/shootButtonSmall", "wait 0.5");
-        Assert.InRange(a.crackLevel, 1, 2); // a shot of the AI's may crack it too
+        Assert.Equal(1, a.crackLevel);
         Assert.Equal(a.cracks.Select((c, i) => i == a.crackLevel), a.cracks.Select(c => c.enabled));
     }
 
@@ -198,7 +201,13 @@ public class ArenaTests : GameTest
             Assert.Equal(Mathf.Lerp(size, Mathf.Clamp(cam.distance, 3, 18), 0.02f), cam.mainCamera.orthographicSize, 0.001f);
         }
         // A hit shakes the camera while the ship flies; within a second after the shake it is back on the ship.
-        Enemy.shipData.energy = Enemy.shipData.energyRegen = 0; // the trainer holds its fire
+        // Nothing else hits it: no asteroid or power-up (a damage one is a hit), the trainer holds its fire and its shots are gone,
+        // and the ship flies from its spawn point, clear of the right wall.
+        ClearArena();
+        foreach (GamePowerUp pu in GamePowerUpController.instance.activePowerUps.Values) pu.gameObject.SetActive(false);
+        Enemy.shipData.energy = Enemy.shipData.energyRegen = 0;
+        foreach (Projectile p in UnityEngine.Object.FindObjectsOfType<Projectile>()) UnityEngine.Object.Destroy(p.gameObject);
+        Mine.transform.position = GameController.instance.spawnPoint1.position;
         Do("wait 1", "stick 1 0", "call PlayerShip1 GetHit 1.0", "wait 0.5", "stick 0 0", "wait 1");
         Assert.True(Vector2.Distance(cam.mainCamera.transform.position, Mine.transform.position) < 0.05f);
     }
