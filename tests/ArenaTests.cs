@@ -201,10 +201,10 @@ public class ArenaTests : GameTest
             Assert.Equal(Mathf.Lerp(size, Mathf.Clamp(cam.distance, 3, 18), 0.02f), cam.mainCamera.orthographicSize, 0.001f);
         }
         // A hit shakes the camera while the ship flies; within a second after the shake it is back on the ship.
-        // Nothing else hits it: no asteroid or power-up (a damage one is a hit), the trainer holds its fire and its shots are gone,
-        // and the ship flies from its spawn point, clear of the right wall.
+        // Nothing else hits it: no asteroid or power-up (a damage one is a hit), the trainer stays still and holds its fire,
+        // its shots are gone, and the ship flies from its spawn point, clear of the right wall.
         ClearArena();
-        foreach (GamePowerUp pu in GamePowerUpController.instance.activePowerUps.Values) pu.gameObject.SetActive(false);
+        Enemy.GetComponent<AIMovement>().enabled = false;
         Enemy.shipData.energy = Enemy.shipData.energyRegen = 0;
         foreach (Projectile p in UnityEngine.Object.FindObjectsOfType<Projectile>()) UnityEngine.Object.Destroy(p.gameObject);
         Mine.transform.position = GameController.instance.spawnPoint1.position;

@@ -60,10 +60,11 @@ public abstract class GameTest : IDisposable
         return name;
     }
 
-    // An arena left to the two ships: no asteroid in the way, no power-up to come.
+    // An arena left to the two ships: no asteroid in the way, no power-up there or to come.
     protected static void ClearArena()
     {
         foreach (Asteroid a in AsteroidController.instance.asteroids.Where(a => a != null)) a.gameObject.SetActive(false);
+        foreach (GamePowerUp pu in GamePowerUpController.instance.activePowerUps.Values) pu.gameObject.SetActive(false);
         GamePowerUpController.instance.StopAllCoroutines();
     }
 
