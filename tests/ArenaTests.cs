@@ -69,9 +69,8 @@ public class ArenaTests : GameTest
     [Fact]
     public void Border_AShipFlownIntoAWallGetsItsModeAndIsHeld()
     {
-        Practice(2);
+        Practice(2, clear: true);
         Assert.Equal(10, Mine.shipData.max_speed);
-        ClearArena();
         BorderController.instance.CancelInvoke(); // the mode stays freeze (a bounce shakes the walls)
         Collider2D wall = Find("BorderController/border/left").GetComponent<Collider2D>();
         Do("call BorderController ChangeBorderStateRPC 2", "stick -1 0", "wait 2.5");
@@ -85,9 +84,8 @@ public class ArenaTests : GameTest
     [Fact]
     public void J35_AShotAtAnAsteroidCracksIt()
     {
-        Practice(2);
+        Practice(2, clear: true);
         Assert.Equal("Big Blue", Mine.shipData.name);
-        ClearArena();
         Enemy.shipData.energy = Enemy.shipData.energyRegen = 0; // the trainer holds its fire
         AsteroidController.instance.SpawnAsteroid(0, new Vector3(0, 10));
         Asteroid a = AsteroidController.instance.asteroids[0];
@@ -106,9 +104,8 @@ public class ArenaTests : GameTest
     [Fact]
     public void J36_TheBorderShrinksAndChangesItsMode()
     {
-        Practice(5);
         // Neither ship dies (shots, the border's fire) and no power-up (a fifth of the HP) spawns: the round runs its whole time.
-        ClearArena();
+        Practice(5, clear: true);
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
         BorderController b = BorderController.instance;
         MatchSettings m = GameController.instance.photonConnectionController.matchSettings;
@@ -177,7 +174,7 @@ public class ArenaTests : GameTest
     [Fact]
     public void J39_TheCameraFollowsTheShipAndTheHudShowsTheMatch()
     {
-        string name = Practice();
+        string name = Practice(clear: true); // no bonus power-up to give the trainer back its energy regen in the flight below
         Do("wait 5");
         Assert.Equal(name, Label("playerHuds/playerName"));
         Assert.Equal("Trainer", Label("playerHuds/opponentName"));
@@ -201,9 +198,8 @@ public class ArenaTests : GameTest
             Assert.Equal(Mathf.Lerp(size, Mathf.Clamp(cam.distance, 3, 18), 0.02f), cam.mainCamera.orthographicSize, 0.001f);
         }
         // A hit shakes the camera while the ship flies; within a second after the shake it is back on the ship.
-        // Nothing else hits it: no asteroid or power-up (a damage one is a hit), the trainer stays still and holds its fire,
+        // Nothing else hits it: no asteroid or power-up (cleared at the start; a damage one is a hit), the trainer stays still and holds its fire,
         // its shots are gone, and the ship flies from its spawn point, clear of the right wall.
-        ClearArena();
         Enemy.GetComponent<AIMovement>().enabled = false;
         Enemy.shipData.energy = Enemy.shipData.energyRegen = 0;
         foreach (Projectile p in UnityEngine.Object.FindObjectsOfType<Projectile>()) UnityEngine.Object.Destroy(p.gameObject);

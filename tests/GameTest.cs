@@ -50,11 +50,14 @@ public abstract class GameTest : IDisposable
     protected static GameShipController Enemy => GamePlayerController.instance.enemyShipController;
 
     // J26's path into a practice match, with the ship chosen in the fleet menu during the
-    // countdown (else a random one); waits until the countdown is over ("Go!").
-    protected string Practice(int ship = -1)
+    // countdown (else a random one); waits until the countdown is over ("Go!"). With clear, the
+    // arena is cleared before the first power-up (5 s at the soonest): a bonus one changes a
+    // ship's speeds and regen for 5 s.
+    protected string Practice(int ship = -1, bool clear = false)
     {
         string name = PlayAsGuest();
         Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
+        if (clear) ClearArena();
         if (ship >= 0) Do("click GUI/FleetMenu/child/Ships/Ship" + ship); // 2: Big Blue (plain shots), 5: The Titanic (500 HP)
         Do("wait 5");
         return name;

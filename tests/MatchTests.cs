@@ -111,8 +111,7 @@ public class MatchTests : GameTest
     [Fact]
     public void J29_TheJoystickTurnsAndFliesTheShip()
     {
-        Practice();
-        ClearArena(); // no asteroid to stop the ship on its way up
+        Practice(clear: true); // no asteroid to stop the ship on its way up
         BorderController.instance.CancelInvoke(); // the ship stops at the top wall: a border turned to Bounce would kick it back
         Vector3 start = Mine.transform.position;
         Do("stick 0 1", "wait 1.5");
@@ -128,14 +127,14 @@ public class MatchTests : GameTest
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4), InlineData(5), InlineData(6), InlineData(7), InlineData(8)]
     public void J30_EachShipsTwoProjectileTypesDoWhatTheirClassesDo(int ship)
     {
-        Practice(ship);
-        ClearArena();
+        Practice(ship, clear: true);
         Assert.Equal(ship, Mine.shipData.id);
         foreach (string button in new[] { "shootButtonSmall", "shootButtonBig" })
         {
             ShipData d = Mine.shipData;
             int index = button == "shootButtonSmall" ? d.projectile_small_index : d.projectile_big_index;
-            float enemyHp = Enemy.shipData.hp, hp = d.hp = d.max_hp / 2f, speed = d.max_speed;
+            // The trainer starts each shot at full HP: its regen would hide a small hit.
+            float enemyHp = Enemy.shipData.hp = Enemy.shipData.max_hp, hp = d.hp = d.max_hp / 2f, speed = d.max_speed;
             Vector3 at = Mine.transform.position;
             bool held = false;
             Enemy.transform.position = at + Mine.transform.up * 3; // in reach of a beam that picks its target as it fires
@@ -167,10 +166,7 @@ public class MatchTests : GameTest
     [Fact]
     public void J31_DamageThenADeathScoresAKillAndStartsTheNextRound()
     {
-        PlayAsGuest();
-        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 3");
-        ClearArena(); // before the first power-up (5 s at the soonest), one the trainer could pick up after "Go!"
-        Do("wait 5");
+        Practice(clear: true); // no power-up for the trainer to pick up after "Go!"
         int max = Enemy.shipData.max_hp;
         Do("call Offline_AI GetHit 41.0");
         Assert.Equal(max - 41 + "/" + max, Label("InGameHud/playerHuds/enemyHp/label"));
