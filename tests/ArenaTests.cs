@@ -38,16 +38,21 @@ public class ArenaTests : GameTest
     public void J34_APowerUpTouchedByThePlayersShipIsPickedUp()
     {
         Practice();
+        foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000; // no death starts a new round
         var active = GamePowerUpController.instance.activePowerUps;
         for (int i = 0; i < 20 && active.Count == 0; i++) Do("wait 1");
         GamePowerUp pu = active.Values.First();
+        Vector3 at = pu.transform.position;
+        Enemy.GetComponent<AIMovement>().enabled = false; // the trainer, parked 8 away on each axis, can't take it first
+        Enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Enemy.transform.position = new Vector3(at.x > 0 ? -8 : 8, at.y > 0 ? -8 : 8);
         Assert.Equal("powerUpsParent", pu.transform.parent.name);
         float angle = pu.transform.eulerAngles.z;
         Do("wait 0.1");
         Assert.NotEqual(angle, pu.transform.eulerAngles.z); // it spins
         ShipData d = Mine.shipData;
         float hp = d.hp = d.max_hp / 2f, energy = d.energy = d.max_energy / 2f, acc = d.acceleration_speed;
-        Mine.transform.position = pu.transform.position;
+        Mine.transform.position = at;
         Do("wait 0.1");
         Assert.DoesNotContain(pu, active.Values);
         Assert.False(pu.triggerCollider.enabled);
@@ -152,22 +157,31 @@ public class ArenaTests : GameTest
     [Fact]
     public void J38_TheAIOpponentFliesAndShootsThePlayer()
     {
-        Practice();
+        Practice(clear: true);
+        foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000; // no death starts a new round
         Assert.True(Enemy.isAI && Enemy.ship != null && Enemy.GetComponent<AIMovement>().enabled);
         Vector3 from = Enemy.transform.position, up = Enemy.transform.up;
-        bool shot = false;
-        float turned = 0, far = 0;
+        float turned = 0, far = 0, flown = 0;
         for (int i = 0; i < 150; i++)
         {
             Do("wait 0.1");
-            shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);
+            flown = Mathf.Max(flown, Vector3.Distance(from, Enemy.transform.position)); // (it circles the player: where it ends is by chance)
             turned = Mathf.Max(turned, Vector2.Angle(up, Enemy.transform.up));
             if (Enemy.polyCollider.enabled) // (a teleport turns it off for a moment)
                 far = Mathf.Max(far, Mathf.Max(Mathf.Abs(Enemy.transform.position.x), Mathf.Abs(Enemy.transform.position.y)) / BorderController.instance.transform.localScale.x);
         }
-        Assert.True(Vector3.Distance(from, Enemy.transform.position) > 2);
+        Assert.True(flown > 2);
         Assert.True(turned > 90); // it steers after the player
         Assert.True(far < 14.5f); // within the border's walls as they shrink
+        // Held in its line, in reach of every trainer's small shot, the player is shot at within a second.
+        bool shot = false;
+        for (int i = 0; i < 50; i++)
+        {
+            Enemy.transform.position = Vector3.zero;
+            Mine.transform.position = Enemy.transform.up * 4;
+            Do("wait 0.02");
+            shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);
+        }
         Assert.True(shot);
     }
 

@@ -216,10 +216,12 @@ public class MatchTests : GameTest
     [Fact]
     public void J32_ARankedLossIsReportedAndShowsTheNewRank()
     {
-        // The Battle button; nobody joins, so a ranked bot plays; the countdown ends at 47 s.
+        // The Battle button; nobody joins, so a ranked bot plays after 32 to 38 s; its countdown ends by 47 s.
+        // The first death comes after "Go!" too: the bot could kill the player in a longer fight.
         string me = PlayAsGuest();
         Server.Rooms.Clear();
-        Do("call GameController ConnectToGame", "wait 47");
+        Do("call GameController ConnectToGame");
+        for (int i = 0; i < 94 && Comment != "Go!"; i++) Do("wait 0.5");
         Assert.Equal(1000, User(me).Rank);
         // Each death comes 1.5 s after "Go!": "Go!" is cleared 1 s after it shows, and would wipe a result shown sooner.
         for (int round = 1; round <= 3; round++) Do("wait 1.5", "call PlayerShip1 GetHit 1e4", "wait 9.5");
