@@ -178,6 +178,7 @@ public class ArenaTests : GameTest
         for (int i = 0; i < 50; i++)
         {
             Enemy.transform.position = Vector3.zero;
+            Enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero; // (a wall's bounce can leave it hundreds of units a second)
             Mine.transform.position = Enemy.transform.up * 4;
             Do("wait 0.02");
             shot |= UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p._owner == Enemy);

@@ -145,6 +145,7 @@ public class MatchTests : GameTest
             for (int i = 0; i < 125; i++)
             {
                 Enemy.transform.position = Mine.transform.position + ahead;
+                Enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero; // held: a wall's bounce could carry it out of a beam's reach in a frame
                 Enemy.shipData.energy = 0; // the trainer fires nothing back
                 Do("wait 0.02");
                 if (i == 0 && shot) ahead = shot.transform.position - Mine.transform.position + Mine.transform.up * 3; // a gun's bullets leave from its first shot
