@@ -235,8 +235,8 @@ namespace UnityEngine
             foreach (var c in Colliders(layerMask))
             {
                 var b = c.bounds;
-                if (radius == 0f && c.Contains(origin)) continue; // the project's "Queries Start In Colliders" is off: a ray or line misses the collider it starts in
                 if (!RayBox(origin, dir, Grow(b, radius), distance, out float d, out Vector2 n) || d >= bestDist) continue;
+                if (radius == 0f && c.Contains(origin)) continue; // the project's "Queries Start In Colliders" is off: a ray or line misses the collider it starts in
                 var centroid = origin + dir * d;
                 var pt = (Vector2)b.ClosestPoint(centroid);
                 if (radius > 0f && (centroid - pt).sqrMagnitude > 1e-8f) n = (centroid - pt).normalized;
