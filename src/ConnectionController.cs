@@ -239,6 +239,7 @@ public class ConnectionController : Photon.MonoBehaviour
 			// F3 sets this flag to end the wait early and take the fallback path below.
 			if(breakSearchHack)
 			{
+				breakSearchHack = false;
 				break;
 			}
 			
@@ -258,11 +259,11 @@ public class ConnectionController : Photon.MonoBehaviour
 		PhotonNetwork.LeaveRoom();
 		PhotonNetwork.Disconnect();
 		
-		// Power users search again; everyone else gets a random opponent name and a practice match
-		// against the AI.
+		// Power users connect and search again; everyone else gets a random opponent name and a
+		// practice match against the AI.
 		if(GamePlayerController.instance.playerData.isPowerUser)
 		{
-			OnConnectedToMaster();
+			Connect();
 		}
 		else
 		{			

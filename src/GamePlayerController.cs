@@ -45,7 +45,7 @@ public class GamePlayerController : MonoSingleton<GamePlayerController> {
             {
                 PlayerPrefs.SetInt("1D Retention", 1);
                 AnalyticsController.instance.Day1Retention();
-            }else if(!PlayerPrefs.HasKey("7D Retention") && days > 1)
+            }else if(!PlayerPrefs.HasKey("7D Retention") && days > 7)
             {
                 PlayerPrefs.SetInt("7D Retention", 1);
                 AnalyticsController.instance.Day7Retention();

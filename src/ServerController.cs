@@ -216,7 +216,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 		print ("NPBinding.GameServices.LocalUser.Identifier="+NPBinding.GameServices.LocalUser.Identifier);
 		// create get request string
-		url += playerData.useGoogle ? "?goog_token="+NPBinding.GameServices.LocalUser.Identifier + secret : "?username=" + playerData.userName + "&password=" + playerData.password+secret;
+		url += playerData.useGoogle ? "?goog_token="+NPBinding.GameServices.LocalUser.Identifier + secret : "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret;
 
 		print(url.Split('?')[0]);
 
@@ -366,7 +366,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + getRankEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 		WWW www = new WWW (url);
 		yield return www;
@@ -408,7 +408,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + getUserDataEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 		GUIController.instance.ShowLoading (true);
 		WWW www = new WWW (url);
@@ -421,6 +421,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		
 		if (status == false) {
 			print ("connection failed");
+			GUIController.instance.ShowLoading(false);
 			yield break;
 		}
 
@@ -519,17 +520,17 @@ public class ServerController : MonoSingleton<ServerController> {
 			
 			string typeString=gameCardsArray[i]["type"].Value;
 			GameCardData.Type type=GameCardData.Type.Spaceship;
-			switch(typeString){
+			switch(typeString.ToLower()){
 				case "spaceship":
 					type=GameCardData.Type.Spaceship;
 				break;
-				case "Ability":
+				case "ability":
 					type=GameCardData.Type.Ability;
 				break;
-				case "Passive":
+				case "passive":
 					type=GameCardData.Type.Passive;
 				break;
-				case "Currency":
+				case "currency":
 					type=GameCardData.Type.Currency;
 				break;
 			}
@@ -589,7 +590,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		//query for ships
 		url = baseUrl + getFleetEdge;
 
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 		www = new WWW (url);
 		yield return www;
@@ -607,7 +608,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		//query for projectiles
 		url = baseUrl + getProjectilesEdge;
 		
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 		
 		www = new WWW (url);
 		yield return www;
@@ -617,9 +618,11 @@ public class ServerController : MonoSingleton<ServerController> {
 		if (www.text == string.Empty) {
 			GUIController.instance.commentText.text+="\nLogin Failed.";
 			print ("returned string is empty");
+			GUIController.instance.ShowLoading(false);
 			yield break;
 		}
 
+		int CreditsToCrystals = N["msgs"]["data"]["game_settings"]["settings"]["CreditsToCrystals"].AsInt;
 		N = JSON.Parse (www.text);
 
 		//copy ips from local ship database
@@ -658,7 +661,6 @@ public class ServerController : MonoSingleton<ServerController> {
 			localProjectile.cooldown = serverProjectile.cooldown;
 		}
 
-		int CreditsToCrystals = N["msgs"]["data"]["game_settings"]["settings"]["CreditsToCrystals"].AsInt;
 		PlayerPrefs.SetInt("CreditsToCrystals",CreditsToCrystals);
 
 
@@ -690,7 +692,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		
 		if (status == true) {
 			string name = N["msgs"]["username"].Value;
-			Register(name,"1234",name+"@players.example");
+			Register(name,Guid.NewGuid().ToString("N"),name+"@players.example");
 			PlayerPrefs.SetInt("IsRegistered",0);// this will prevent showing login window. maybe its not needed
 		} else {
 			print ("couldnt get randome username");
@@ -720,11 +722,12 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + registerEdge;
 
 		if (google_token == string.Empty) {
-			url += "?username=" + playerData.userName + "&password=" + playerData.password + "&email=" + playerData.email + secret;
+			url += "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + "&email=" + WWW.EscapeURL(playerData.email) + secret;
 		} else {
 
 
 			//load external tokens, server has been setup to contact google servers for identity
+			bool credentialsAnswered = false;
 			try
 			{
 				print("trying LoadExternalAuthenticationCredentials");
@@ -736,7 +739,7 @@ public class ServerController : MonoSingleton<ServerController> {
 					}
 					else
 						print (_error);
-					
+					credentialsAnswered = true;
 					
 				});
 				
@@ -744,13 +747,16 @@ public class ServerController : MonoSingleton<ServerController> {
 			catch(Exception e)
 			{
 				Debug.LogError("Error in LoadExternalAuthenticationCredentials: " + e.ToString());
+				credentialsAnswered = true;
 			}
+			while (!credentialsAnswered)
+				yield return null;
 
 
 
 
 			playerData.userName = NPBinding.GameServices.LocalUser.Name;
-			url += "?username=" + playerData.userName + "&goog_token=" + google_token + "&password=" + playerData.password + "&email=" + playerData.email + secret;
+			url += "?username=" + WWW.EscapeURL(playerData.userName) + "&goog_token=" + google_token + "&password=" + WWW.EscapeURL(playerData.password) + "&email=" + WWW.EscapeURL(playerData.email) + secret;
 		}
 
 
@@ -852,10 +858,10 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + reportStartEdge;
 		
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 	
 
-		url += "&opponent=" + opponent + "&type=game_start&game_id=" + gameID;
+		url += "&opponent=" + WWW.EscapeURL(opponent) + "&type=game_start&game_id=" + gameID;
 		
 		WWW www = new WWW (url);
 		yield return www;
@@ -897,11 +903,11 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + reportEndEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 
 
-		url += "&opponent=" + opponent + "&result=" + result +"&type=match_end&game_id="+gameID + "&special="+isAI;
+		url += "&opponent=" + WWW.EscapeURL(opponent) + "&result=" + result +"&type=match_end&game_id="+gameID + "&special="+isAI;
 
 		WWW www = new WWW (url);
 		yield return www;
@@ -957,9 +963,9 @@ public class ServerController : MonoSingleton<ServerController> {
 		playerData.useGoogle = PlayerPrefs.GetInt ("UseGoogleServices")==1;
 
 		string url = baseUrl + editUserDetailsEdge;
-		url += "?username=" + playerData.userName + "&password=" + playerData.password + secret;
+		url += "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret;
 
-		url += "&new_username=" + username + "&new_password=" + password + "&new_email=" + email + "&new_goog_token=" + google_token;
+		url += "&new_username=" + WWW.EscapeURL(username) + "&new_password=" + WWW.EscapeURL(password) + "&new_email=" + WWW.EscapeURL(email) + "&new_goog_token=" + google_token;
 
 		GUIController.instance.ShowLoading (true);
 		WWW www = new WWW (url);
@@ -1011,7 +1017,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + getScoresEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1061,7 +1067,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + joinQueueEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1096,9 +1102,9 @@ public class ServerController : MonoSingleton<ServerController> {
 		string url = baseUrl + reportNoRoomEdge;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
-		url += "&room_name="+room;
+		url += "&room_name="+WWW.EscapeURL(room);
 		WWW www = new WWW (url);
 		yield return www;
 		print (www.url.Split('?')[0]);
@@ -1129,7 +1135,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/" + crate_id;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 
 		
 		GUIController.instance.ShowLoading (true);
@@ -1220,7 +1226,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/" + crate_id;
 		
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password + secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password) + secret : "?goog_token="+google_token + secret;
 		
 		
 		GUIController.instance.ShowLoading (true);
@@ -1306,7 +1312,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1352,7 +1358,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/" + id;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 
@@ -1403,7 +1409,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1452,7 +1458,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 
@@ -1502,7 +1508,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/" + card_id+"/"+amount;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1552,7 +1558,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/" + _transaction.ProductIdentifier;
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1609,7 +1615,7 @@ public class ServerController : MonoSingleton<ServerController> {
 
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);
@@ -1653,7 +1659,7 @@ public class ServerController : MonoSingleton<ServerController> {
 		url +=  "/2";
 
 		string google_token = playerData.useGoogle ? NPBinding.GameServices.LocalUser.Identifier : string.Empty;
-		url += google_token == string.Empty ? "?username=" + playerData.userName + "&password=" + playerData.password+secret : "?goog_token="+google_token + secret;
+		url += google_token == string.Empty ? "?username=" + WWW.EscapeURL(playerData.userName) + "&password=" + WWW.EscapeURL(playerData.password)+secret : "?goog_token="+google_token + secret;
 
 
 		GUIController.instance.ShowLoading (true);

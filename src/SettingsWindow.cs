@@ -8,6 +8,7 @@ public class SettingsWindow : MonoBehaviour {
 
     public UISlider sliderMusic;
     public UISlider sliderSoundFX;
+    int useGoogle;
 
 	void Start () 
     {
@@ -59,7 +60,7 @@ public class SettingsWindow : MonoBehaviour {
 
         // Read before authenticating because the success callback overwrites the flag with 1; the
         // branch below needs the value from before sign-in.
-        int useGoogle = PlayerPrefs.GetInt("UseGoogleServices");
+        useGoogle = PlayerPrefs.GetInt("UseGoogleServices");
 
         // Signing out first means Authenticate always starts from a signed-out user, which lets
         // the player pick a different account.
@@ -123,6 +124,9 @@ public class SettingsWindow : MonoBehaviour {
         else
         {
             print("edit user details failed");
+            // The account was not linked: the flag goes back to its value from before sign-in.
+            PlayerPrefs.SetInt("UseGoogleServices", useGoogle);
+            PlayerPrefs.Save();
         }
     }
 
@@ -150,6 +154,8 @@ public class SettingsWindow : MonoBehaviour {
         else
         {
             print("edit user details failed");
+            PlayerPrefs.SetInt("UseGoogleServices", useGoogle);
+            PlayerPrefs.Save();
         }
     }
 

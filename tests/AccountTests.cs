@@ -31,6 +31,8 @@ public class AccountTests : GameTest, IDisposable
         Assert.True(Server.Users.ContainsKey(name));
         Assert.Equal("500", Label("Header/credits"));
         Assert.Equal(name, PlayerPrefs.GetString("Username"));
+        Assert.NotEqual("1234", User(name).Password); // each guest's password is its own
+        Assert.Equal(10, PlayerPrefs.GetInt("CreditsToCrystals")); // the server's setting, from the user data
     }
 
     [Fact]
@@ -48,6 +50,7 @@ public class AccountTests : GameTest, IDisposable
     public void J3_ALaterStartLogsInAgainAndAFailedLoginOffersARetry()
     {
         string name = PlayAsGuest();
+        string password = User(name).Password;
         Start();
         Do("wait 3");
         Assert.Equal(name, Label("Header/username"));
@@ -60,7 +63,7 @@ public class AccountTests : GameTest, IDisposable
         Assert.Equal("Try Again?", Label("ConfirmationWindow/InfoLabel"));
         Assert.Equal("", Label("Header/username"));
 
-        User(name).Password = "1234";
+        User(name).Password = password;
         Do("call ConfirmationWindow OnConfirm", "wait 3");
         Assert.Equal(name, Label("Header/username"));
         Assert.True(Shown("GUI/MainMenu"));
@@ -90,11 +93,11 @@ public class AccountTests : GameTest, IDisposable
     {
         string guest = PlayAsGuest();
         string name = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        Do("click \"Register Button\"", "type usernameInput " + name, "type passwordInput pw1",
+        Do("click \"Register Button\"", "type usernameInput " + name, "type passwordInput pw&1+",
            "type emailInput " + name + "@mail.example", "call LoginWindow OnAccepRegister", "wait 3");
         Assert.Equal(name, Label("Header/username"));
         Assert.False(Server.Users.ContainsKey(guest));
-        Assert.Equal("pw1", User(name).Password);
+        Assert.Equal("pw&1+", User(name).Password);
         Assert.Equal(1, PlayerPrefs.GetInt("IsRegistered"));
         Assert.False(Shown("Register Button"));
     }
@@ -133,6 +136,20 @@ public class AccountTests : GameTest, IDisposable
         Assert.Equal(name, Label("Header/username"));
         Assert.Equal(1, PlayerPrefs.GetInt("UseGoogleServices"));
         Assert.True(Server.Users.ContainsKey(guest));
+    }
+
+    [Fact]
+    public void LinkingFailsOnATakenNameAndTheGuestStaysUnlinked()
+    {
+        string name = SignInAs("Ace");
+        Server.CreateUser(name, "secret", name + "@mail.example");
+        string guest = PlayAsGuest();
+        Do("call GUI OnSettings", "call Settings OnClickGoogleLogIn", "call ConfirmationWindow OnConfirm", "wait 1");
+        Assert.Contains("already in use", Label("GUI/commentText"));
+        Assert.Equal(0, PlayerPrefs.GetInt("UseGoogleServices"));
+        Start();
+        Do("wait 3");
+        Assert.Equal(guest, Label("Header/username"));
     }
 
     [Fact]
@@ -223,10 +240,11 @@ public class AccountTests : GameTest, IDisposable
     public void RegisterWithABlankPasswordFailsAndTheNextStartStillLogsIn()
     {
         string guest = PlayAsGuest();
+        string password = User(guest).Password;
         Do("click \"Register Button\"", "type usernameInput " + guest + "x", "type emailInput " + guest + "@mail.example",
            "call LoginWindow OnAccepRegister", "wait 3");
         Assert.Equal("Registration failed. ", Label("LoginWindow/commentLabel"));
-        Assert.Equal("1234", User(guest).Password);
+        Assert.Equal(password, User(guest).Password);
         Start();
         Do("wait 3");
         Assert.Equal(guest, Label("Header/username"));

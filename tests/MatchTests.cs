@@ -41,6 +41,21 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void RankedSearchOfAPowerUserConnectsAndQueuesAgainAfterTheWait()
+    {
+        string me = PlayAsGuest();
+        User(me).IsPowerUser = true;
+        Server.Rooms.Clear();
+        Do("call ServerController GetUserData true", "call GameController ConnectToGame", "wait 2");
+        string first = PhotonNetwork.room.name;
+        Do("wait 40");
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.Equal("", Connection.rankedBotName);
+        Assert.NotEqual(first, PhotonNetwork.room?.name);
+        Assert.Contains(Server.Rooms, r => r.Owner == me && r.Name == PhotonNetwork.room.name);
+    }
+
+    [Fact]
     public void J26_PracticeVsAIStartsAMatchAgainstTheTrainer()
     {
         string me = PlayAsGuest();

@@ -264,7 +264,8 @@ namespace GameServer
                 ["game_settings"] = new JsonObject
                 {
                     ["game_cards"] = List("cards").DeepClone(), ["rotating_cards"] = rotating,
-                    ["crates"] = List("crates").DeepClone(), ["buy_credits_for_crystals"] = List("credit_packs").DeepClone()
+                    ["crates"] = List("crates").DeepClone(), ["buy_credits_for_crystals"] = List("credit_packs").DeepClone(),
+                    ["settings"] = Data["settings"].DeepClone()
                 }
             };
         }

@@ -27,6 +27,8 @@ namespace UnityEngine
             }
             catch (Exception ex) { error = ex.GetBaseException().Message; }
         }
+
+        public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
     }
 
     public sealed class Ping
