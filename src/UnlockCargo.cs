@@ -44,11 +44,17 @@ public class UnlockCargo : MonoBehaviour
         
         if (crateData.crate_type < 10)
         {
-            // Shop crates the player cannot afford get a grey button with its collider off.
+            // Shop crates the player cannot afford get a grey button with its collider off; the
+            // others get a white button with its collider on.
             if (MonoSingleton<GamePlayerController>.instance.playerData.crystals < crateSlot.crateData.currentCostToUnlock)
             {
                 buttonImage.color = Color.grey;
                 buttonImage.GetComponent<BoxCollider>().enabled = false;
+            }
+            else
+            {
+                buttonImage.color = Color.white;
+                buttonImage.GetComponent<BoxCollider>().enabled = true;
             }
         }
 
@@ -57,9 +63,9 @@ public class UnlockCargo : MonoBehaviour
 
     public void OnClickButton()
     {
-        // An eta of 0 means the crate is ready and gets spawned; otherwise it is unlocked early,
-        // except for type 10.
-        if (crateData.eta == 0)
+        // An eta of 0 or below means the crate is ready and gets spawned; otherwise it is unlocked
+        // early, except for type 10.
+        if (crateData.eta <= 0)
         {
             MonoSingleton<MainMenuController>.instance.SpawnCrate(crateData);
         }

@@ -69,6 +69,15 @@ public class MenuTests : GameTest
         Assert.InRange(left, 6 * 3600 - 5, 6 * 3600 - 1);
         Do("wait 40");
         Assert.Equal(left - 40, Seconds(Label("CrateSlot0/botStuff/timer")), 1f);
+        // A countdown in frame steps ends a little below zero; the unlock window then opens the crate.
+        var daily = User(name).Crates.Single(c => c.Type == 10);
+        daily.OpenTime = DateTime.UtcNow.AddSeconds(2);
+        Refresh();
+        Do("wait 2");
+        daily.OpenTime = DateTime.UtcNow;
+        MainMenuController.instance.OpenUnlockCargoWindow(MainMenuController.instance.dailyCrate);
+        Do("call UnlockCargo OnClickButton", "wait 1");
+        Assert.NotNull(Reveal);
     }
 
     [Fact]
@@ -206,5 +215,10 @@ public class MenuTests : GameTest
         Assert.Contains(u.Crates, c => c.Type < 10);
         Assert.Equal(29, u.Crystals);
         Assert.Equal("Common Crate", Label("CrateSlot0/crateType"));
+        // With the crystals at hand later, the same window's button takes taps again.
+        u.Crystals = 30;
+        Refresh();
+        Do("call UnlockCargo Close", "wait 1", "click CrateSlot0", "wait 1");
+        Assert.True(Find("UnlockCargo/Button").GetComponent<BoxCollider>().enabled);
     }
 }
