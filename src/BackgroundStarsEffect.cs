@@ -33,10 +33,10 @@ public class BackgroundStarsEffect : MonoBehaviour
 
     public void ShowStars()
     {
-        for (int i = 0; i < rands.Length; i++)
+        for (int i = 0; i < rands.Length && i < stars.Length; i++)
         {
-            // Each pick avoids indices already in the array, so the ten shown stars are distinct;
-            // GetRandomStar recurses until it finds a free index.
+            // Each pick avoids indices already in the array, so the shown stars (ten, or all of
+            // them when there are fewer) are distinct; GetRandomStar recurses until it finds a free index.
             rands[i] = GetRandomStar();
         }
 
@@ -82,9 +82,8 @@ public class BackgroundStarsEffect : MonoBehaviour
     }
     int GetRandomStar()
     {
-        // Unity's integer Random.Range leaves out the max, so the last star is never picked. With
-        // fewer than eleven stars, the recursion below cannot find a free index.
-        int rand = Random.Range(0, stars.Length - 1);
+        // Unity's integer Random.Range leaves out the max, so any star up to the last can be picked.
+        int rand = Random.Range(0, stars.Length);
 
         for (int i = 0; i < rands.Length; i++)
         {

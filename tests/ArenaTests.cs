@@ -262,6 +262,11 @@ public class ArenaTests : GameTest
         Assert.NotEqual(orbitRot, orbit.rotation);
         Assert.Equal(3000, Find("Background/fastStars").GetComponent<Renderer>().sharedMaterial.renderQueue);
         Assert.Contains(Find("Background").GetComponent<BackgroundStarsEffect>().stars, t => t.enabled && t.style == UITweener.Style.PingPong && t.to == 0.7f);
+        // Fewer stars than ten are all shown, the last one too.
+        var few = new GameObject("fewStars").AddComponent<BackgroundStarsEffect>();
+        few.stars = Enumerable.Range(0, 5).Select(i => new GameObject("star" + i).AddComponent<TweenAlpha>()).ToArray();
+        Do("wait 0.1");
+        Assert.All(few.stars, t => Assert.Equal(UITweener.Style.PingPong, t.style));
         // A shooting star flies by within 10 s, rolled at random, drifts on after its flight and its particles stop after 2.5 s.
         ShootingStarEffect star = null;
         for (int i = 0; i < 500 && star == null; i++) { Do("wait 0.02"); star = UnityEngine.Object.FindObjectOfType<ShootingStarEffect>(); }
