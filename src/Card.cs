@@ -253,10 +253,11 @@ public class Card : MonoBehaviour
         {
             this.upgradeRing.Play(true);
         }
-        // With no star effects the coroutine ends here, which leaves waiting_for_response true
-        // until the card is enabled again and skips the shop refresh below.
+        // With no star effects the coroutine ends here, clearing waiting_for_response but skipping
+        // the shop refresh below.
         if (this.stars.Length == 0)
         {
+            this.waiting_for_response = false;
             yield break;
         }
         int i = 0;
