@@ -247,11 +247,13 @@ public class GUIController : MonoSingleton<GUIController> {
     }
 
     /// <summary>
-    /// Showing puts the effect at local z 40. Hiding moves it to world z -5 over 4 seconds and
-    /// turns it off once that same 4-second time has passed.
+    /// Showing cancels a pending hide and puts the effect at local z 40. Hiding moves it to world
+    /// z -5 over 4 seconds and turns it off once that same 4-second time has passed.
     /// </summary>
     public void ShowFastStars(bool show) {
         if (show) {
+            CancelInvoke("DeactivateFastStars");
+            iTween.Stop(fastStarsEffect.gameObject);
             fastStarsEffect.gameObject.SetActive(true);
             Vector3 localPos = fastStarsEffect.transform.localPosition;
             localPos.z = 40;
