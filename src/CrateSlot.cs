@@ -76,7 +76,7 @@ public class CrateSlot : MonoBehaviour
 
 
 		// Types 10 and up have no unlock price and cannot be bought open early.
-		if(crateData.crate_type == 10)
+		if(crateData.crate_type >= 10)
 		{
 			botStuff.SetActive(crateData.eta <= 0);
 		}
@@ -94,6 +94,10 @@ public class CrateSlot : MonoBehaviour
 				if(crateData.crate_type == (int)CrateType.common) // common box particles are a lot bigger
 				{
 					glowParticles.transform.localScale = Vector3.one *0.33f;
+				}
+				else
+				{
+					glowParticles.transform.localScale = Vector3.one;
 				}
 				glowParticles.gameObject.SetActive(true);
 				glowParticles.Play();
