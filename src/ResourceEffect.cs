@@ -22,8 +22,8 @@ public class ResourceEffect : MonoBehaviour
     IEnumerator Start()
     {
         // The sound plays when the bounce ends. At clipSpeed 2 the clip runs twice as fast as its
-        // length.
-        yield return new WaitForSeconds(bounceAnimation.clip.length);
+        // length, so the wait is half of it.
+        yield return new WaitForSeconds(bounceAnimation.clip.length / clipSpeed);
         MasterAudio.PlaySound(audioClipName);
         
     }
