@@ -14,7 +14,7 @@ public class LocalShipDataBase : MonoSingleton<LocalShipDataBase>
     public GameObject[] projectilePrefabs;
 
     /// <summary>
-    /// Ship indexes already handed out by GetRandomAIShip; it only grows.
+    /// Ship indexes already handed out by GetRandomAIShip; cleared once all three are used.
     /// </summary>
     private List<int> lastRandomAiShips;
 
@@ -335,7 +335,9 @@ public class LocalShipDataBase : MonoSingleton<LocalShipDataBase>
         if (shipId == 1) shipIndex = 2;
         if (shipId == 2) shipIndex = 3;
 
-        // Retries by recursion; once all three indexes are used, every call recurses without end.
+        // Retries by recursion; once all three indexes are used, the list starts over.
+        if (lastRandomAiShips.Count >= 3)
+            lastRandomAiShips.Clear();
         if (lastRandomAiShips.Contains(shipIndex))
         {
             return GetRandomAIShip();

@@ -249,6 +249,16 @@ public class MatchTests : GameTest
         Assert.EndsWith("/" + expected, Label("InGameHud/playerHuds/enemyHp/label")); // a power-up may take HP from "Go!" on
     }
 
+    // A fourth pick of the trainer's ship in a session starts over instead of recursing without end.
+    [Fact]
+    public void AIShip_PicksStartOverOnceAllThreeAreUsed()
+    {
+        PlayAsGuest();
+        for (int i = 0; i < 4; i++) Do("call LocalShipDataBase GetRandomAIShip");
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
+        Assert.InRange(Enemy.shipData.id, 1, 3);
+    }
+
     // Fleet slots 0..2 are saved as ShipID_1..3 (-1: empty) and read back on the next start.
     [Fact]
     public void Fleet_SlotsAreSavedInPlayerPrefsAndRestored()
