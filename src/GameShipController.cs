@@ -315,10 +315,12 @@ public class GameShipController : Photon.MonoBehaviour {
 	{
 		float duration = 5f;
 		float timer = 0f;
-		float original_acc = shipData.acceleration_speed;
-		float original_maxSpeed = shipData.max_speed;
-		float original_energyRegen = shipData.energyRegen;
-		float original_hpRegen = shipData.hpRegen;
+		// The ship's own values, not the current ones: a bonus taken while another runs would keep its boost.
+		ShipData serverShip = MonoSingleton<LocalShipDataBase>.instance.GetServerShip(shipData.id);
+		float original_acc = serverShip.acceleration_speed;
+		float original_maxSpeed = serverShip.max_speed;
+		float original_energyRegen = serverShip.energyRegen;
+		float original_hpRegen = serverShip.hpRegen;
 
 		shipData.acceleration_speed*=1.5f;
 		shipData.max_speed *= 1.5f;
@@ -476,7 +478,9 @@ public class GameShipController : Photon.MonoBehaviour {
 			max = ver;
 		}
 
-		Accelerate(Mathf.Abs(max));
+		if (max > 0) {
+			Accelerate(Mathf.Abs(max));
+		}
 	}
 
 

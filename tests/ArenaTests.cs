@@ -69,6 +69,18 @@ public class ArenaTests : GameTest
         Assert.True(pu == null);
     }
 
+    // Two bonuses a second apart: once both are over, the ship's speeds and regen are its own again.
+    [Fact]
+    public void J34_TwoBonusesInARowWearOff()
+    {
+        Practice(clear: true);
+        foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
+        ShipData d = Mine.shipData;
+        float[] own = { d.acceleration_speed, d.max_speed, d.energyRegen, d.hpRegen };
+        Do("call PlayerShip1 PowerUpBonus", "wait 1", "call PlayerShip1 PowerUpBonus", "wait 5.5");
+        Assert.Equal(own, new[] { d.acceleration_speed, d.max_speed, d.energyRegen, d.hpRegen });
+    }
+
     // A ship of speed 10 flown into a wall touches it, gets the wall's mode (freeze: a heavy ship for 3 s)
     // and is held inside, pressed on as it is, also when an asteroid moves onto it from inside.
     [Fact]

@@ -118,8 +118,11 @@ public class MatchTests : GameTest
         Vector3 end = Mine.transform.position;
         Assert.True(end.y - start.y > 2, "moved up from " + start + " to " + end);
         Assert.True(Mine.transform.up.y > 0.9f);
-        Do("stick 0 0", "wait 3");
+        System.IO.TextWriter old = System.Console.Out, log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try { Do("stick 0 0", "wait 3"); } finally { System.Console.SetOut(old); }
         Assert.True(Mine.GetComponent<Rigidbody2D>().velocity.magnitude < 1);
+        Assert.Contains("fade out \"" + Mine.shipData.engineSound + "\" on PlayerShip1", log.ToString()); // the engine falls silent once the stick is let go
     }
 
     // Each ship, chosen in the fleet menu, fires its small then its big projectile type at the
