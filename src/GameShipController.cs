@@ -357,7 +357,7 @@ public class GameShipController : Photon.MonoBehaviour {
 		
 		Vector3 middleOfMatch = Vector3.zero;
 
-		if (photonView.isMine) {
+		if (photonView.isMine && !isAI) {
 			middleOfMatch = PhotonNetwork.player.isMasterClient ? 
 			MonoSingleton<GameController>.instance.spawnPoint2.position :
 				MonoSingleton<GameController>.instance.spawnPoint1.position;
@@ -998,7 +998,7 @@ public class GameShipController : Photon.MonoBehaviour {
 		// Don't reset the position and gamestate if a ship is destroyed
 
 		if (MonoSingleton<GamePlayerController>.instance.playerShipController.numOfDeadShips >= 3 ||
-		    MonoSingleton<GamePlayerController>.instance.playerShipController.numOfDeadShips >= 3) {
+		    MonoSingleton<GamePlayerController>.instance.enemyShipController.numOfDeadShips >= 3) {
 			yield break;
 		}
 
