@@ -45,7 +45,7 @@ public class InGameFleetMenuController : MonoSingleton<InGameFleetMenuController
         }
 
         int firstAvailableIndex = 0;
-        for(; this.usedShips.Contains(firstAvailableIndex); firstAvailableIndex++);
+        for(; this.usedShips.Contains(ships[firstAvailableIndex].id); firstAvailableIndex++);
         this.Select(this.availableShipsMenuItems[firstAvailableIndex]);
     }
     #endregion

@@ -252,6 +252,18 @@ public class MatchTests : GameTest
         Assert.EndsWith("/" + expected, Label("InGameHud/playerHuds/enemyHp/label")); // a power-up may take HP from "Go!" on
     }
 
+    // A server that lists its ships the other way round: after the first ship is lost, the next free one is chosen.
+    [Fact]
+    public void J28_TheNextRoundChoosesAFreeShipWhateverTheServersOrder()
+    {
+        PlayAsGuest();
+        LocalShipDataBase.instance.serverShips.Reverse();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8.5");
+        Assert.Equal(8, Mine.shipData.id); // the first slot's
+        Do("call PlayerShip1 GetHit 1e4", "wait 11");
+        Assert.Equal(7, Mine.shipData.id);
+    }
+
     // A fourth pick of the trainer's ship in a session starts over instead of recursing without end.
     [Fact]
     public void AIShip_PicksStartOverOnceAllThreeAreUsed()
