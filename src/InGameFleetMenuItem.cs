@@ -16,14 +16,15 @@ public class InGameFleetMenuItem : GameMenuItem
     public override void Init(ShipData shipData) {
         Collider col = GetComponent<Collider>();
 
-        // The collider is turned off so an empty slot takes no clicks; isEmpty is only ever set
-        // here, never cleared on a later non-null Init.
+        // The collider is turned off so an empty slot takes no clicks; a later non-null Init
+        // clears isEmpty again.
         if (shipData == null) {
             isEmpty = true;
             if (col)
                 col.enabled = false;
             shipSprite.mainTexture = null;
         } else {
+            isEmpty = false;
             if (col)
                 col.enabled = true;
         }
