@@ -169,7 +169,7 @@ public class GamePowerUpController : MonoSingleton<GamePowerUpController>
          * we will send a player ID instead of a bool isClone on the case
          * of single player mode e will send "-1"
          */
-        int playerID = PhotonNetwork.player.ID;
+        int playerID = controller.photonView.ownerId;
         // Receivers match this ID against their own. A match means their own ship; anything else,
         // including -1, means the enemy ship.
         if (PhotonNetwork.offlineMode && controller.isAI) playerID = -1;
