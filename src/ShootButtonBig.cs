@@ -7,6 +7,8 @@ public class ShootButtonBig : ShootButton {
     /// one tap.
     /// </summary>
     public void OnClick() {
+        if (shipController.shipData == null)
+            return;
         ProjectileData projectileData = MonoSingleton<LocalShipDataBase>.instance.availableProjectiles[shipController.shipData.projectile_big_index]; 
         if (projectileData.use_press)
             return;

@@ -6,6 +6,8 @@ public class ShootButtonSmall : ShootButton {
     /// one tap.
     /// </summary>
     public void OnClick() {
+        if (shipController.shipData == null)
+            return;
         ProjectileData projectileData = MonoSingleton<LocalShipDataBase>.instance.availableProjectiles[shipController.shipData.projectile_small_index]; 
         if (projectileData.use_press)
             return;
