@@ -158,13 +158,12 @@ public class AsteroidController : MonoSingleton<AsteroidController>
     {
 
 
-        // The lag between send and receive is added to the duration, which slows the move on
-        // clients that received it late.
+        // The lag between send and receive counts as time already moved, so a client that
+        // received it late skips ahead to where the asteroid is on the others.
         float timeDif = Mathf.Abs((float)PhotonNetwork.time - (float)timeStamp);
-        duration += timeDif;
         Quaternion fromAngle = Quaternion.identity;
 
-        float elapsedTimeForMovement = 0f;
+        float elapsedTimeForMovement = timeDif;
 
         while (elapsedTimeForMovement < duration)
         {
@@ -185,6 +184,10 @@ public class AsteroidController : MonoSingleton<AsteroidController>
             yield return new WaitForEndOfFrame();
         }
 
+        if (target == null)
+        {
+            yield break;
+        }
         target.position = to;
         // When it reaches the far edge the asteroid is destroyed, which leaves its slot null for a
         // later refill.
