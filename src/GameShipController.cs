@@ -315,10 +315,12 @@ public class GameShipController : Photon.MonoBehaviour {
 	{
 		float duration = 5f;
 		float timer = 0f;
-		float original_acc = shipData.acceleration_speed;
-		float original_maxSpeed = shipData.max_speed;
-		float original_energyRegen = shipData.energyRegen;
-		float original_hpRegen = shipData.hpRegen;
+		// The ship's own values, not the current ones: a bonus taken while another runs would keep its boost.
+		ShipData serverShip = MonoSingleton<LocalShipDataBase>.instance.GetServerShip(shipData.id);
+		float original_acc = serverShip.acceleration_speed;
+		float original_maxSpeed = serverShip.max_speed;
+		float original_energyRegen = serverShip.energyRegen;
+		float original_hpRegen = serverShip.hpRegen;
 
 		shipData.acceleration_speed*=1.5f;
 		shipData.max_speed *= 1.5f;
@@ -355,7 +357,7 @@ public class GameShipController : Photon.MonoBehaviour {
 		
 		Vector3 middleOfMatch = Vector3.zero;
 
-		if (photonView.isMine) {
+		if (photonView.isMine && !isAI) {
 			middleOfMatch = PhotonNetwork.player.isMasterClient ? 
 			MonoSingleton<GameController>.instance.spawnPoint2.position :
 				MonoSingleton<GameController>.instance.spawnPoint1.position;
@@ -476,7 +478,9 @@ public class GameShipController : Photon.MonoBehaviour {
 			max = ver;
 		}
 
-		Accelerate(Mathf.Abs(max));
+		if (max > 0) {
+			Accelerate(Mathf.Abs(max));
+		}
 	}
 
 
@@ -994,7 +998,7 @@ public class GameShipController : Photon.MonoBehaviour {
 		// Don't reset the position and gamestate if a ship is destroyed
 
 		if (MonoSingleton<GamePlayerController>.instance.playerShipController.numOfDeadShips >= 3 ||
-		    MonoSingleton<GamePlayerController>.instance.playerShipController.numOfDeadShips >= 3) {
+		    MonoSingleton<GamePlayerController>.instance.enemyShipController.numOfDeadShips >= 3) {
 			yield break;
 		}
 

@@ -133,8 +133,11 @@ public class MatchTests : GameTest
         Vector3 end = Mine.transform.position;
         Assert.True(end.y - start.y > 2, "moved up from " + start + " to " + end);
         Assert.True(Mine.transform.up.y > 0.9f);
-        Do("stick 0 0", "wait 3");
+        System.IO.TextWriter old = System.Console.Out, log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try { Do("stick 0 0", "wait 3"); } finally { System.Console.SetOut(old); }
         Assert.True(Mine.GetComponent<Rigidbody2D>().velocity.magnitude < 1);
+        Assert.Contains("fade out \"" + Mine.shipData.engineSound + "\" on PlayerShip1", log.ToString()); // the engine falls silent once the stick is let go
     }
 
     // Each ship, chosen in the fleet menu, fires its small then its big projectile type at the
@@ -262,6 +265,28 @@ public class MatchTests : GameTest
         int expected = LocalShipDataBase.instance.GetServerShip(Enemy.shipData.id).max_hp * 16;
         Assert.Equal(expected, Enemy.shipData.max_hp);
         Assert.EndsWith("/" + expected, Label("InGameHud/playerHuds/enemyHp/label")); // a power-up may take HP from "Go!" on
+    }
+
+    // A server that lists its ships the other way round: after the first ship is lost, the next free one is chosen.
+    [Fact]
+    public void J28_TheNextRoundChoosesAFreeShipWhateverTheServersOrder()
+    {
+        PlayAsGuest();
+        LocalShipDataBase.instance.serverShips.Reverse();
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8.5");
+        Assert.Equal(8, Mine.shipData.id); // the first slot's
+        Do("call PlayerShip1 GetHit 1e4", "wait 11");
+        Assert.Equal(7, Mine.shipData.id);
+    }
+
+    // A fourth pick of the trainer's ship in a session starts over instead of recursing without end.
+    [Fact]
+    public void AIShip_PicksStartOverOnceAllThreeAreUsed()
+    {
+        PlayAsGuest();
+        for (int i = 0; i < 4; i++) Do("call LocalShipDataBase GetRandomAIShip");
+        Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 8");
+        Assert.InRange(Enemy.shipData.id, 1, 3);
     }
 
     // Fleet slots 0..2 are saved as ShipID_1..3 (-1: empty) and read back on the next start.
