@@ -14,8 +14,8 @@ public class ClusterExplosion : MonoBehaviour
             Rigidbody2D rb = c.GetComponent<Rigidbody2D>();
             if(parentRigidbody != null) rb.velocity = parentRigidbody.velocity;
 
-            // Runs even when parentRigidbody is null, where only the velocity copy is guarded.
-            rb.AddExplosionForce(20, parentRigidbody.transform.position, 2);
+            // Without a parent body the push comes from this object's own position.
+            rb.AddExplosionForce(20, parentRigidbody != null ? parentRigidbody.transform.position : transform.position, 2);
         }
     }
 

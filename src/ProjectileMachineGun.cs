@@ -66,11 +66,14 @@ public class ProjectileMachineGun : Projectile
         {
             // A shield hit first tries to bounce the bullet off an asteroid behind it; if none is
             // found it is removed at once, otherwise it lives 0.2 s while the deflection RPC moves
-            // it.
-            if (!shot.Deflect())
-                shot.DestroyMe();
+            // it. A bullet already destroyed locally is skipped, as above.
+            if (shot)
+            {
+                if (!shot.Deflect())
+                    shot.DestroyMe();
 
-            shot.Invoke("DestroyMe", 0.2f);
+                shot.Invoke("DestroyMe", 0.2f);
+            }
 
 			soundName = "Lasers_29";
         }

@@ -38,8 +38,10 @@ public class ProjectileTeleport : Projectile
 		projectileData = LocalShipDataBase.instance.availableProjectiles[projectileData.id];
 		
 		float energyCost = projectileData.energy_cost;
-		if (_owner.shipData.energy < energyCost)
+		if (_owner.shipData.energy < energyCost) {
+			PhotonNetwork.Destroy(gameObject);
 			yield break;
+		}
 		_owner.AdjustEnergy(-energyCost);
 		
 		// The collider is off while the ship shrinks, so it can't be hit or collide mid-teleport.
