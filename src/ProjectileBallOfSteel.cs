@@ -88,9 +88,13 @@ public class ProjectileBallOfSteel : Projectile
         if (!photonView.isMine)
             return;
         
+        // The AI has no button: it fires once it has held the ball for aiWaitTime.
         if (_owner.isAI)
         {
-          
+            aiTimer += Time.deltaTime;
+            if (aiTimer > aiWaitTime)
+                ExecuteShoot();
+            return;
         }
 
         // Releasing the button fires the shot, even if it is not fully charged.
@@ -178,7 +182,9 @@ public class ProjectileBallOfSteel : Projectile
         DarkTonic.MasterAudio.MasterAudio.StopAllSoundsOfTransform(transform);
 
         _collider.enabled = true;
-        ChangeState(State.Shot);
+        // Only the owner sends the state change, as elsewhere, so it comes once to each client.
+        if (photonView.isMine)
+            ChangeState(State.Shot);
         base.ShootRPC(from, to, duration, timeStamp);
     }
 

@@ -174,6 +174,8 @@ public class ProjectileHook : Projectile {
 		}
 
         chainBase.position = _owner.transform.position;
+        // Every client measures the flight out from here.
+        initPos = _owner.ship.position;
     }
 
     protected override void ProjectileHit(GameObject hitGO) {

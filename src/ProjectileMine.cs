@@ -61,7 +61,7 @@ public class ProjectileMine : Projectile
         }
 
         // Adds the network delay to the 1 s dive.
-        float timeDif = Mathf.Abs((float)PhotonNetwork.time - (float)timeStamp);
+        float timeDif = Mathf.Abs((float)(PhotonNetwork.time - timeStamp));
         duration += timeDif;
         float elapsedTime = 0f;
 
@@ -97,10 +97,11 @@ public class ProjectileMine : Projectile
             transform.position = to;
         }
 
-        // Short pause at the target before the explosion is announced to all clients.
+        // Short pause at the target before the owner announces the explosion to all clients.
         yield return new WaitForSeconds(0.5f);
 
-        photonView.RPC("ProjectileHitRPC", PhotonTargets.All, false, transform.position.x, transform.position.y);
+        if (photonView.isMine)
+            photonView.RPC("ProjectileHitRPC", PhotonTargets.All, false, transform.position.x, transform.position.y);
     }
 
     /// <summary>

@@ -188,8 +188,8 @@ public class ProjectileShortRandomRay : Projectile
 	protected override void ProjectileHit(GameObject hitGO)
 	{
 		// A shield between the ship and the target absorbs the hit. The beam end moves to the
-		// shield and no damage is sent.
-		RaycastHit2D hit = Physics2D.Linecast(from.position, to.position);
+		// shield and no damage is sent. Only ships and shields (the Ships layer) are looked at.
+		RaycastHit2D hit = Physics2D.Linecast(from.position, to.position, LayerMask.GetMask("Ships"));
 		
 		bool isShield = hit && hit.collider.CompareTag("Shield");
 		if(isShield)
