@@ -142,7 +142,7 @@ public class Projectile : MonoBehaviour {
 
         // The network delay is added to the duration, so a late receiver takes longer to fly the
         // same path.
-        float timeDif = Mathf.Abs((float)PhotonNetwork.time - (float)timeStamp);
+        float timeDif = Mathf.Abs((float)(PhotonNetwork.time - timeStamp));
         duration += timeDif;
 
         float elapsedTime = 0f;

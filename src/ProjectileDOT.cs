@@ -69,6 +69,7 @@ public class ProjectileDOT : Projectile {
 
             if(MonoSingleton<GamePlayerController>.instance.enemyShipController.ship == null) {
                 DestroyMe();
+                yield break;
             }
 
             dotTarget.SendMessage("GetHit", projectileData.damage, SendMessageOptions.DontRequireReceiver);

@@ -49,6 +49,9 @@ public class ProjectileInvisibility : ProjectileRay {
 		// no Shoot call.
 		if(!_ownerShipRenderer) {
             Setup();
+            // No ship to cloak: Setup has removed the cloak.
+            if(!_ownerShipRenderer)
+                return;
         }
 
 		if(_ownerTrail && _ownerTrail.activeSelf)

@@ -61,7 +61,7 @@ public class ProjectileMachineGunSingle : Projectile
 
         // Lengthens the flight by the network delay since the timestamp; the Abs keeps clock skew
         // from shortening it.
-        float timeDif = Mathf.Abs((float)PhotonNetwork.time - (float)timeStamp);
+        float timeDif = Mathf.Abs((float)(PhotonNetwork.time - timeStamp));
         duration += timeDif;
         float elapsedTime = 0f;
 

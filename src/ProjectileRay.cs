@@ -102,8 +102,8 @@ public class ProjectileRay : Projectile
 
         if (_owner.isAI)
         {
-            // The AI uses the fixed step here though this runs per frame.
-            aiTimer += Time.fixedDeltaTime;
+            // Counted in game time per frame, so the AI holds the beam aiWaitTime seconds.
+            aiTimer += Time.deltaTime;
             if (aiTimer > aiWaitTime)
             {
                 DestroyMe();
@@ -186,7 +186,7 @@ public class ProjectileRay : Projectile
             hitSound = "Lasers_29";
         }
 
-        MasterAudio.PlaySound3DFollowTransformAndForget(projectileData.hitSound, null);
+        MasterAudio.PlaySound3DFollowTransformAndForget(hitSound, null);
         hitGO.SendMessage("GetHit", projectileData.damage, SendMessageOptions.DontRequireReceiver);
 
         photonView.RPC("ProjectileHitRPC", PhotonTargets.All, hitGO.CompareTag("Shield"), hit.point.x, hit.point.y);

@@ -103,7 +103,7 @@ public class ProjectileRayLongFast : Projectile
             hitSound = "Lasers_29";
         }
 
-        MasterAudio.PlaySound3DFollowTransformAndForget(projectileData.hitSound, null);
+        MasterAudio.PlaySound3DFollowTransformAndForget(hitSound, null);
         hitGO.SendMessage("GetHit", projectileData.damage, SendMessageOptions.DontRequireReceiver);
 
         photonView.RPC("ProjectileHitRPC", PhotonTargets.All, hitGO.CompareTag("Shield"), hit.point.x, hit.point.y);
