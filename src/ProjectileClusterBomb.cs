@@ -125,11 +125,13 @@ public class ProjectileClusterBomb : Projectile {
             if(cluster) Destroy(cluster.gameObject);
         } else {
             // A shield hit deflects the cluster if it can; either way it is gone after 0.2
-            // seconds.
-            if(!cluster.Deflect())
-                cluster.DestroyMe();
+            // seconds. A cluster already destroyed is skipped, as above.
+            if(cluster) {
+                if(!cluster.Deflect())
+                    cluster.DestroyMe();
 
-            cluster.Invoke("DestroyMe", 0.2f);
+                cluster.Invoke("DestroyMe", 0.2f);
+            }
 
             destroySound = "Lasers_29";
         }

@@ -164,6 +164,72 @@ public class MatchTests : GameTest
         }
     }
 
+    // The short ray's beam stops at the trainer's shield (facing the player) with an asteroid between.
+    [Fact]
+    public void J30_TheShortRayStopsAtAShieldWithAnAsteroidBetween()
+    {
+        Practice(3, clear: true); // Yeaht: the short ray
+        Vector3 at = Mine.transform.position, up = Mine.transform.up;
+        AsteroidController.instance.SpawnAsteroid(0, at + up * 3);
+        float nearest = 99;
+        for (int i = 0; i < 30; i++)
+        {
+            Enemy.transform.position = at + up * 7;
+            Enemy.transform.rotation = Mine.transform.rotation * Quaternion.Euler(0, 0, 180); // its shield: 4 to 8 ahead of the player
+            AsteroidController.instance.asteroids[0].transform.position = at + up * 3;
+            if (i == 0) { Enemy.Shoot(6, Enemy.transform); Do("press shootButtonSmall"); }
+            Do("wait 0.02");
+            foreach (ProjectileShortRandomRay ray in UnityEngine.Object.FindObjectsOfType<ProjectileShortRandomRay>().Where(r => r._owner == Mine))
+                nearest = Mathf.Min(nearest, Vector3.Distance(at, ray.to.position));
+        }
+        Assert.True(nearest < 5, "the beam ends " + nearest + " ahead"); // at the trainer (7) when the asteroid is taken for the hit
+    }
+
+    // The trainer's held shots: its ball of steel charges for its wait time, whatever the player's
+    // buttons, then flies.
+    [Fact]
+    public void J30_TheTrainersHeldShotsGoOffAfterItsWait()
+    {
+        Practice(clear: true);
+        Enemy.Shoot(9, Enemy.transform);
+        ProjectileBallOfSteel ball = UnityEngine.Object.FindObjectsOfType<ProjectileBallOfSteel>().First(b => b._owner == Enemy);
+        Do("wait 0.5");
+        Assert.Equal(ProjectileBallOfSteel.State.Charging, ball.state);
+        Do("wait 3");
+        Assert.Equal(ProjectileBallOfSteel.State.Shot, ball.state);
+    }
+
+    // Shots that end early: a shield hit for a bullet this client no longer (or not yet) has, a teleport
+    // without the energy, a cluster burst fired by its toggle under a parent with no body.
+    [Fact]
+    public void J30_ShotsThatEndEarlyLeaveNothingBehind()
+    {
+        Practice(1, clear: true); // Fatso Blue Small: the machine gun
+        Do("press shootButtonSmall", "release shootButtonSmall"); // one bullet, id 0
+        UnityEngine.Object.FindObjectsOfType<ProjectileMachineGun>().First(g => g._owner == Mine).MachineGunSingleHitRPC(true, 0, 0, 1);
+
+        Mine.shipData.energy = 0;
+        Projectile teleport = PhotonNetwork.Instantiate("Projectile7", Mine.transform.position, Mine.transform.rotation, 0).GetComponent<Projectile>();
+        teleport.Shoot(Mine);
+        Do("wait 0.1");
+        Assert.True(teleport == null);
+
+        GameObject bomb = new GameObject("bomb"), part = new GameObject("0", typeof(Rigidbody2D));
+        bomb.SetActive(false);
+        bomb.transform.parent = new GameObject("no body").transform;
+        part.transform.parent = bomb.transform;
+        part.transform.localPosition = Vector3.right;
+        ClusterSingle cluster = part.AddComponent<ClusterSingle>();
+        cluster.projectileData = new ProjectileData();
+        cluster.renderers = new Renderer[0];
+        ClusterExplosion burst = bomb.AddComponent<ClusterExplosion>();
+        burst.clusters = new[] { cluster };
+        burst.test = true;
+        bomb.SetActive(true);
+        Do("wait 0.1");
+        Assert.True(part.GetComponent<Rigidbody2D>().velocity.x > 0);
+    }
+
     [Fact]
     public void J31_DamageThenADeathScoresAKillAndStartsTheNextRound()
     {
