@@ -48,8 +48,13 @@ public class ProjectileClusterBomb : Projectile {
         if(_owner.isAI) {
             aiTimer += Time.deltaTime;
 
-            if(aiTimer > aiWaitTime)
-                DestroyMe();
+            // The AI lets go after its wait time: the bomb bursts as on a release.
+            if(aiTimer > aiWaitTime) {
+                isShooting = false;
+                LaunchClusters();
+                Invoke("DestroyMe", 6f);
+                _owner.activeShot = null;
+            }
         } else {
             // Release happens once, because isShooting is cleared before the clusters are
             // launched.

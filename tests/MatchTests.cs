@@ -186,7 +186,7 @@ public class MatchTests : GameTest
     }
 
     // The trainer's held shots: its ball of steel charges for its wait time, whatever the player's
-    // buttons, then flies.
+    // buttons, then flies; its cluster bomb bursts.
     [Fact]
     public void J30_TheTrainersHeldShotsGoOffAfterItsWait()
     {
@@ -197,6 +197,13 @@ public class MatchTests : GameTest
         Assert.Equal(ProjectileBallOfSteel.State.Charging, ball.state);
         Do("wait 3");
         Assert.Equal(ProjectileBallOfSteel.State.Shot, ball.state);
+
+        Enemy.GetComponent<Rigidbody2D>().velocity = Vector2.zero; // its bomb flies 5 s, past the wait
+        Enemy.Shoot(5, Enemy.transform); // its cluster bomb, let go after the same wait, bursts
+        ProjectileClusterBomb bomb = UnityEngine.Object.FindObjectsOfType<ProjectileClusterBomb>().First(b => b._owner == Enemy);
+        bool burst = false;
+        for (int i = 0; i < 175 && !burst; i++) { Do("wait 0.02"); burst = bomb.clusters.Any(c => c && c.GetComponent<Collider2D>().enabled); }
+        Assert.True(burst);
     }
 
     // Shots that end early: a shield hit for a bullet this client no longer (or not yet) has, a teleport
