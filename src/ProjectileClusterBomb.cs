@@ -48,8 +48,13 @@ public class ProjectileClusterBomb : Projectile {
         if(_owner.isAI) {
             aiTimer += Time.deltaTime;
 
-            if(aiTimer > aiWaitTime)
-                DestroyMe();
+            // The AI lets go after its wait time: the bomb bursts as on a release.
+            if(aiTimer > aiWaitTime) {
+                isShooting = false;
+                LaunchClusters();
+                Invoke("DestroyMe", 6f);
+                _owner.activeShot = null;
+            }
         } else {
             // Release happens once, because isShooting is cleared before the clusters are
             // launched.
@@ -125,11 +130,13 @@ public class ProjectileClusterBomb : Projectile {
             if(cluster) Destroy(cluster.gameObject);
         } else {
             // A shield hit deflects the cluster if it can; either way it is gone after 0.2
-            // seconds.
-            if(!cluster.Deflect())
-                cluster.DestroyMe();
+            // seconds. A cluster already destroyed is skipped, as above.
+            if(cluster) {
+                if(!cluster.Deflect())
+                    cluster.DestroyMe();
 
-            cluster.Invoke("DestroyMe", 0.2f);
+                cluster.Invoke("DestroyMe", 0.2f);
+            }
 
             destroySound = "Lasers_29";
         }
