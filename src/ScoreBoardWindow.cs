@@ -16,16 +16,16 @@ public class ScoreBoardWindow : MonoBehaviour
 	
 	public void OnGetHighScoresEnded(string response) 
 	{
-		JSONNode obj = JSON.Parse(response);
+		JSONNode node = JSON.Parse(response);
 
-		int location = obj["msgs"]["user_location"].AsInt;
-		string userRank = obj["msgs"]["rank"].Value;
+		int location = node["msgs"]["user_location"].AsInt;
+		string userRank = node["msgs"]["rank"].Value;
 		
 		// The response must hold at least as many entries as scoreItems. The shown position is the
 		// list index plus one.
 		for (int i = 0; i < scoreItems.Length; i++) { 
-			string userName = obj["msgs"]["msgs"][i]["username"].Value;
-			string userRankInGame = obj["msgs"]["msgs"][i]["rank"].Value;
+			string userName = node["msgs"]["msgs"][i]["username"].Value;
+			string userRankInGame = node["msgs"]["msgs"][i]["rank"].Value;
 			scoreItems[i].Init(i + 1, userName, userRankInGame);
 		}
 		
