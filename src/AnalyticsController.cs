@@ -22,29 +22,29 @@ public class AnalyticsController : MonoSingleton<AnalyticsController>
         });
 
         //facebook analytics
-        string str = string.Empty;
+        string eventName = string.Empty;
         // The key persists in PlayerPrefs, so only the first call on a device logs
         // PlayNow_FirstTime. The Unity event above is sent on every call.
         if (PlayerPrefs.HasKey("FT_PlayNow"))
         {
-            str = "PlayNow";
+            eventName = "PlayNow";
         }
         else
         {
-            str = "PlayNow_FirstTime";
+            eventName = "PlayNow_FirstTime";
             PlayerPrefs.SetInt("FT_PlayNow", 1);
         }
-        Facebook.Unity.FB.LogAppEvent(str, null, new Dictionary<string, object> {
+        Facebook.Unity.FB.LogAppEvent(eventName, null, new Dictionary<string, object> {
                 { "fb_description", "User click on play now"}
             });
     }
 
     public void Day1Retention()
     {
-        string str = "User came back within 24h of registration";
+        string description = "User came back within 24h of registration";
         string ev = "fb_mobile_1_day_retention";
         Facebook.Unity.FB.LogAppEvent(ev, null, new Dictionary<string, object> {
-                { "fb_description", str}
+                { "fb_description", description}
             });
         Analytics.CustomEvent(ev, new Dictionary<string, object>{
             { "username", GamePlayerController.instance.playerData.userName}});
@@ -52,10 +52,10 @@ public class AnalyticsController : MonoSingleton<AnalyticsController>
 
     public void Day7Retention()
     {
-        string str = "User came back after 24h of registration";
+        string description = "User came back after 24h of registration";
         string ev = "fb_mobile_7_day_retention";
         Facebook.Unity.FB.LogAppEvent(ev, null, new Dictionary<string, object> {
-                { "fb_description", str}
+                { "fb_description", description}
             });
         Analytics.CustomEvent(ev, new Dictionary<string, object> {
             { "username", GamePlayerController.instance.playerData.userName}});
@@ -145,27 +145,27 @@ public class AnalyticsController : MonoSingleton<AnalyticsController>
 
     internal void Day1_5Battles()
     {
-        string str = "5 Battles first day";
+        string description = "5 Battles first day";
         string ev = "fb_mobile_5_battles_first_day";
         Facebook.Unity.FB.LogAppEvent(ev, null, new Dictionary<string, object> {
-                        { "fb_description", str}
+                        { "fb_description", description}
                     });
         // The Unity event is named with the description text, while Facebook gets the fb_mobile
         // name. The two services therefore report this milestone under different names.
-        Analytics.CustomEvent(str, new Dictionary<string, object>{
+        Analytics.CustomEvent(description, new Dictionary<string, object>{
             { "username", GamePlayerController.instance.playerData.userName}});
     }
 
     internal void Day28_20Battles()
     {
-        string str = "20 Battles Total before 28 days";
+        string description = "20 Battles Total before 28 days";
         string ev = "fb_mobile_20_battles_before_28_days";
         Facebook.Unity.FB.LogAppEvent(ev, null, new Dictionary<string, object> {
-                        { "fb_description", str}
+                        { "fb_description", description}
                     });
         // As in Day1_5Battles, the Unity event name is the description text, not the fb_mobile
         // name.
-        Analytics.CustomEvent(str, new Dictionary<string, object>{
+        Analytics.CustomEvent(description, new Dictionary<string, object>{
             { "username", GamePlayerController.instance.playerData.userName}});
     }
 
