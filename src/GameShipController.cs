@@ -762,7 +762,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 		//dont take damage if our player is dead already
 
-		if ((int)MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != 0 || 
+		if (MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != GameResult.None || 
 		     isShielded == true) 
 
 		{
@@ -947,7 +947,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 		// Don't change gamestate if game over
 		
-		if ((int)MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult == 0) {
+		if (MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult == GameResult.None) {
 
 			// Check if the match is about to end (one cycle in the future)
 
@@ -982,7 +982,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 		yield return new WaitForSeconds (0.8f);
 		
-		if ((int)MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != 0) {
+		if (MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != GameResult.None) {
 			yield break;
 		}
 		
@@ -990,7 +990,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 		yield return new WaitForSeconds (0.8f);
 
-		if ((int)MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != 0) {
+		if (MonoSingleton<GamePlayerController>.instance.playerData.lastGameResult != GameResult.None) {
 			yield break;
 		}
 
