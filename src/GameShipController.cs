@@ -258,7 +258,7 @@ public class GameShipController : Photon.MonoBehaviour {
 			
 			GameObject trailParticlesPrefab = Resources.Load("Engine Trail Particle System") as GameObject;
 			
-			GameObject trailParticleObj = Instantiate(trailParticlesPrefab) as GameObject;
+			GameObject trailParticleObj = Instantiate(trailParticlesPrefab);
 			
 			trailParticleObj.transform.parent 				= engineTrails[i].transform;
 			trailParticleObj.transform.localPosition 		= Vector2.zero;
@@ -802,7 +802,7 @@ public class GameShipController : Photon.MonoBehaviour {
 
 
 		hpLabel.text = Mathf.RoundToInt(shipData.hp) + "/" + 
-			Mathf.RoundToInt((float)shipData.max_hp);
+			Mathf.RoundToInt(shipData.max_hp);
 
 		// Show the HUD to the appropriate player
 
