@@ -179,10 +179,10 @@ public class GUIController : MonoSingleton<GUIController> {
         labelPlayerUsername.text = PlayerPrefs.GetString("Username");
         string rankedName = MonoSingleton<GameController>.instance.photonConnectionController.rankedBotName;
         // An empty bot name falls back to "Trainer".
-        string rankedName2 = (rankedName == string.Empty) ? "Trainer" : rankedName;
+        string offlineName = (rankedName == string.Empty) ? "Trainer" : rankedName;
 
         // Online, the opponent is assumed to be otherPlayers[0]; an empty list throws here.
-        labelOpponentUsername.text = PhotonNetwork.offlineMode ? rankedName2 : PhotonNetwork.otherPlayers[0].name;
+        labelOpponentUsername.text = PhotonNetwork.offlineMode ? offlineName : PhotonNetwork.otherPlayers[0].name;
     }
 
     public void OnRoundEnded() {
