@@ -43,15 +43,15 @@ public class CameraController : MonoSingleton<CameraController>
         // Distance is taken in the XY plane only. Ships 25 units apart clamp to 18, and ships 1
         // unit apart clamp to 3.
         distance = Vector2.Distance(myShip.position, enemyShip.position);
-        float value = distance;
-        value = Mathf.Clamp(value, range.x, range.y);
+        float targetSize = distance;
+        targetSize = Mathf.Clamp(targetSize, range.x, range.y);
         // Eases toward the target size by a fraction of deltaTime * speed each frame instead of
         // snapping to it, so zoom changes stay smooth.
-        mainCamera.orthographicSize = Mathf.Lerp(mainCamera.orthographicSize, value, Time.deltaTime * speed);
+        mainCamera.orthographicSize = Mathf.Lerp(mainCamera.orthographicSize, targetSize, Time.deltaTime * speed);
         // The background field of view follows the same clamped value offset by 50, so it stays
         // between 53 and 68 degrees.
-        float newValue2 = 50 + value;
-        backgroundCamera.fieldOfView = Mathf.Lerp(backgroundCamera.fieldOfView, newValue2, Time.deltaTime * speed);
+        float targetFieldOfView = 50 + targetSize;
+        backgroundCamera.fieldOfView = Mathf.Lerp(backgroundCamera.fieldOfView, targetFieldOfView, Time.deltaTime * speed);
         // The check reads the main camera's local position but eases the shaker parent, so the
         // parent only settles back while the camera itself sits off its own origin.
         if (mainCamera.transform.localPosition != Vector3.zero)
