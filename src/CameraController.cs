@@ -94,10 +94,10 @@ public class CameraController : MonoSingleton<CameraController>
     /// Only 0, 1 and 2 map to left, centre and right. Any other value pans to the origin, the same
     /// as 1.
     /// </summary>
-    internal void MoveBackgroundCamera(int v)
+    internal void MoveBackgroundCamera(int screenIndex)
     {
         Vector3 target = Vector3.zero;
-        switch (v)
+        switch (screenIndex)
         {
             case 0:
                 target.x = -5;
