@@ -37,14 +37,14 @@ public class PlayerEmoteController : MonoSingleton<PlayerEmoteController> {
         cooldown += 1;
         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget("COMPUTER_Beep_Small_Delay_mono");
         
-        GameObject t = NGUITools.AddChild(gameObject, Resources.Load("PlayerEmote") as GameObject);
-        t.GetComponentInChildren<UILabel>().text = text;
-        UIFollowTarget follow = t.GetComponent<UIFollowTarget>();
+        GameObject bubble = NGUITools.AddChild(gameObject, Resources.Load("PlayerEmote") as GameObject);
+        bubble.GetComponentInChildren<UILabel>().text = text;
+        UIFollowTarget follow = bubble.GetComponent<UIFollowTarget>();
         follow.target = target;
         follow.uiCamera = MonoSingleton<GUIController>.instance.uiCamera;
         follow.gameCamera = MonoSingleton<GUIController>.instance.gameCamera;
         // The bubble is destroyed after 5.8 s, no matter how long the cooldown is.
-        Destroy(t, 5.8f);
+        Destroy(bubble, 5.8f);
     }
     public bool IsReady()
     {
