@@ -94,13 +94,13 @@ public class ProjectileMachineGun : Projectile
         Vector2 normal = new Vector2(normalX, normalY);
         // Reflects the bullet's facing about the surface normal and sends it 6 units that way over
         // 0.5 s, replacing its original flight coroutine.
-        Vector2 reflectDir2 = Vector2.Reflect(shot.transform.up, normal);
+        Vector2 reflected = Vector2.Reflect(shot.transform.up, normal);
         shot.StopAllCoroutines();
                 
         float duration = 0.5f;
 
         Vector3 from = shot.transform.position;
-        Vector3 to = shot.transform.position + new Vector3(reflectDir2.x, reflectDir2.y) * 6f;
+        Vector3 to = shot.transform.position + new Vector3(reflected.x, reflected.y) * 6f;
         shot.StartCoroutine(MoveOverSeconds(from, to, duration, timeStamp));
     }
 
