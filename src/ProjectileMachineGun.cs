@@ -226,14 +226,12 @@ public class ProjectileMachineGun : Projectile
         // Keeps the bullet from colliding with the ship that fired it.
         Physics2D.IgnoreCollision(_owner.polyCollider, shot.GetComponentInChildren<Collider2D>());
 
-        Vector3 to = _owner.transform.position;
-
 		Vector3 frontPos = startingPos;
-        Vector3 to2 = frontPos + _owner.transform.up * this.projectileData.max_distance;
+        Vector3 to = frontPos + _owner.transform.up * this.projectileData.max_distance;
 
         // Flight time equals range divided by bullet speed plus the ship's current speed; e.g.
         // range 20, speed 30, ship at 10 gives 0.5 s.
-        float dist = Vector3.Distance(frontPos, to2) / (this.projectileData.speed + _owner.GetComponent<Rigidbody2D>().velocity.magnitude);
+        float duration = Vector3.Distance(frontPos, to) / (this.projectileData.speed + _owner.GetComponent<Rigidbody2D>().velocity.magnitude);
         
         if (_owner.shipData.energy < energyCost)
         {
@@ -258,7 +256,7 @@ public class ProjectileMachineGun : Projectile
         shot.Show(true);
         Rigidbody2D shotRigidbody = go.GetComponent<Rigidbody2D>();
 
-        shot.SingleMoveOverSeconds(frontPos, to2, dist, PhotonNetwork.time);
+        shot.SingleMoveOverSeconds(frontPos, to, duration, PhotonNetwork.time);
         MasterAudio.PlaySound3DFollowTransformAndForget(projectileData.launchSound, transform);
     }
 
