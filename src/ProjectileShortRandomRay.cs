@@ -134,7 +134,7 @@ public class ProjectileShortRandomRay : Projectile
 		Collider2D closestOverlap = null;
 		float closestDist = Mathf.Infinity;
 		
-		int enemyShipAyer = LayerMask.NameToLayer("Ships");
+		int enemyShipLayer = LayerMask.NameToLayer("Ships");
 		
 		for (int i = 0; i < overlaps.Length; i++)
 		{	
@@ -146,7 +146,7 @@ public class ProjectileShortRandomRay : Projectile
 				
 			// The first collider on the Ships layer wins at once, whatever its distance. Asteroids
 			// only compete by distance.
-			if (overlaps[i].gameObject.layer == enemyShipAyer) //always prioritize units (safe since we don't have multiple ones)
+			if (overlaps[i].gameObject.layer == enemyShipLayer) //always prioritize units (safe since we don't have multiple ones)
 			{
 				return overlaps[i];
 			}
