@@ -26,11 +26,11 @@ public class ProjectileHealSelf : Projectile {
             _owner = MonoSingleton<GamePlayerController>.instance.enemyShipController;
         }
 
-        Transform t = _owner.transform;
+        Transform ownerTransform = _owner.transform;
 
         // Follows the owner every frame on all clients before the owner-only checks.
-        transform.position = t.position;
-        transform.rotation = t.rotation;
+        transform.position = ownerTransform.position;
+        transform.rotation = ownerTransform.rotation;
 
         if(photonView && !photonView.isMine)
             return;
