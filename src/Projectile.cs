@@ -107,8 +107,7 @@ public class Projectile : MonoBehaviour {
         if (_owner.shipData.energy < projectileData.energy_cost)
             return;
 
-        float energyCost = projectileData.energy_cost;
-        _owner.AdjustEnergy(-energyCost);
+        _owner.AdjustEnergy(-projectileData.energy_cost);
 
         // Sends the owner's network time, so each receiver can account for the delay in
         // MoveOverSeconds.

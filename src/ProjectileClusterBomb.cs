@@ -110,8 +110,7 @@ public class ProjectileClusterBomb : Projectile {
         // 2.
         clusterRb.AddExplosionForce(25 * projectileData.speed, transform.position, 2);
 
-        float duration = projectileData.life_time;
-        Destroy(clusterRb.gameObject, duration);
+        Destroy(clusterRb.gameObject, projectileData.life_time);
     }
 
     public override void Show(bool show) {

@@ -46,8 +46,7 @@ public class ProjectileGuided : Projectile {
         if(_owner) {
             // Starts with the ship's velocity so the missile does not fall behind a moving ship.
             _rigidbody.velocity = _owner.GetComponent<Rigidbody2D>().velocity;
-            float cost = projectileData.energy_cost;
-            _owner.AdjustEnergy(-cost);
+            _owner.AdjustEnergy(-projectileData.energy_cost);
         }
 
         // Example: with speed 10 the launch impulse is 4.
