@@ -141,7 +141,7 @@ public class ProjectileBallOfSteel : Projectile
         else if (state == State.MaxCharge)
         {
             DarkTonic.MasterAudio.MasterAudio.StopAllSoundsOfTransform(transform);
-            var sound = DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform("CHARGE_Complex_Wet_12_Semi_High_Loop_loop_stereo", transform);
+            DarkTonic.MasterAudio.MasterAudio.PlaySound3DFollowTransform("CHARGE_Complex_Wet_12_Semi_High_Loop_loop_stereo", transform);
 
         }
         else if (state == State.Shot)

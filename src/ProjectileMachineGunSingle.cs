@@ -32,7 +32,6 @@ public class ProjectileMachineGunSingle : Projectile
             return;
         }
 
-        float damage = projectileData.damage;
         hitGO.SendMessage("GetHit", projectileData.damage, SendMessageOptions.DontRequireReceiver);
 
         Collider2D col = GetComponent<Collider2D>();
