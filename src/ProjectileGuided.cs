@@ -94,7 +94,7 @@ public class ProjectileGuided : Projectile {
         
         GameObject trailParticle = Resources.Load("Engine Trail Particle System") as GameObject;
 
-        GameObject particle = Instantiate(trailParticle) as GameObject;
+        GameObject particle = Instantiate(trailParticle);
         particle.transform.parent = trail.transform;
         particle.transform.localPosition = Vector2.zero;
         particle.transform.localEulerAngles = new Vector3(90.0f, 0.0f, 0.0f);
