@@ -65,10 +65,10 @@ public class Card : MonoBehaviour
         this.buttonUpgradeImage.color = (this.cardData != null && this.cardData.can_level_up) ? Color.white : Color.grey;
         // cardData is read here without a null check, even though the label above allows for a
         // null cardData.
-        bool flag = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
+        bool hasEnoughCredits = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
         // This local is worked out but the button colour above only uses can_level_up, not
         // credits.
-        bool can_level_up = this.cardData != null && this.cardData.can_level_up && flag;
+        bool can_level_up = this.cardData != null && this.cardData.can_level_up && hasEnoughCredits;
         if (this.costLabel)
         {
             this.costLabel.text = this.cardData.credits_to_upgrade.ToString();
@@ -187,33 +187,33 @@ public class Card : MonoBehaviour
         }
         // The upgrade button is white only when the card can level up and the player has
         // credits_to_upgrade or more.
-        bool flag = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
-        bool flag2 = this.cardData.can_level_up && flag;
-        this.buttonUpgradeImage.color = (flag2 ? Color.white : Color.grey);
+        bool hasEnoughCredits = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
+        bool canUpgrade = this.cardData.can_level_up && hasEnoughCredits;
+        this.buttonUpgradeImage.color = (canUpgrade ? Color.white : Color.grey);
         if (this.costLabel)
         {
-            this.costLabel.color = ((flag2) ? Color.white : Color.grey);
+            this.costLabel.color = ((canUpgrade) ? Color.white : Color.grey);
         }
-        foreach (UI2DSprite uI2DSprite in this.buttonUpgradeImage.GetComponentsInChildren<UI2DSprite>())
+        foreach (UI2DSprite sprite in this.buttonUpgradeImage.GetComponentsInChildren<UI2DSprite>())
         {
-            uI2DSprite.color = (flag2 ? Color.white : Color.grey);
+            sprite.color = (canUpgrade ? Color.white : Color.grey);
         }
-        foreach (UILabel uILabel in this.buttonUpgradeImage.GetComponentsInChildren<UILabel>())
+        foreach (UILabel label in this.buttonUpgradeImage.GetComponentsInChildren<UILabel>())
         {
-            uILabel.color = (flag2 ? Color.white : Color.grey);
+            label.color = (canUpgrade ? Color.white : Color.grey);
         }
     }
 
     public virtual void OnClickUpgrade()
     {
-        bool flag = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
-        if (!flag || !this.cardData.can_level_up)
+        bool hasEnoughCredits = MonoSingleton<GamePlayerController>.instance.playerData.credits >= this.cardData.credits_to_upgrade;
+        if (!hasEnoughCredits || !this.cardData.can_level_up)
         {
             DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget("UI_Error_Double_Note_Down_Muffled_Short_stereo", 1f, null, 0f, null);
             string msg = "Not enough cards to upgrade.";
             // The message names credits only when the card counts are enough; otherwise it reports
             // missing cards.
-            if (this.cardData.can_level_up && !flag)
+            if (this.cardData.can_level_up && !hasEnoughCredits)
             {
                 msg = "Not enough credits to upgrade.";
             }
