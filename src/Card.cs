@@ -127,7 +127,7 @@ public class Card : MonoBehaviour
             if (this.level_fill_bar)
             {
                 // Fill is owned cards over cards needed, e.g. 3 of 10 gives 0.3.
-                this.level_fill_bar.fillAmount = ((float)pData.amount) / ((float)pData.cards_to_level_up);
+                this.level_fill_bar.fillAmount = ((float)pData.amount) / pData.cards_to_level_up;
             }
         }
         if (sData.type == GameCardData.Type.Currency)
@@ -169,7 +169,7 @@ public class Card : MonoBehaviour
         {
             // Recomputed every frame so the bar follows changes in amount after upgrades or crate
             // openings.
-            this.level_fill_bar.fillAmount = ((this.cardData == null) ? 0f : (((float)this.cardData.amount) / ((float)this.cardData.cards_to_level_up)));
+            this.level_fill_bar.fillAmount = ((this.cardData == null) ? 0f : (((float)this.cardData.amount) / this.cardData.cards_to_level_up));
         }
         if (this.cardData == null)
         {
