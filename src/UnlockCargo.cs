@@ -36,11 +36,11 @@ public class UnlockCargo : MonoBehaviour
             }        
         costLabel.text = shopCrateData == null ? "0" : crateSlot.crateData.currentCostToUnlock.ToString();
 
-        ShopCrateData shopCrateData2 = MonoSingleton<GameShopController>.instance.shopCrates[crateData.crate_type-1];
-        cargoNameLabel.text = shopCrateData2.name;
-        crystalsAmountLabel.text = shopCrateData2.crystals_given_min + "-" + shopCrateData2.crystals_given_max;
-        creditsAmountLabel.text = shopCrateData2.credits_given_min + "-" + shopCrateData2.credits_given_max;
-        upgradesAmountLabel.text = shopCrateData2.cards_given_min + "-" + shopCrateData2.cards_given_max;
+        ShopCrateData cargoShopData = MonoSingleton<GameShopController>.instance.shopCrates[crateData.crate_type-1];
+        cargoNameLabel.text = cargoShopData.name;
+        crystalsAmountLabel.text = cargoShopData.crystals_given_min + "-" + cargoShopData.crystals_given_max;
+        creditsAmountLabel.text = cargoShopData.credits_given_min + "-" + cargoShopData.credits_given_max;
+        upgradesAmountLabel.text = cargoShopData.cards_given_min + "-" + cargoShopData.cards_given_max;
         
         if (crateData.crate_type < 10)
         {
