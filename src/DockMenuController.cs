@@ -36,8 +36,7 @@ public class DockMenuController : MonoSingleton<DockMenuController>
             return;
         }
         // The ship's prefab name doubles as the Resources path of its preview texture.
-        Texture txt = Resources.Load(selectedShipData.prefabName) as Texture;
-        shipSprite.mainTexture = txt;
+        shipSprite.mainTexture = Resources.Load(selectedShipData.prefabName) as Texture;
         shipName.text = selectedShipData.name;
         shipDescription.text = selectedShipData.description;
     }
