@@ -13,10 +13,10 @@ public class GameShopItemCredits : GameShopItem {
         base.OnEnable();
         // The value read here is not used by anything below.
         int credits_to_crystals_ratio = PlayerPrefs.GetInt("CreditsToCrystals");
-        CreditsForCrystals[] crystals = MonoSingleton<GameShopController>.instance.buy_credits_for_crystals;
+        CreditsForCrystals[] creditsForCrystals = MonoSingleton<GameShopController>.instance.buy_credits_for_crystals;
         // shop_credits_id must be a valid index into buy_credits_for_crystals.
-        amount = crystals[shop_credits_id].amount;
-        price = crystals[shop_credits_id].price;
+        amount = creditsForCrystals[shop_credits_id].amount;
+        price = creditsForCrystals[shop_credits_id].price;
         priceLabel.text = price.ToString();
         nameLabel.text = amount + " CREDITS";
     }
