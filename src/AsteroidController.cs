@@ -115,9 +115,9 @@ public class AsteroidController : MonoSingleton<AsteroidController>
         GameObject resource = Resources.Load("asteroid_" + (resourceID + 1)) as GameObject;
         // Every client builds the object locally at the origin; the path RPC below places it, and
         // that RPC is sent only from the master.
-        GameObject projectileGo = Instantiate(resource, Vector2.zero, Quaternion.identity) as GameObject;
+        GameObject asteroidGo = Instantiate(resource, Vector2.zero, Quaternion.identity) as GameObject;
 
-        Asteroid asteroid = projectileGo.GetComponent<Asteroid>();
+        Asteroid asteroid = asteroidGo.GetComponent<Asteroid>();
 
         asteroid.InitAsteroid(id);
         asteroids[id] = asteroid;
@@ -213,8 +213,8 @@ public class AsteroidController : MonoSingleton<AsteroidController>
             SpriteBlaster.instance.Blast(spr, targetScript.transform.localToWorldMatrix);
             MasterAudio.PlaySound3DAtTransformAndForget("explosion_asteroid", null);
             Object newExplosion = Resources.Load("explosion_big_0");
-            GameObject projectileGo = Instantiate(newExplosion, targetScript.transform.position, targetScript.transform.rotation) as GameObject;
-            Destroy(projectileGo, 5);
+            GameObject explosionGo = Instantiate(newExplosion, targetScript.transform.position, targetScript.transform.rotation) as GameObject;
+            Destroy(explosionGo, 5);
 
             Destroy(targetScript.gameObject);
         }
