@@ -234,23 +234,23 @@ public class AIMovement : MonoBehaviour {
     private void Shoot(GameObject projectilePrefab) {
         if(this._shipController.ship == null) { return; }
 
-        GameObject l = new GameObject("tmp");
-        l.transform.position = this.transform.position;
-        l.transform.position += this.transform.up * 2;
-        l.transform.rotation = this.transform.rotation;
-        GameObject shoot = PhotonNetwork.Instantiate(projectilePrefab.name, l.transform.position, l.transform.rotation, 0);
+        GameObject spawnMarker = new GameObject("tmp");
+        spawnMarker.transform.position = this.transform.position;
+        spawnMarker.transform.position += this.transform.up * 2;
+        spawnMarker.transform.rotation = this.transform.rotation;
+        GameObject shoot = PhotonNetwork.Instantiate(projectilePrefab.name, spawnMarker.transform.position, spawnMarker.transform.rotation, 0);
         Physics2D.IgnoreCollision(this.GetComponent<Collider2D>(), shoot.GetComponent<Collider2D>());
         Projectile projectile = shoot.GetComponent<Projectile>();
 
         if(this._shipController.shipData.energy < projectile.projectileData.energy_cost) {
-            Destroy(l, 1f);
+            Destroy(spawnMarker, 1f);
             Destroy(shoot);
             return;
         }
 
         projectile.projectileData = new ProjectileData(MonoSingleton<LocalShipDataBase>.instance.availableProjectiles[0]);
         projectile.Shoot(this._shipController);
-        Destroy(l, 1f);
+        Destroy(spawnMarker, 1f);
     }
     #endregion
 }
