@@ -65,10 +65,10 @@ public class BorderLine : MonoBehaviour
         // In offline mode an AI ship that hits the border picks a new target position.
         if (PhotonNetwork.offlineMode)
         {
-            AIMovement a = coll.gameObject.GetComponentInParent<AIMovement>();
-            if (a != null)
+            AIMovement aiMovement = coll.gameObject.GetComponentInParent<AIMovement>();
+            if (aiMovement != null)
             {
-                a.SetNewTargetPos();
+                aiMovement.SetNewTargetPos();
             }
         }
     }
