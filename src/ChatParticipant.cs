@@ -31,11 +31,11 @@ public class ChatParticipant : MonoBehaviour
 			return;
 		}
 
-		GameObject text = NGUITools.AddChild(HUDRoot.go, prefab);
-		mText = text.GetComponentInChildren<HUDText>();
+		GameObject child = NGUITools.AddChild(HUDRoot.go, prefab);
+		mText = child.GetComponentInChildren<HUDText>();
 
 		// Keeps the text positioned over this object.
-		UIFollowTarget follow = text.AddComponent<UIFollowTarget>();
+		UIFollowTarget follow = child.AddComponent<UIFollowTarget>();
 		follow.target = transform;
 
 		// Registration is optional; without a ChatManager the text is still created.
