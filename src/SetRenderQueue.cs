@@ -13,7 +13,7 @@ public class SetRenderQueue : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Renderer r = gameObject.GetComponent<Renderer>() as Renderer;
+        Renderer r = gameObject.GetComponent<Renderer>();
         if (r == null)
         {
             ParticleSystem ps = gameObject.GetComponent<ParticleSystem>();

@@ -52,7 +52,7 @@ public class ShootingStarEffectController : MonoBehaviour
 
         Vector3 randomPos = new Vector3(randX, randY, 0);
 
-        GameObject shootingStar = Instantiate(shootingStarPrefab, transform) as GameObject;
+        GameObject shootingStar = Instantiate(shootingStarPrefab, transform);
         shootingStar.GetComponent<ShootingStarEffect>().Init(randomPos + transform.position);
 
         
