@@ -373,21 +373,21 @@ public static class SceneSetup
     {
         for (int i = 0; i < 5; i++)
         {
-            GameShopItemCrystals y = ShopItem<GameShopItemCrystals>(P + "/Crystals" + i);
-            y.shop_crystals_id = i;
-            y.productIdentifier = "crystals" + (i + 1);
+            GameShopItemCrystals crystals = ShopItem<GameShopItemCrystals>(P + "/Crystals" + i);
+            crystals.shop_crystals_id = i;
+            crystals.productIdentifier = "crystals" + (i + 1);
             if (i > 3) continue;
-            GameShopItemCrate k = ShopItem<GameShopItemCrate>(P + "/Crate" + i);
-            k.shop_crate_id = i;
-            k.crateImage = Sprite2D(P + "/Crate" + i + "/image");
+            GameShopItemCrate crate = ShopItem<GameShopItemCrate>(P + "/Crate" + i);
+            crate.shop_crate_id = i;
+            crate.crateImage = Sprite2D(P + "/Crate" + i + "/image");
             if (i > 2) continue;
             ShopItem<GameShopItemCredits>(P + "/Credits" + i).shop_credits_id = i;
-            GameShopItemCard c = ShopItem<GameShopItemCard>(P + "/Card" + i);
-            c.rotating_card_id = i;
-            c.mainImage = Sprite2D(P + "/Card" + i + "/image");
-            c.level_bar_fill = Sprite2D(P + "/Card" + i + "/levelBar");
-            c.labelLevel = Label(P + "/Card" + i + "/level");
-            c.labelPoints = Label(P + "/Card" + i + "/points");
+            GameShopItemCard card = ShopItem<GameShopItemCard>(P + "/Card" + i);
+            card.rotating_card_id = i;
+            card.mainImage = Sprite2D(P + "/Card" + i + "/image");
+            card.level_bar_fill = Sprite2D(P + "/Card" + i + "/levelBar");
+            card.labelLevel = Label(P + "/Card" + i + "/level");
+            card.labelPoints = Label(P + "/Card" + i + "/points");
         }
 
         string B = P + "/CardBuyShips";
