@@ -91,7 +91,7 @@ public static class SceneSetup
         gp.shipPrefabs = ShipIds.Select(i => Resources.Load<GameObject>("Ships/ship" + (i + 1))).ToArray();
 
         LocalShipDataBase db = GetOrAdd<LocalShipDataBase>("LocalShipDataBase");
-        db.projectilePrefabs = Enumerable.Range(0, 19).Select(i => Resources.Load<GameObject>("Projectile" + i)).ToArray();
+        db.projectilePrefabs = Enumerable.Range(0, ProjectileTypes.Length).Select(i => Resources.Load<GameObject>("Projectile" + i)).ToArray();
         db.serverShips = new List<ShipData>();
 
         cards = GetOrAdd<GameCardsController>("GameCardsController");
