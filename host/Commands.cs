@@ -14,31 +14,31 @@ public class Commands
     public string Run(string line)
     {
         // Words, or "quoted words" for names with spaces.
-        string[] w = Regex.Matches(line ?? "", "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
-        if (w.Length == 0) return "";
-        string rest(int i) => string.Join(" ", w.Skip(i));
+        string[] words = Regex.Matches(line ?? "", "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+        if (words.Length == 0) return "";
+        string rest(int i) => string.Join(" ", words.Skip(i));
         var ci = CultureInfo.InvariantCulture;
-        switch (w[0])
+        switch (words[0])
         {
             case "quit": Quit = true; return "";
-            case "wait": EngineHost.Run(float.Parse(w[1], ci)); return "";
+            case "wait": EngineHost.Run(float.Parse(words[1], ci)); return "";
             case "screen": return Screen();
             case "prefs": PlayerPrefs.Save(); string f = Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") ?? "prefs.json"; return File.Exists(f) ? File.ReadAllText(f).Trim() : "{}";
             case "call":
-                if (w.Length > 3) Find(w[1]).SendMessage(w[2], Arg(rest(3)), SendMessageOptions.DontRequireReceiver);
-                else Find(w[1]).SendMessage(w[2], SendMessageOptions.DontRequireReceiver);
+                if (words.Length > 3) Find(words[1]).SendMessage(words[2], Arg(rest(3)), SendMessageOptions.DontRequireReceiver);
+                else Find(words[1]).SendMessage(words[2], SendMessageOptions.DontRequireReceiver);
                 break;
-            case "click": Find(w[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); break;
-            case "press": Find(w[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); break;
-            case "release": Find(w[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); break;
+            case "click": Find(words[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); break;
+            case "press": Find(words[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); break;
+            case "release": Find(words[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); break;
             case "type": // an input's text, or a slider dragged to a value
-                GameObject o = Find(w[1]);
-                if (o.GetComponent<UISlider>() != null) o.GetComponent<UISlider>().value = float.Parse(w[2], ci);
+                GameObject o = Find(words[1]);
+                if (o.GetComponent<UISlider>() != null) o.GetComponent<UISlider>().value = float.Parse(words[2], ci);
                 else o.GetComponent<UIInput>().value = rest(2);
                 break;
-            case "key": EngineHost.KeyDown(Enum.Parse<KeyCode>(w[1], true)); break;
-            case "stick": UltimateJoystick.SetPosition("Movement", new Vector2(float.Parse(w[1], ci), float.Parse(w[2], ci))); break;
-            default: return "unknown command: " + w[0];
+            case "key": EngineHost.KeyDown(Enum.Parse<KeyCode>(words[1], true)); break;
+            case "stick": UltimateJoystick.SetPosition("Movement", new Vector2(float.Parse(words[1], ci), float.Parse(words[2], ci))); break;
+            default: return "unknown command: " + words[0];
         }
         EngineHost.Frame();
         return "";
