@@ -87,11 +87,11 @@ namespace UnityEngine
         public static Vector3 SmoothDamp(Vector3 cur, Vector3 target, ref Vector3 vel, float smoothTime, float maxSpeed, float dt)
         {
             smoothTime = Math.Max(0.0001f, smoothTime);
-            float num = 2f / smoothTime, x = num * dt, e = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float omega = 2f / smoothTime, x = omega * dt, e = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
             var change = ClampMagnitude(cur - target, maxSpeed * smoothTime);
             var orig = target; target = cur - change;
-            var temp = (vel + num * change) * dt;
-            vel = (vel - num * temp) * e;
+            var temp = (vel + omega * change) * dt;
+            vel = (vel - omega * temp) * e;
             var r = target + (change + temp) * e;
             if (Dot(orig - cur, r - orig) > 0f) { r = orig; vel = (r - orig) / dt; }
             return r;
