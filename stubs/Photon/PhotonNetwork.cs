@@ -118,7 +118,7 @@ public static class PhotonNetwork
         if (prefab == null) { Debug.LogError("PhotonNetwork error: Could not Instantiate the prefab [" + prefabName + "]."); return null; }
         int first = player.ID * 1000 + lastViewId + 1;
         lastViewId += Own(prefab, first);
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
         Own(go, first);
         return go;
     }
