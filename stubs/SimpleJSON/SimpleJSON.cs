@@ -16,31 +16,31 @@ namespace SimpleJSON
 
     public class JSONNode
     {
-        readonly JsonElement? e; // null: a key or index that isn't there
+        readonly JsonElement? element; // null: a key or index that isn't there
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        internal JSONNode(JsonElement? element) { e = element; }
+        internal JSONNode(JsonElement? element) { this.element = element; }
 
         internal static JSONNode Wrap(JsonElement? element)
             => element?.ValueKind == JsonValueKind.Array ? new JSONArray(element.Value) : new JSONNode(element);
 
-        JsonValueKind Kind => e?.ValueKind ?? JsonValueKind.Undefined;
+        JsonValueKind Kind => element?.ValueKind ?? JsonValueKind.Undefined;
 
         public JSONNode this[string aKey]
-            => Kind == JsonValueKind.Object && e.Value.TryGetProperty(aKey, out var v) ? Wrap(v) : new JSONNode(null);
+            => Kind == JsonValueKind.Object && element.Value.TryGetProperty(aKey, out var v) ? Wrap(v) : new JSONNode(null);
 
         public JSONNode this[int aIndex]
-            => Kind == JsonValueKind.Array && aIndex >= 0 && aIndex < e.Value.GetArrayLength() ? Wrap(e.Value[aIndex])
-             : Kind == JsonValueKind.Object && aIndex >= 0 && aIndex < Count ? Wrap(e.Value.EnumerateObject().ElementAt(aIndex).Value)
+            => Kind == JsonValueKind.Array && aIndex >= 0 && aIndex < element.Value.GetArrayLength() ? Wrap(element.Value[aIndex])
+             : Kind == JsonValueKind.Object && aIndex >= 0 && aIndex < Count ? Wrap(element.Value.EnumerateObject().ElementAt(aIndex).Value)
              : new JSONNode(null);
 
         public int Count
-            => Kind == JsonValueKind.Array ? e.Value.GetArrayLength() : Kind == JsonValueKind.Object ? e.Value.EnumerateObject().Count() : 0;
+            => Kind == JsonValueKind.Array ? element.Value.GetArrayLength() : Kind == JsonValueKind.Object ? element.Value.EnumerateObject().Count() : 0;
 
         public string Value => Kind switch
         {
-            JsonValueKind.String => e.Value.GetString(),
-            JsonValueKind.Number => e.Value.GetRawText(),
+            JsonValueKind.String => element.Value.GetString(),
+            JsonValueKind.Number => element.Value.GetRawText(),
             JsonValueKind.True => "true",
             JsonValueKind.False => "false",
             _ => ""
@@ -56,7 +56,7 @@ namespace SimpleJSON
 
         public JSONArray AsArray => this as JSONArray;
 
-        public override string ToString() => e?.GetRawText() ?? "";
+        public override string ToString() => element?.GetRawText() ?? "";
 
         public static implicit operator string(JSONNode d) => d?.Value;
 
