@@ -10,40 +10,40 @@ namespace UnityEngine
     {
         internal Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
-        Vector3 lp, ls = Vector3.one;
-        Quaternion lr = Quaternion.identity;
+        Vector3 _localPosition, _localScale = Vector3.one;
+        Quaternion _localRotation = Quaternion.identity;
 
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = Quaternion.Normalize(value); }
-        public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Quaternion localRotation { get => _localRotation; set => _localRotation = Quaternion.Normalize(value); }
+        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
-            get => _parent == null ? lp : _parent.TransformPoint(lp);
-            set => lp = _parent == null ? value : _parent.InverseTransformPoint(value);
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
-            get => _parent == null ? lr : _parent.rotation * lr;
+            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Matrix4x4 localToWorldMatrix => _parent == null ? Matrix4x4.TRS(lp, lr, ls) : _parent.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
+        public Matrix4x4 localToWorldMatrix => _parent == null ? Matrix4x4.TRS(_localPosition, _localRotation, _localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            var v = lp + lr * Vector3.Scale(ls, p);
+            var v = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent == null ? v : _parent.TransformPoint(v);
         }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var v = _parent == null ? p : _parent.InverseTransformPoint(p);
-            return Div(Quaternion.Inverse(lr) * (v - lp), ls);
+            return Div(Quaternion.Inverse(_localRotation) * (v - _localPosition), _localScale);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         internal static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
@@ -53,7 +53,7 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
+            if (relativeTo == Space.Self) localRotation = _localRotation * q; else rotation = q * rotation;
         }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -94,7 +94,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 rotation = wr; position = wp;
-                ls = p == null ? wsc : Div(wsc, p.lossyScale);
+                _localScale = p == null ? wsc : Div(wsc, p.lossyScale);
             }
             EngineCore.Sync(gameObject, true);
         }
