@@ -96,10 +96,10 @@ namespace GameServer
         public JsonObject Handle(Uri url)
         {
             var q = HttpUtility.ParseQueryString(url.Query);
-            string[] p = url.AbsolutePath.Trim('/').Split('/');
-            string edge = p[0] + "/" + (p.Length > 1 ? p[1] : "");
-            string arg = p.Length > 2 ? Uri.UnescapeDataString(p[2]) : "";
-            int.TryParse(arg, out int n);
+            string[] parts = url.AbsolutePath.Trim('/').Split('/');
+            string edge = parts[0] + "/" + (parts.Length > 1 ? parts[1] : "");
+            string arg = parts.Length > 2 ? Uri.UnescapeDataString(parts[2]) : "";
+            int.TryParse(arg, out int number);
             if (q["app_secret"] != (string)Data["app_secret"]) return Fail("Wrong app secret.");
             if (edge == "users/get_random_username")
                 return q["big_random_secret"] == (string)Data["random_secret"] ? Ok(new JsonObject { ["username"] = NewName() }) : Fail("Wrong secret.");
@@ -116,8 +116,8 @@ namespace GameServer
                 case "users/get_high_scores": return HighScores(u);
                 case "users/increase_wins": CountWin(u); return Ok(new JsonObject { ["consecutive_wins"] = u.ConsecutiveWins });
                 case "users/give_crystals":
-                    if (n <= 0) return Fail("Nothing to give.");
-                    u.Crystals += n;
+                    if (number <= 0) return Fail("Nothing to give.");
+                    u.Crystals += number;
                     return Ok(new JsonObject { ["crystals"] = u.Crystals });
                 case "spaceships/get_fleet": return Ok(Fleet(u));
                 case "spaceships/get_projectiles": return Ok(Projectiles(u));
@@ -128,15 +128,15 @@ namespace GameServer
                 case "games/report_start":
                     return Ok(new JsonObject { ["game_id"] = q["game_id"], ["opponent"] = q["opponent"], ["type"] = q["type"] });
                 case "games/report_end": return ReportEnd(u, q["opponent"] ?? "", q["result"] ?? "", q["game_id"] ?? "");
-                case "crates/open": return OpenCrate(u, n, false);
-                case "crates/unlock": return OpenCrate(u, n, true);
+                case "crates/open": return OpenCrate(u, number, false);
+                case "crates/unlock": return OpenCrate(u, number, true);
                 case "crates/gift":
                     if (SlotCrates(u) >= Int(Data["slot_crates"])) return Fail("No free crate slot.");
                     return Ok(new JsonObject { ["crate_id"] = AddCrate(u, 1, Hours(1)).Id });
-                case "upgrades/upgrade": return Upgrade(u, n);
-                case "store/buy_crate": return BuyCrate(u, n);
-                case "store/buy_cards": return BuyCards(u, n, p.Length > 3 && int.TryParse(p[3], out int a) ? a : 0);
-                case "store/buy_credits": return BuyCredits(u, n);
+                case "upgrades/upgrade": return Upgrade(u, number);
+                case "store/buy_crate": return BuyCrate(u, number);
+                case "store/buy_cards": return BuyCards(u, number, parts.Length > 3 && int.TryParse(parts[3], out int amount) ? amount : 0);
+                case "store/buy_credits": return BuyCredits(u, number);
                 case "store/buy_crystals":
                     JsonNode product = List("crystal_products").FirstOrDefault(x => (string)x["id"] == arg);
                     if (product == null) return Fail("Unknown product.");
