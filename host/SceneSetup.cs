@@ -611,7 +611,7 @@ public static class SceneSetup
 
     static void Prefabs()
     {
-        int shipsLayer = LayerMask.NameToLayer("Ships"), asteroids = LayerMask.NameToLayer("Asteroids");
+        int shipsLayer = LayerMask.NameToLayer("Ships"), asteroidsLayer = LayerMask.NameToLayer("Asteroids");
         foreach (bool ai in new[] { false, true })
         {
             string n = ai ? "Offline_AI" : "PlayerShip1";
@@ -655,7 +655,7 @@ public static class SceneSetup
         for (int i = 1; i <= 15; i++)
         {
             string n = "asteroid_" + i;
-            Prefab(n).layer = asteroids;
+            Prefab(n).layer = asteroidsLayer;
             GetOrAdd<SpriteRenderer>(n);
             GetOrAdd<CircleCollider2D>(n).radius = 1 + i % 3 * 0.25f;
             GetOrAdd<Asteroid>(n).cracks = Many(3, c => { SpriteRenderer r = GetOrAdd<SpriteRenderer>(n + "/crack" + c); r.enabled = c == 0; return r; });
