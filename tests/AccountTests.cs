@@ -24,7 +24,7 @@ public class AccountTests : GameTest, IDisposable
     static bool Shown(string path) => Find(path).activeInHierarchy;
 
     [Fact]
-    public void J1_FirstStartAsGuestRegistersAndShowsTheMainMenu()
+    public void FirstStartAsGuestRegistersAndShowsTheMainMenu()
     {
         Assert.Contains("PLAY AS GUEST", Screen);
         string name = PlayAsGuest();
@@ -36,7 +36,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J2_SignUpWithGameServicesRegistersTheLinkedAccount()
+    public void SignUpWithGameServicesRegistersTheLinkedAccount()
     {
         string name = SignInAs("Ace");
         Do("call ServerController OnSignUpWithGoogle", "wait 3");
@@ -47,7 +47,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J3_ALaterStartLogsInAgainAndAFailedLoginOffersARetry()
+    public void ALaterStartLogsInAgainAndAFailedLoginOffersARetry()
     {
         string name = PlayAsGuest();
         string password = User(name).Password;
@@ -70,7 +70,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J4_LogInFromTheLoginWindowSwitchesToThatAccount()
+    public void LogInFromTheLoginWindowSwitchesToThatAccount()
     {
         string guest = PlayAsGuest();
         string other = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -89,7 +89,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J5_RegisterFromTheLoginWindowRenamesTheGuestAccount()
+    public void RegisterFromTheLoginWindowRenamesTheGuestAccount()
     {
         string guest = PlayAsGuest();
         string name = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -103,7 +103,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J6_SettingsLinkTheGuestToGameServicesThenSwitchAccounts()
+    public void SettingsLinkTheGuestToGameServicesThenSwitchAccounts()
     {
         string guest = PlayAsGuest();
         string first = SignInAs("Ace");
@@ -153,7 +153,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J7_VolumeSlidersAreSavedAndApplied()
+    public void VolumeSlidersAreSavedAndApplied()
     {
         PlayAsGuest();
         Do("call GUI OnSettings");
@@ -170,7 +170,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J8_ClearDataAsksThreeTimesThenStartsAsNew()
+    public void ClearDataAsksThreeTimesThenStartsAsNew()
     {
         PlayAsGuest();
         Do("call GUI OnSettings", "call Settings ClearData", "call ConfirmationWindow OnConfirm", "wait 0.1");
@@ -182,7 +182,7 @@ public class AccountTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J9_BackInEachStateAndTheRetryAndRestartButtons()
+    public void BackInEachStateAndTheRetryAndRestartButtons()
     {
         Do("key Escape");
         Assert.Equal("Try Again?", Label("ConfirmationWindow/InfoLabel"));

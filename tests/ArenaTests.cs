@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Groups C and D: what happens inside a practice match (emotes, power-ups, asteroids, border,
+// What happens inside a practice match (emotes, power-ups, asteroids, border,
 // spawn shields, the AI, camera and HUD, analytics) and the effect components of the scene.
 public class ArenaTests : GameTest
 {
@@ -18,7 +18,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J33_AnEmoteShowsOverThePlayersShipForAWhile()
+    public void AnEmoteShowsOverThePlayersShipForAWhile()
     {
         Practice();
         Do("click \"GUI/InGameHud/Emote Button\"");
@@ -35,7 +35,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J34_APowerUpTouchedByThePlayersShipIsPickedUp()
+    public void APowerUpTouchedByThePlayersShipIsPickedUp()
     {
         Practice();
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000; // no death starts a new round
@@ -71,7 +71,7 @@ public class ArenaTests : GameTest
 
     // Two bonuses a second apart: once both are over, the ship's speeds and regen are its own again.
     [Fact]
-    public void J34_TwoBonusesInARowWearOff()
+    public void TwoBonusesInARowWearOff()
     {
         Practice(clear: true);
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000;
@@ -99,7 +99,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J35_AShotAtAnAsteroidCracksIt()
+    public void AShotAtAnAsteroidCracksIt()
     {
         Practice(2, clear: true);
         Assert.Equal("Big Blue", Mine.shipData.name);
@@ -119,7 +119,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J36_TheBorderShrinksAndChangesItsMode()
+    public void TheBorderShrinksAndChangesItsMode()
     {
         // Neither ship dies (shots, the border's fire) and no power-up (a fifth of the HP) spawns: the round runs its whole time.
         Practice(5, clear: true);
@@ -146,7 +146,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J37_SpawnShieldsBreakAsteroidsAtTheSpawnPointsDuringTheCountdown()
+    public void SpawnShieldsBreakAsteroidsAtTheSpawnPointsDuringTheCountdown()
     {
         PlayAsGuest();
         Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 2");
@@ -167,7 +167,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J38_TheAIOpponentFliesAndShootsThePlayer()
+    public void TheAIOpponentFliesAndShootsThePlayer()
     {
         Practice(clear: true);
         foreach (GameShipController s in new[] { Mine, Enemy }) s.shipData.hp = s.shipData.max_hp = 100000; // no death starts a new round
@@ -199,7 +199,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J39_TheCameraFollowsTheShipAndTheHudShowsTheMatch()
+    public void TheCameraFollowsTheShipAndTheHudShowsTheMatch()
     {
         string name = Practice(clear: true); // no bonus power-up to give the trainer back its energy regen in the flight below
         Do("wait 5");
@@ -236,7 +236,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J40_TheFirstPracticeMatchIsReportedToAnalytics()
+    public void TheFirstPracticeMatchIsReportedToAnalytics()
     {
         string name = PlayAsGuest();
         string log = Log(() => Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 1"));
@@ -251,7 +251,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J41_TheEffectComponentsDoTheirWorkOverFrames()
+    public void TheEffectComponentsDoTheirWorkOverFrames()
     {
         PlayAsGuest();
         // The menu has faded the overlay out; a new one starts dark.

@@ -34,8 +34,8 @@ public abstract class GameTest : IDisposable
     protected static string Label(string path) => Commands.Find(path).GetComponent<UILabel>().text;
     protected static GameObject Find(string path) => Commands.Find(path);
 
-    // J1's path, which most jobs start from: a guest account and the main menu, with the
-    // tutorial tapped through as by a player who has seen it (J24); returns the player's name.
+    // The first start as a guest, which most tests start from: a guest account and the main menu, with the
+    // tutorial tapped through as by a player who has seen it; returns the player's name.
     protected string PlayAsGuest()
     {
         Do("call ServerController OnPlayAsGuest", "wait 3");
@@ -49,7 +49,7 @@ public abstract class GameTest : IDisposable
     protected static GameShipController Mine => GamePlayerController.instance.playerShipController;
     protected static GameShipController Enemy => GamePlayerController.instance.enemyShipController;
 
-    // J26's path into a practice match, with the ship chosen in the fleet menu during the
+    // The way into a practice match vs the AI, with the ship chosen in the fleet menu during the
     // countdown (else a random one); waits until the countdown is over ("Go!"). With clear, the
     // arena is cleared before the first power-up (5 s at the soonest): a bonus one changes a
     // ship's speeds and regen for 5 s.

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Group C: matches, from the menu's battle buttons to the result.
+// Matches, from the menu's battle buttons to the result.
 public class MatchTests : GameTest
 {
     static ConnectionController Connection => GameController.instance.photonConnectionController;
@@ -18,7 +18,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J25_RankedSearchQueuesInARoomThenFallsBackToABot()
+    public void RankedSearchQueuesInARoomThenFallsBackToABot()
     {
         string me = PlayAsGuest();
         Server.Rooms.Clear(); // rooms left in the queue by earlier tests' searches
@@ -56,7 +56,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J26_PracticeVsAIStartsAMatchAgainstTheTrainer()
+    public void PracticeVsAIStartsAMatchAgainstTheTrainer()
     {
         string me = PlayAsGuest();
         Do("call GameController EnterPracticeMenu");
@@ -72,7 +72,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J27_CustomRoomIsCreatedUnderTheTypedName()
+    public void CustomRoomIsCreatedUnderTheTypedName()
     {
         PlayAsGuest();
         Do("call GameController EnterPracticeMenu", "call GUIController OnEnterRoomMakingMenu",
@@ -100,7 +100,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J28_CountdownThenTheChosenShipAndANewChoiceEachRound()
+    public void CountdownThenTheChosenShipAndANewChoiceEachRound()
     {
         PlayAsGuest();
         Do("call GameController EnterPracticeMenu", "call GameController StartPracticeVsAI", "wait 1");
@@ -124,7 +124,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J29_TheJoystickTurnsAndFliesTheShip()
+    public void TheJoystickTurnsAndFliesTheShip()
     {
         Practice(clear: true); // no asteroid to stop the ship on its way up
         BorderController.instance.CancelInvoke(); // the ship stops at the top wall: a border turned to Bounce would kick it back
@@ -143,7 +143,7 @@ public class MatchTests : GameTest
     // Each ship, chosen in the fleet menu, fires its small then its big projectile type at the
     // trainer held in its line; each type does what its class does, held for a second.
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4), InlineData(5), InlineData(6), InlineData(7), InlineData(8)]
-    public void J30_EachShipsTwoProjectileTypesDoWhatTheirClassesDo(int ship)
+    public void EachShipsTwoProjectileTypesDoWhatTheirClassesDo(int ship)
     {
         Practice(ship, clear: true);
         Assert.Equal(ship, Mine.shipData.id);
@@ -184,7 +184,7 @@ public class MatchTests : GameTest
 
     // The short ray's beam stops at the trainer's shield (facing the player) with an asteroid between.
     [Fact]
-    public void J30_TheShortRayStopsAtAShieldWithAnAsteroidBetween()
+    public void TheShortRayStopsAtAShieldWithAnAsteroidBetween()
     {
         Practice(3, clear: true); // Yeaht: the short ray
         Vector3 at = Mine.transform.position, up = Mine.transform.up;
@@ -206,7 +206,7 @@ public class MatchTests : GameTest
     // The trainer's held shots: its ball of steel charges for its wait time, whatever the player's
     // buttons, then flies; its cluster bomb bursts.
     [Fact]
-    public void J30_TheTrainersHeldShotsGoOffAfterItsWait()
+    public void TheTrainersHeldShotsGoOffAfterItsWait()
     {
         Practice(clear: true);
         Enemy.Shoot(9, Enemy.transform);
@@ -227,7 +227,7 @@ public class MatchTests : GameTest
     // Shots that end early: a shield hit for a bullet this client no longer (or not yet) has, a teleport
     // without the energy, a cluster burst fired by its toggle under a parent with no body.
     [Fact]
-    public void J30_ShotsThatEndEarlyLeaveNothingBehind()
+    public void ShotsThatEndEarlyLeaveNothingBehind()
     {
         Practice(1, clear: true); // Fatso Blue Small: the machine gun
         Do("press shootButtonSmall", "release shootButtonSmall"); // one bullet, id 0
@@ -256,7 +256,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J31_DamageThenADeathScoresAKillAndStartsTheNextRound()
+    public void DamageThenADeathScoresAKillAndStartsTheNextRound()
     {
         Practice(clear: true); // no power-up for the trainer to pick up after "Go!"
         int max = Enemy.shipData.max_hp;
@@ -306,7 +306,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J32_ARankedLossIsReportedAndShowsTheNewRank()
+    public void ARankedLossIsReportedAndShowsTheNewRank()
     {
         // The Battle button; nobody joins, so a ranked bot plays after 32 to 38 s; its countdown ends by 47 s.
         // The first death comes after "Go!" too: the bot could kill the player in a longer fight.
@@ -342,7 +342,7 @@ public class MatchTests : GameTest
 
     // A server that lists its ships the other way round: after the first ship is lost, the next free one is chosen.
     [Fact]
-    public void J28_TheNextRoundChoosesAFreeShipWhateverTheServersOrder()
+    public void TheNextRoundChoosesAFreeShipWhateverTheServersOrder()
     {
         PlayAsGuest();
         LocalShipDataBase.instance.serverShips.Reverse();

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Group B, the main menu: tabs, header, crate slots, opening/unlocking/gifting crates, the server grants.
+// The main menu: tabs, header, crate slots, opening/unlocking/gifting crates, the server grants.
 public class MenuTests : GameTest
 {
     static bool On(string path) => Find(path).activeInHierarchy;
@@ -22,7 +22,7 @@ public class MenuTests : GameTest
     void Refresh() => Do("call ServerController GetUserData true", "wait 1");
 
     [Fact]
-    public void J10_MainMenuHeaderShowsTheAccountAndTabsSwitchScreens()
+    public void MainMenuHeaderShowsTheAccountAndTabsSwitchScreens()
     {
         string name = PlayAsGuest();
         var u = User(name);
@@ -45,7 +45,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J11_CrateSlotsShowDailyWinsAndCountingDownCrates()
+    public void CrateSlotsShowDailyWinsAndCountingDownCrates()
     {
         string name = PlayAsGuest();
         Assert.Equal("OPEN", Label("DailyCrate/botStuff/button/label"));
@@ -81,7 +81,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J12_OpensTheDailyCrateShowingEachCardInTurn()
+    public void OpensTheDailyCrateShowingEachCardInTurn()
     {
         string name = PlayAsGuest();
         var u = User(name);
@@ -114,7 +114,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J13_UnlocksASlotCrateEarlyForCrystals()
+    public void UnlocksASlotCrateEarlyForCrystals()
     {
         string name = PlayAsGuest();
         var u = User(name);
@@ -132,7 +132,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J14_GiftCrateFillsTheFirstSlot()
+    public void GiftCrateFillsTheFirstSlot()
     {
         string name = PlayAsGuest();
         Do("call MainMenu GiftCrate", "wait 2");
@@ -146,7 +146,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J15_ServerGrantsCrystalsWinsAndRank()
+    public void ServerGrantsCrystalsWinsAndRank()
     {
         string name = PlayAsGuest();
         var u = User(name);

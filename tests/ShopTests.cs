@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Group B, the menu's shop, upgrades, dock, high scores and tutorial (J16..J24).
+// The menu's shop, upgrades, dock, high scores and tutorial.
 public class ShopTests : GameTest
 {
     const string Shop = "GUI/MainMenu/Shop/";
@@ -25,7 +25,7 @@ public class ShopTests : GameTest
     static bool Active(string path) => Find(path).activeInHierarchy;
 
     [Fact]
-    public void J16_BuysACardForCredits()
+    public void BuysACardForCredits()
     {
         string name = OpenShop();
         int card = Find(Shop + "Card0").GetComponent<GameShopItemCard>().card_id;
@@ -41,7 +41,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J17_BuysACrateForCrystalsAndItOpens()
+    public void BuysACrateForCrystalsAndItOpens()
     {
         string name = OpenShop();
         Do("call " + Shop + "Crate0 OnClickBuy", "wait 0.5");
@@ -55,7 +55,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J18_BuysCreditsForCrystals()
+    public void BuysCreditsForCrystals()
     {
         string name = OpenShop();
         Do("call " + Shop + "Credits1 OnClickBuy", "wait 0.5");
@@ -69,7 +69,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J19_BuysCrystalsAfterSigningInUnpaidThenPaid()
+    public void BuysCrystalsAfterSigningInUnpaidThenPaid()
     {
         string id = Guid.NewGuid().ToString("N").Substring(0, 8);
         Environment.SetEnvironmentVariable("GAME_SERVICES_NAME", "Buyer" + id);
@@ -107,7 +107,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J20_BrowsesShipsAndTheirCardInfo()
+    public void BrowsesShipsAndTheirCardInfo()
     {
         PlayAsGuest();
         Do("call GUI/MainMenu OnClickUpgrade", "wait 0.5", "click Upgrade/Ships/Ship1", "wait 0.5");
@@ -126,7 +126,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J21_UpgradesACard()
+    public void UpgradesACard()
     {
         string name = PlayAsGuest();
         User(name).Card(1).Amount = 2;
@@ -142,7 +142,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J22_DockShowsTheChosenShip()
+    public void DockShowsTheChosenShip()
     {
         PlayAsGuest();
         Do("call GUI OnEnterDock", "wait 0.5");
@@ -155,7 +155,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J23_HighScoresListThePlayer()
+    public void HighScoresListThePlayer()
     {
         string name = PlayAsGuest();
         Do("click \"HighScores Button\"", "wait 1");
@@ -169,7 +169,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J24_TutorialStepsRunToTheEnd()
+    public void TutorialStepsRunToTheEnd()
     {
         const string T = "GUI/Tutorial/";
         Do("call ServerController OnPlayAsGuest", "wait 3");
