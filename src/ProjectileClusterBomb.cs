@@ -47,26 +47,18 @@ public class ProjectileClusterBomb : Projectile {
 
         if(_owner.isAI) {
             aiTimer += Time.deltaTime;
+        }
 
-            // The AI lets go after its wait time: the bomb bursts as on a release.
-            if(aiTimer > aiWaitTime) {
-                isShooting = false;
-                LaunchClusters();
-                Invoke("DestroyMe", 6f);
-                _owner.activeShot = null;
-            }
-        } else {
-            // Release happens once, because isShooting is cleared before the clusters are
-            // launched.
-            if(!button.IsPressed()) {
-                isShooting = false;
-                LaunchClusters();
-                // The parent lingers for 6 seconds so cluster hit RPCs, sent through its
-                // PhotonView, still have a target.
-                Invoke("DestroyMe", 6f);
-                _owner.activeShot = null;
-            }
-        }    
+        // Release happens once, because isShooting is cleared before the clusters are
+        // launched. The AI lets go after its wait time.
+        if(_owner.isAI ? aiTimer > aiWaitTime : !button.IsPressed()) {
+            isShooting = false;
+            LaunchClusters();
+            // The parent lingers for 6 seconds so cluster hit RPCs, sent through its
+            // PhotonView, still have a target.
+            Invoke("DestroyMe", 6f);
+            _owner.activeShot = null;
+        }
 	}
 
     void LaunchClusters() {
